@@ -1,0 +1,60 @@
+using UnityEngine;
+
+/// <summary>
+/// Debug tool that clears the board and refills it with rising block values.
+/// </summary>
+public class Test_Script : MonoBehaviour
+{
+	public BlockCreate_Manager m_BG_Creater_Manager;
+
+	public BGPanel_Manager m_BGPanel_Manager;
+
+	public GameObject m_Panel_Prefab;
+
+	public GameObject m_Root;
+
+	private void Start()
+	{
+	}
+
+	public void SetBlock(GameObject Object)
+	{
+		// The clicked object's name must be an integer target value.
+		int num = int.Parse(Object.transform.name);
+		int count = m_BG_Creater_Manager.m_Panel_List.Count;
+		for (int i = 0; i < count; i++)
+		{
+			// Always removes the head of the list, count times, so the list ends empty.
+			GameObject gameObject = m_BG_Creater_Manager.m_Panel_List[0].gameObject;
+			m_BG_Creater_Manager.m_Panel_List.Remove(m_BG_Creater_Manager.m_Panel_List[0]);
+			UnityEngine.Object.Destroy(gameObject);
+		}
+		// Values double per cell in row order, 1, 2, 4 and so on; with a target of 64 it fills 7
+		// cells, ending at 64.
+		int num2 = 1;
+		for (int j = 0; j < 4; j++)
+		{
+			for (int k = 0; k < 4; k++)
+			{
+				Vector3 position = m_BGPanel_Manager.m_BG_List[j, k].transform.position;
+				position = new Vector3(position.x, position.y + 0.15f, position.z);
+				GameObject obj = UnityEngine.Object.Instantiate(m_Panel_Prefab, position, Quaternion.identity, m_Root.transform);
+				Panel_Script component = obj.GetComponent<Panel_Script>();
+				component.SetPos(j, k, DRAG_DIRECTION.DOWN);
+				component.m_BlockNum = num2;
+				component.UpgradeBlock(false);
+				num2 *= 2;
+				m_BG_Creater_Manager.m_Panel_Array[j, k] = component;
+				m_BG_Creater_Manager.m_Panel_List.Add(component);
+				if (num2 < num)
+				{
+					continue;
+				}
+				// Pushes both indices past 4 to leave both loops.
+				j = 10;
+				k = 10;
+				break;
+			}
+		}
+	}
+}
