@@ -1,5 +1,5 @@
-using Lean;
-using Simulator;
+using Lean.Pool;
+using static Simulator;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -180,7 +180,7 @@ public class ActionSet
 			    Data_Manager.Instance.m_EndingPopUp.SetActive(true);
 			    break;
             case ActionType.BLOCKCREATE:
-                if(MainSceneScript.mode == GameMode.NORMAL)
+                if(MainSceneScript.mode == GameMode.Classic)
                 {
                     Data_Manager.Instance.m_Game_Manager.CheckMissionAchivement(blockNum);
                 }
@@ -293,7 +293,7 @@ public class ActionSet
             case ActionType.SCORE_TURN:
                 Data_Manager.Instance.AddScore(intValue);
                 Data_Manager.Instance.m_Game_Manager.CheckScoreAchivement();
-                if(MainSceneScript.mode == GameMode.NORMAL)
+                if(MainSceneScript.mode == GameMode.Classic)
                 {
                     Data_Manager.Instance.m_Mission_Manager.ReportMission(0, Data_Manager.Instance.m_Score);
                 }

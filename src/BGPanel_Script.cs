@@ -3,7 +3,7 @@ using TMPro;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using System;
-using Simulator;
+using static Simulator;
 
 
 public class BGPanel_Script : MonoBehaviour, IPointerClickHandler {

@@ -1458,7 +1458,7 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
     #region Coroutines
 
     IEnumerator CheckCollection(){
-        if (MainSceneScript.mode == GameMode.Normal)
+        if (MainSceneScript.mode == GameMode.Classic)
         {
             yield return StartCoroutine(WaitForMove());
             MusicCollectionData retData = PlayerData.instance.CollectionDataUpdate((int)Data_Manager.Instance.m_Current_Sound_Set + 1, 
@@ -1606,9 +1606,9 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
         int currentHighNumber = FindHighestNum(combinePanelCount);
 
         // 하이스코어 갱신
-        if (MainSceneScript.mode == GameMode.Normal)
+        if (MainSceneScript.mode == GameMode.Classic)
         { 
-            Data_Manager.Instance.m_Mission_Manager.ReportMission(MISSION.SCORE, Data_Manager.Instance.m_Score);
+            Data_Manager.Instance.m_Mission_Manager.ReportMission(0, Data_Manager.Instance.m_Score);
         }
 
         if (m_Panel_List.Count == 0)
@@ -1627,7 +1627,7 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
             // Value missions trigger only for newly gained tiles. blockCount minus the count from
             // the last check must be positive, and the decrement prevents one tile from being
             // claimed twice.
-            if (MainSceneScript.mode == GameMode.Normal || Data_Manager.Instance.m_StageData.mapType == MapMissionType.None) {
+            if (MainSceneScript.mode == GameMode.Classic || Data_Manager.Instance.m_StageData.mapType == MapMissionType.Basic) {
 
                 int bNum = returnArrayNum(m_Panel_List[i].m_BlockNum);
 
@@ -1910,7 +1910,7 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
             
             
 
-            if (data.m_StageData.mapType == MapMissionType.None) {
+            if (data.m_StageData.mapType == MapMissionType.Basic) {
                 foreach (ConditionClearData cCData in data.m_StageData.conditionClears) {
                     if (cCData.count > 0) {
                         if (workingEffectCount == 0) {
@@ -2016,7 +2016,7 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
         Data_Manager data = Data_Manager.Instance;
 
         int missionCount = 0;
-        if (data.m_StageData.mapType == MapMissionType.None) {
+        if (data.m_StageData.mapType == MapMissionType.Basic) {
             foreach (ConditionClearData cCData in data.m_StageData.conditionClears) {
                 if (cCData.count > 0) {
                     if (workingEffectCount == 0) {

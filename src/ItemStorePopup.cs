@@ -46,7 +46,7 @@ public class ItemStorePopup : MonoBehaviour
                 PlayerData.instance.AddItem(currentType, 4);
 
                 // Refreshes the item count in the top bar for whichever game mode is active.
-                if (MainSceneScript.mode == GAMEMODE.CLASSIC)
+                if (MainSceneScript.mode == GameMode.Classic)
                 {
                     Data_Manager.Instance.m_TopInfo_Classic.ItemCountUpdate(currentType);
                 }

@@ -144,7 +144,7 @@ public class MissionStagePopup : MonoBehaviour
                 {
                     // Relies on the bush block types being contiguous in BlockType from small to
                     // big.
-                    if ((int) cell.blockType >=(int)BlockType.TYPE_BUSH_SMALL && (int)cell.blockType <= (int)BlockType.TYPE_BUSH_BIG)
+                    if ((int) cell.blockType >=(int)BlockType.Bush1 && (int)cell.blockType <= (int)BlockType.Bush4)
                     {
                         bush_count++;
                     }

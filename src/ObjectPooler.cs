@@ -3,6 +3,16 @@ using UnityEngine;
 public enum OBJECTPOOL{
     IMAGEPIECE=128,
     EMPTYSMALL,
+    CHARACTER,
+    BLACKSMOKE,
+    SCORE,
+    SCORE2,
+    COMBO,
+    CLEAR_MISSION,
+    FRUIT_MISSION,
+    TILE_MISSION,
+    BUSH_MISSION,
+    LEAF_MISSION,
 }
 
 /// <summary>

@@ -2181,7 +2181,7 @@ public class Panel_Script : MonoBehaviour
 	{
 		get
 		{
-			return attrType3 >= CellType3.Green && attrType3 <= CellType3.Red;
+			return attrType3 >= CellType3.Leave1 && attrType3 <= CellType3.Leave4;
 		}
 	}
 

@@ -153,7 +153,7 @@ public class PlayerData
 	/// <summary>
 	/// Zero or negative amounts are ignored, so this cannot remove items.
 	/// </summary>
-	public void AddItem(int type, int addItem)
+	public void AddItem(int type, int addItem = 1)
     {
         if (addItem > 0)
         {

@@ -355,7 +355,7 @@ public class RandomBoxPopup : MonoBehaviour
         isRewardStart = true;
 
         Data_Manager.Instance.Play_SFX(SFX.REWARDCLICK);
-        if (MainSceneScript.mode == CLEAR_MODE.NORMAL)
+        if (MainSceneScript.mode == GameMode.Classic)
         {
             Data_Manager.Instance.m_TopInfo_Classic.ItemCountUpdateAll();
         }

@@ -91,7 +91,7 @@ public class ResultPopup : MonoBehaviour
         }
 
         // 미션
-        if (MainSceneScript.mode == GameMode.Normal)
+        if (MainSceneScript.mode == GameMode.Classic)
         {
             Data_Manager.Instance.m_Mission_Manager.ReportMission(0, Data_Manager.Instance.m_Score);
         }

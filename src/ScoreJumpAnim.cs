@@ -4,7 +4,7 @@ public class ScoreJumpAnim : MonoBehaviour {
 
 	public void ZoomAnimEnd(){
 		// Any mode other than CLASSIC uses the stage top info.
-		if(MainSceneScript.mode == MainSceneScript.Modes.CLASSIC){
+		if(MainSceneScript.mode == GameMode.Classic){
 			Data_Manager.Instance.m_TopInfo_Classic.m_ScoreAddZoomAnim.StopPlayback();
 		}else{
 			Data_Manager.Instance.m_TopInfo_Stage.m_ScoreAddZoomAnim.StopPlayback();
@@ -12,7 +12,7 @@ public class ScoreJumpAnim : MonoBehaviour {
 	}
 
 	public void AnimEnd(){
-		if(MainSceneScript.mode == MainSceneScript.Modes.CLASSIC){
+		if(MainSceneScript.mode == GameMode.Classic){
 			Data_Manager.Instance.m_TopInfo_Classic.m_ScoreAddJumpingAnim.StopPlayback();
 		}else{
 			Data_Manager.Instance.m_TopInfo_Stage.m_ScoreAddJumpingAnim.StopPlayback();
