@@ -41,6 +41,7 @@ static class Program
             catch (Exception e) { Console.WriteLine("! " + (e.InnerException ?? e).Message); }
             before = Report(before);
         }
+        Loom.WaitForWorkers();   // background saves finish before the app is left
         Host.Quit();
         return 0;
     }
@@ -53,11 +54,84 @@ static class Program
             typeof(Game_Manager), typeof(BlockCreate_Manager), typeof(Touch_Manager), typeof(Sound_Manager),
             typeof(BGPanel_Manager), typeof(Particle_Manager), typeof(Sprite_Manager), typeof(Mission_Manager),
             typeof(Native_Manager), typeof(Achievement_Manager));
-        Host.RegisterScene("MapEditor", typeof(MapEditor), typeof(AIManager), typeof(MapEditor_ToolPanel), typeof(EventSystem));
+        Host.RegisterScene("MapEditor", typeof(EventSystem), typeof(MapEditor), typeof(AIManager), typeof(MapEditor_ToolPanel));
         // What the absent scene and prefabs held, where the code needs it.
         Host.PrefabScripts["m_Panel_Pooler"] = new[] { typeof(Panel_Script) };
         Host.ArrayLengths["Data_Manager.SFX"] = 48;
+        Host.StartsInactive.Add("Data_Manager.m_TopInfo_Stage");     // the stage HUD sits in the game UI, shown when a stage is built
+        Host.PrefabScripts["MainSceneScript.stageContents"] = new[] { typeof(UIStageList) };
+        Host.ArrayLengths["UIStageItemView.rowCellViews"] = 4;
+        Host.PrefabScripts["BlockCreate_Manager.effect_Prefab"] = new[] { typeof(Panel_Script) }; // the mission flyer is a character
+        Host.StartsActive.Add("Panel_Script.attr1TypeObject");
+        Host.PrefabScripts["Panel_Script.attr1TypeObject3"] = new[] { typeof(SpriteRenderer) }; // the time bomb's sprite
+        Host.ArrayLengths["BGPanel_Script.floorType"] = 4;              // floor brushes 1..4
+        Host.StartsActive.Add("BGPanel_Manager.m_BGRoot");              // the board the cells sit on
+        Host.Names["Data_Manager.m_ResultStage_Window"] = "clear_popup";
+        Host.PrefabScripts["Data_Manager.m_ResultStage_Window"] = new[] { typeof(ResultStagePopup), typeof(PopupHelper) };
+        Host.Names["Data_Manager.m_ItemStorePopup"] = "item_buy_popup";
+        Host.PrefabScripts["Data_Manager.m_ItemStorePopup"] = new[] { typeof(ItemStorePopup), typeof(PopupHelper), typeof(PopupClose) };
+        Host.PrefabScripts["Tutorial/Tutorial_Stage1"] = new[] { typeof(UITutorial), typeof(TutorialSkipButton) }; // its steps are not here: one blank step
+        Host.ArrayLengths["UITutorial.tutorials"] = 1;
+        Host.ArrayLengths["MapEditor_ToolPanel.imageAssets"] = 17;
+        Host.PrefabScripts["MapEditor.savePopup"] = new[] { typeof(MapEditor_SaveAs) };
+        Host.PrefabScripts["MapEditor.conditionRoot"] = new[] { typeof(ConditionClear), typeof(ConditionClear), typeof(ConditionClear) };
+        Host.StartsActive.Add("MapEditor.conditionRoot");
+        Host.StartsInactive.Add("MapEditor.newMapPopup"); Host.StartsInactive.Add("MapEditor.resetPopup");
+        // The scene's silent timer source holds a loop's clip from the start (a game started directly draws its tiles before the first beat).
+        Host.FieldValues["Sound_Manager.m_MuteSoundForTimer"] = c => { var g = new GameObject("m_MuteSoundForTimer"); g.transform.SetParent(c.transform, false); var a = g.AddComponent<AudioSource>(); a.clip = AudioClip.Create("timer", 8 * 44100, 2, 44100, false); return a; };
+        Host.PrefabScripts["Data_Manager.m_DailyRewardWindow"] = new[] { typeof(DailyRewardPopup), typeof(PopupHelper) };
+        Host.PrefabScripts["DailyRewardPopup.bonusType0"] = new[] { typeof(DailyRewardType1) };
+        Host.PrefabScripts["DailyRewardPopup.bonusType1"] = new[] { typeof(DailyRewardType2) };
+        Host.PrefabScripts["DailyRewardPopup.bonusType2"] = new[] { typeof(DailyRewardType3) };
+        Host.PrefabScripts["Button_Manager.m_Mission_Obj"] = new[] { typeof(MissionPopup), typeof(PopupHelper) };
+        Host.StartsActive.Add("MissionPopup.m_TotalMissionProgressWindow");
+        Host.PrefabScripts["Button_Manager.m_RandomGiftPopup"] = new[] { typeof(RandomBoxPopup), typeof(PopupHelper) };
+        Host.ArrayLengths["RandomBoxPopup.randomBoxItem"] = Host.ArrayLengths["RandomBoxPopup.touches"] = 3;
+        Host.FieldValues["RandomBoxItem.boxType"] = c => (RandomBoxType)EntryIndex(c);              // free, video, VIP chest
+        Host.StartsActive.Add("RandomBoxPopup.btnClose");
+        Host.FieldValues["PopupClose.root"] = c => (c.GetComponentsInParent<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name.EndsWith("Popup")) ?? (Component)c).gameObject; // closes the popup it sits in
+        Host.FieldValues["RandomBoxPopup.popupClose"] = Host.FieldValues["RandomBoxGetPopup.popupClose"] = Host.FieldValues["RandomBoxVipPopup.popupClose"] =
+            Host.FieldValues["MyBGMSettingPopup.popupClose"] = Host.FieldValues["CollectionPreviewPopup.pupopClose"] = c => c.GetComponent<PopupClose>(); // each popup's own closer
+        Host.PrefabScripts["Button_Manager.m_RewardGiftPopup"] = new[] { typeof(RewardGiftPopup), typeof(PopupHelper) };
+        Host.StartsActive.Add("RewardGiftPopup.btnClose"); Host.StartsActive.Add("RewardGiftPopup.btnAdView");
+        Host.PrefabScripts["Button_Manager.m_MyBGMSetting_Obj"] = new[] { typeof(MyBGMSettingPopup), typeof(PopupHelper) };
+        Host.ArrayLengths["MyBGMSettingPopup.slots"] = 3;
+        Host.FieldValues["MyBGMSlot.slotID"] = c => EntryIndex(c);
+        Host.PrefabScripts["Button_Manager.m_MusicCollect_Obj"] = new[] { typeof(CollectionPopup), typeof(PopupHelper), typeof(PopupClose) };
+        Host.PrefabScripts["CollectionPopup.collectionPrefab"] = new[] { typeof(CollectionItem) };
+        Host.StartsActive.Add("CollectionPopup.collectionPrefab");      // a prefab is active; its copies show with the popup
+        Host.PrefabScripts["Button_Manager.m_BeatSelect_Obj"] = new[] { typeof(BeatSelectPopup), typeof(PopupHelper) };
+        Host.PrefabScripts["Data_Manager.m_CollectionPreviewPopup"] = new[] { typeof(PopupHelper) };
+        Host.ArrayLengths["MissionPopup.m_MissionSession"] = Host.ArrayLengths["MissionPopup.m_MissionProgressDesc"] = Host.ArrayLengths["MissionPopup.m_MissionProgress"] = Host.ArrayLengths["MissionPopup.m_MissionAchieveDesc"] = 3;
+        // Store, settings, language, stats, help, exit and message popups; the back key presses a popup's close (PopupHelper.closeEvent).
+        Host.FieldValues["PopupHelper.closeEvent"] = c => { var e = new UnityEngine.Events.UnityEvent(); e.AddListener(() => c.SendMessage("Close", SendMessageOptions.DontRequireReceiver)); return e; };
+        Host.FieldValues["BasicPopup.popupCloser"] = c => c.GetComponent<PopupClose>();
+        Host.PrefabScripts["Data_Manager.m_LoadingScreen"] = Host.PrefabScripts["Button_Manager.m_BasicPopup"] = new[] { typeof(PopupHelper), typeof(PopupClose) };
+        Host.PrefabScripts["Button_Manager.m_Store_Obj"] = Host.PrefabScripts["Data_Manager.m_StorePopup"] = new[] { typeof(StorePopup), typeof(PopupHelper), typeof(PopupClose) };
+        Host.Names["Button_Manager.m_Menu_Obj"] = "setting_popup";
+        Host.PrefabScripts["Button_Manager.m_Menu_Obj"] = new[] { typeof(MenuPopup), typeof(PopupHelper), typeof(PopupClose) };
+        Host.PrefabScripts["Button_Manager.m_Language_Obj"] = new[] { typeof(LanguagePopup), typeof(PopupHelper) };
+        Host.PrefabScripts["Button_Manager.m_Stats_Obj"] = new[] { typeof(StatsPopup), typeof(PopupHelper), typeof(PopupClose) };
+        Host.PrefabScripts["StatsPopup.m_DescScript"] = new[] { typeof(PopupHelper), typeof(PopupClose) };
+        Host.ArrayLengths["StatsPopup.CellObjects"] = Host.ArrayLengths["StatsPopup.CellCountObjects"] = Host.ArrayLengths["StatsPopup.CellCountTexts"] = 12; // one per tier
+        Host.PrefabScripts["Button_Manager.m_Help"] = new[] { typeof(HelpPopup), typeof(PopupHelper), typeof(PopupClose) };
+        Host.PrefabScripts["Touch_Manager.m_ExitPopup"] = new[] { typeof(ExitPopup), typeof(PopupHelper) };
+        // The debug panel: Test_Script and a button per block number, named after it, each wired to SetBlock(itself).
+        Host.FieldValues["MainSceneScript.debug_objects"] = c => { var p = c.transform.Find("debug_panel"); p.GetComponent<Test_Script>(); for (int n = 2; n <= 4096; n *= 2) p.Find(n.ToString()); return new[] { p.gameObject }; };
+        Host.PrefabScripts["Test_Script.m_Panel_Prefab"] = new[] { typeof(Panel_Script) }; Host.StartsActive.Add("Test_Script.m_Root");
+        Host.FieldValues["ResultPopup.m_Rate_Window"] = Host.FieldValues["ResultStagePopup.m_Rate_Window"] = c => // beside the result popup, which hides as it opens
+            { var t = c.transform.Find("m_Rate_Window"); t.gameObject.SetActive(false); t.SetParent(c.transform.parent, false); return t.GetComponent<RatePopup>(); };
+        Host.Names["Data_Manager.m_GameOver_Window"] = "chance_popup"; Host.Names["Data_Manager.m_Result_Window"] = "result_popup";
+        Host.PrefabScripts["Data_Manager.m_GameOver_Window"] = new[] { typeof(ChancePopup), typeof(PopupHelper) };
+        Host.PrefabScripts["Data_Manager.m_Result_Window"] = new[] { typeof(ResultPopup), typeof(PopupHelper) };
+        Host.PrefabScripts["Data_Manager.m_EndingPopUp"] = new[] { typeof(EndingPopup), typeof(PopupHelper) };
+        Host.PrefabScripts["Button_Manager.m_PausePopup"] = new[] { typeof(MenuPopup), typeof(PopupHelper), typeof(PopupClose) };
+        Host.PrefabScripts["m_ComboScore_Pooler"] = new[] { typeof(SetTmpText) };    // the combo count that pops up over the board
+        Host.FieldValues["Data_Manager.SoundManagerParent"] = c => Host.AllObjects().First(g => g.name == nameof(Sound_Manager)).transform; // holds the beat loops
     }
+
+    /// <summary>The index of a placeholder made for an array entry ("slots2" -> 2).</summary>
+    static int EntryIndex(Component c) => int.Parse(new string(c.name.Reverse().TakeWhile(char.IsDigit).Reverse().ToArray()));
 
     static void Run(float seconds) => Host.Run(seconds, Dt);
 
@@ -109,8 +183,14 @@ static class Program
         Run(AfterCommand);
     }
 
-    static GameObject Find(string name, bool activeOnly = true) =>
-        Host.AllObjects().LastOrDefault(g => g != null && (!activeOnly || g.activeInHierarchy) && (g.name == name || Host.PathOf(g).EndsWith("/" + name)));
+    /// <summary>The object NAME (a name or the end of a path); NAME#k is the k-th of that name in the order `screen` lists them.</summary>
+    static GameObject Find(string name, bool activeOnly = true)
+    {
+        int h = name.LastIndexOf('#'), k = 0;
+        if (h > 0 && int.TryParse(name.Substring(h + 1), out k)) name = name.Substring(0, h);
+        var all = Host.AllObjects().Where(g => g != null && (!activeOnly || g.activeInHierarchy) && (g.name == name || Host.PathOf(g).EndsWith("/" + name)));
+        return k > 0 ? all.ElementAtOrDefault(k - 1) : all.LastOrDefault();
+    }
 
     /// <summary>Presses the button, toggle or pointer handler on the active object NAME; else an IMGUI button of that caption.</summary>
     static void Click(string name)
@@ -165,11 +245,13 @@ static class Program
     {
         GameObject go = Find(name) ?? throw new ArgumentException("no active object " + name);
         if (go.TryGetComponent(out InputField input)) { input.text = text; input.onEndEdit.Invoke(text); return; }
+        if (go.TryGetComponent(out Dropdown list)) { list.value = list.options.FindIndex(o => o.text == text); return; } // picks the option of that caption
         throw new ArgumentException(name + " is no input field");
     }
 
     static string TextOf(GameObject g)
     {
+        if (g.transform.lossyScale.x == 0 || g.transform.lossyScale.y == 0) return null; // shrunk to nothing: not seen
         if (g.TryGetComponent(out Text t) && t.enabled) return t.text;
         return g.TryGetComponent(out TMP_Text tmp) && tmp.enabled ? tmp.text : null;
     }
@@ -186,7 +268,10 @@ static class Program
             }
             if (g.GetComponents<MonoBehaviour>().Any(c => c != null && c.GetType().Name.Contains("Popup")))
                 Console.WriteLine("  popup " + Host.PathOf(g));
+            if (g.TryGetComponent(out AudioSource a) && a.isPlaying && a.volume > 0) Console.WriteLine($"  playing {Host.PathOf(g)}: {a.clip?.name}");
+            if (g.TryGetComponent(out Image im) && im.enabled && im.sprite != null) Console.WriteLine($"  image {Host.PathOf(g)}: {im.sprite.name}"); // the art the code chose (a lock, stars)
         }
+        foreach (var l in GUIHost.Shown) Console.WriteLine("  gui " + l);
     }
 
     class State { public string Scene; public Dictionary<GameObject, bool> Active = new(); public Dictionary<GameObject, string> Texts = new(); }

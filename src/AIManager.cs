@@ -90,7 +90,10 @@ public class AIManager : MonoBehaviour {
 
 		ScrollUpdate ();
 
-		yield return 0;
+		// Each stage start..end of the working folder is tested as TestCurrentStage tests one.
+		List<TestResultData> resultDataList = new List<TestResultData> ();
+		for (int stage = startNumber; stage <= endNumber; ++stage)
+			yield return StartCoroutine(TestStage(resultDataList, Application.streamingAssetsPath + "/" + workingFolder + "/" + stage + ".json", repeat));
 
 		isTestWorking = false;
 	}

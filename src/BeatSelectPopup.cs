@@ -316,6 +316,7 @@ public class BeatSelectPopup : MonoBehaviour {
         int itemID = (int)currentBeat;
 
         string key = "ALBUM_" + (itemID + 1);
+        PlayerData.instance.AddMusicItem(key);
         
         // Marks the set owned in this popup's list and refreshes the buttons.
         PurchaseInfoList[itemID] = true;

@@ -17,12 +17,6 @@ public class BrickEditor : MonoBehaviour, IPointerClickHandler
     public Color normalColor = new Color(1f, 1f, 1f, 0.2f);
     public Color selectedColor = new Color(0.45f, 0.25f, 0.1f, 1f);
 
-    void Start()
-    {
-        gameObject.name = "Brick_" + index;
-        UpdateColor();
-    }
-
     public void UpdateColor()
     {
         image.color = isSelected ? selectedColor : normalColor;

@@ -1171,9 +1171,8 @@ public class Button_Manager : MonoBehaviour, IInit
 
         if (MainSceneScript.mode == GameMode.Stage && Data_Manager.Instance.m_Game_Manager.IsTimeBombOver())
         {
-            // The number passed here comes from the "CONTINUE_ADD_MOVE" setting, while the
-            // animation in ContinueStageTimeBombAction counts up using "CONTINUE_ADD_TIMEBOMB".
-            Data_Manager.Instance.m_Game_Manager.ContinueAddTimeBomb(Data_Manager.Instance.gameSettingDict["CONTINUE_ADD_MOVE"]);
+            // The same "CONTINUE_ADD_TIMEBOMB" turns that ContinueStageTimeBombAction counts up.
+            Data_Manager.Instance.m_Game_Manager.ContinueAddTimeBomb(Data_Manager.Instance.gameSettingDict["CONTINUE_ADD_TIMEBOMB"]);
             StartCoroutine(ContinueStageTimeBombAction());
         }
 

@@ -72,12 +72,6 @@ public class CellEditor : MonoBehaviour, IPointerClickHandler
     public TileData tileData = new TileData();
     public Text cellText;
     public Text tileText;
-    public Image background;
-
-    void Start()
-    {
-        gameObject.name = "Cell_" + cellData.x + "_" + cellData.y;
-    }
 
     /// <summary>
     /// Shows the block (its number, or its type) and the attributes, e.g. "8 TimeBomb5 Vine".
@@ -101,7 +95,7 @@ public class CellEditor : MonoBehaviour, IPointerClickHandler
     }
 
     /// <summary>
-    /// Shows the floor layers and the flag; the floor also darkens the cell.
+    /// Shows the floor layers and the flag, e.g. "Floor2 Flag32".
     /// </summary>
     public void UpdateTileView()
     {
@@ -109,7 +103,6 @@ public class CellEditor : MonoBehaviour, IPointerClickHandler
         if (tileData.targetBlock > -1)
             text += (text.Length > 0 ? " " : string.Empty) + "Flag" + tileData.targetBlock;
         tileText.text = text;
-        background.color = Color.Lerp(Color.white, new Color(0.55f, 0.4f, 0.25f), tileData.floor / 4f);
     }
 
     public void UpdateCell(CellData data)

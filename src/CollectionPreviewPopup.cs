@@ -25,7 +25,7 @@ public class CollectionPreviewPopup : MonoBehaviour
     private void OnEnable()
     {
         playPreview = false;
-        title.text = Data_Manager.Instance.m_Sound_Manager.GetAlbumTitle(collectionData.musicIdx) + "\n" + collectionDesc;
+        title.text = Data_Manager.Instance.m_Sound_Manager.GetAlbumTitle(collectionData.musicIdx - 1) + "\n" + collectionDesc;
         for (int i = 0; i < 12; i++)
         {
             animals[i].SetActive(collectionData.collectionData[i]);

@@ -514,7 +514,7 @@ public class Data_Manager : MonoBehaviour, IInit {
 		CorrectionAdd();
 
 		// Notifications default to on when nothing is stored.
-		isNotification = PlayerPrefs.GetInt("isNotification", 1) == 1 ? true : false;
+		isNotification = PlayerPrefs.GetInt("NOTIFICATION_STATE", 1) == 1 ? true : false;
 
 		scoreJumpAnimHash = Animator.StringToHash("ScoreAddJumpingAnimation");
 		scoreZoomAnimHash = Animator.StringToHash("ScoreAddZoomAnimation");
@@ -990,14 +990,14 @@ public class Data_Manager : MonoBehaviour, IInit {
 	IEnumerator InvokeOpenResultStage() {
 		// Waits for running effects, then for the move bonus to finish, then for effects that the
 		// bonus started.
-		yield return new WaitWhile(() => m_BlockCreate_Manager.workingEffectCount > 0);
+		yield return new WaitWhile(() => m_BlockCreate_Manager.workingEffectCount > 0 || m_Game_Manager.missionClearEffect > 0);
 
         while (moveBounsShow)
         {
 			yield return new WaitForSeconds(0.1f);
         }
 
-		yield return new WaitWhile(() => m_BlockCreate_Manager.workingEffectCount > 0);
+		yield return new WaitWhile(() => m_BlockCreate_Manager.workingEffectCount > 0 || m_Game_Manager.missionClearEffect > 0);
 
 		yield return new WaitForSeconds(0.3f);
 
@@ -2034,8 +2034,9 @@ public class Data_Manager : MonoBehaviour, IInit {
 					m_GameSceneData.m_PanelList.Add(temp);
 					if (temp.m_BlockNum > 256) {
 						m_GameSceneData.m_ExistHighNum256 = true;
-					} else if (temp.m_BlockNum > 1024) {
-						m_GameSceneData.m_ExistHighNum256 = true;
+					}
+					if (temp.m_BlockNum > 1024) {
+						m_GameSceneData.m_ExistHighNum1024 = true;
 					}
 				}
 			}
@@ -2075,7 +2076,8 @@ public class Data_Manager : MonoBehaviour, IInit {
 			itemsTextAsset = Resources.Load<TextAsset>("stage/Normal_B/" + (MainSceneScript.stageNum + 1));
 		}
 
-		string jsonString = itemsTextAsset.text;
+		// A map played from the map editor is read from its file.
+		string jsonString = MainSceneScript.stageFilename != null ? System.IO.File.ReadAllText(MainSceneScript.stageFilename) : itemsTextAsset.text;
 		m_StageData = JsonUtility.FromJson< StageData >( jsonString );
 
 		// The default is 4x4. Only the listed sizes change it.
@@ -2148,8 +2150,8 @@ public class Data_Manager : MonoBehaviour, IInit {
 
 	public void SetNotification( bool flag ) {
 		if ( flag )
-			PlayerPrefs.SetInt( "isNotification", 1 );
-		else PlayerPrefs.SetInt( "isNotification", 0 );
+			PlayerPrefs.SetInt( "NOTIFICATION_STATE", 1 );
+		else PlayerPrefs.SetInt( "NOTIFICATION_STATE", 0 );
 	}
 
 	#endregion

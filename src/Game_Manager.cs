@@ -18,7 +18,7 @@ public class Game_Manager : MonoBehaviour
     private LTDescr actionTween;
 
     private bool isOnMergeComplete;
-    private int missionClearEffect;
+    internal int missionClearEffect;
     private bool isMergeComplete;
 
     private static Action cachedCallback;

@@ -41,9 +41,10 @@ public class ItemStorePopup : MonoBehaviour
                 Data_Manager.FBLog("BuyItem_Item" + currentType);
 
                 Data_Manager.Instance.Play_SFX(SFX.COIN_SOUND);
-                Data_Manager.Instance.UseCoin(currentPrice);
-                // Each purchase adds four of the item.
+                // Each purchase adds four of the item, before the coins are spent so the save made
+                // there keeps them.
                 PlayerData.instance.AddItem(currentType, 4);
+                Data_Manager.Instance.UseCoin(currentPrice);
 
                 // Refreshes the item count in the top bar for whichever game mode is active.
                 if (MainSceneScript.mode == GameMode.Classic)

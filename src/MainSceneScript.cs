@@ -129,11 +129,11 @@ public class MainSceneScript : MonoBehaviour {
         Data_Manager.isSceneLoading = false;
 
         // isDirectGame and mode are static, so they carry over a reload. The flag is cleared here
-        // so it applies once, and mode None opens classic.
+        // so it applies once, and mode None or Classic (a classic retry) opens classic.
         if (isDirectGame)
         {
             isDirectGame = false;
-            if (mode == GameMode.None)
+            if (mode == GameMode.None || mode == GameMode.Classic)
             {
                 Data_Manager.GA_LOG_SCREEN("classic");
                 OnClassic();

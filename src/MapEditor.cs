@@ -204,6 +204,13 @@ public class MapEditor : MonoBehaviour
         resetBtn.onClick.AddListener(ResetMap);
         saveBtn.onClick.AddListener(Save);
         playBtn.onClick.AddListener(Play);
+        // The six mission toggles choose the mission type that Save writes.
+        mapMissionType_basic.onValueChanged.AddListener((bool on) => { if (on) curMapMissionType = MapMissionType.Basic; });
+        mapMissionType_flag.onValueChanged.AddListener((bool on) => { if (on) curMapMissionType = MapMissionType.Flag; });
+        mapMissionType_fruit.onValueChanged.AddListener((bool on) => { if (on) curMapMissionType = MapMissionType.Fruit; });
+        mapMissionType_tile.onValueChanged.AddListener((bool on) => { if (on) curMapMissionType = MapMissionType.Tile; });
+        mapMissionType_bush.onValueChanged.AddListener((bool on) => { if (on) curMapMissionType = MapMissionType.Bush; });
+        mapMissionType_score.onValueChanged.AddListener((bool on) => { if (on) curMapMissionType = MapMissionType.Score; });
     }
 
     private void Start()
@@ -797,6 +804,8 @@ public class MapEditor : MonoBehaviour
                 mapMissionType_basic.isOn = true;
                 break;
         }
+        // The loaded type itself is kept, also the ones shown under another toggle.
+        curMapMissionType = mmType;
     }
 
     public void ShowExplorer(string itemPath)

@@ -2067,7 +2067,7 @@ public class Panel_Script : MonoBehaviour
 		
 
 
-		List<Panel_Script> panelList = Data_Manager.Instance.m_BlockCreate_Manager.m_Panel_List;
+		List<Panel_Script> panelList = Data_Manager.Instance.m_Game_Manager.panelList;
 
 		// The beat sound for this number stops when the loop reaches the last panel without
 		// finding one of the same number that is still beat-animating. With an empty list nothing

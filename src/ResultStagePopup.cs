@@ -184,12 +184,12 @@ public class ResultStagePopup : MonoBehaviour
     {
         m_Sound_Manager.SetStop(true);
         yield return new WaitForSeconds(0.5f);
-        int pcount = Data_Manager.Instance.m_BlockCreate_Manager.m_Panel_List.Count;
+        int pcount = Data_Manager.Instance.m_Game_Manager.panelList.Count;
 
         for (int i = 0; i < pcount; i++)
         {
-            Data_Manager.Instance.m_BlockCreate_Manager.m_Panel_List[i].StopAnimation();
-            Data_Manager.Instance.m_BlockCreate_Manager.m_Panel_List[i].SetEmotionSmile();
+            Data_Manager.Instance.m_Game_Manager.panelList[i].StopAnimation();
+            Data_Manager.Instance.m_Game_Manager.panelList[i].SetEmotionSmile();
         }
 
         yield return new WaitForSeconds(0.5f);

@@ -279,7 +279,8 @@ public class Simulator
             tx = Resources.Load<TextAsset>("stage/Normal_B/" + (MainSceneScript.stageNum + 1));
         }
 
-        var m_StageData = JsonUtility.FromJson<StageData>(tx.text);
+        // A map played from the map editor is read from its file.
+        var m_StageData = JsonUtility.FromJson<StageData>(MainSceneScript.stageFilename != null ? System.IO.File.ReadAllText(MainSceneScript.stageFilename) : tx.text);
         tx = Resources.Load<TextAsset>("CreationLevelTable");
         creationTable = JsonUtility.FromJson<CreationLevelTable>(tx.text);
 
@@ -360,13 +361,13 @@ public class Simulator
     {
         mapMissionType = m_StageData.mapType;
 
-        moveLimit = m_StageData.moveLimitArray[0];
+        moveLimit = m_StageData.moveLimitArray[isReal ? Data_Manager.Instance.stageLevel : 0];
         creationLimit = m_StageData.creationLimit;
 
         targetScore1 = m_StageData.clearScore;
         targetScore2 = m_StageData.clearStar2;
         targetScore3 = m_StageData.clearStar3;
-        creationTableID = m_StageData.creationLimitTable[0];
+        creationTableID = m_StageData.creationLimitTable[isReal ? Data_Manager.Instance.stageLevel : 0];
 
         if (mapMissionType == MapMissionType.Basic)
         {
@@ -385,7 +386,7 @@ public class Simulator
         {
             foreach (TileData m_TileData in m_StageData.tiles)
             {
-                if (m_TileData.targetBlock > -1)
+                if (m_TileData.targetBlock > 0)
                 {
                     int tmp = (int)Mathf.Log((float)m_TileData.targetBlock, 2f) - 1;
                     targetNumber[tmp]++;
@@ -477,7 +478,7 @@ public class Simulator
                 tileCount++;
             }
 
-            if (m_TileData.targetBlock > -1 && mapMissionType == MapMissionType.Flag)
+            if (m_TileData.targetBlock > 0 && mapMissionType == MapMissionType.Flag)
             {
                 flagCount++;
             }
@@ -1680,8 +1681,7 @@ public class Simulator
 
             if (isReal && mapMissionType == MapMissionType.Basic)
             {
-                tile.mergedFrom = new SimCell[0];
-                MissionCheck(tile, false);
+                MissionCheck(tile, true);
             }
         }
     }

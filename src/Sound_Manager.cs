@@ -70,12 +70,12 @@ public class Sound_Manager : MonoBehaviour
 		// Every 0.5 s, nudges each visible tile that is not already playing its beat animation.
 		while (true)
 		{
-			for (int i = 0; i < m_BlockCreateManager.m_Panel_List.Count; i++)
+			for (int i = 0; i < Data_Manager.Instance.m_Game_Manager.panelList.Count; i++)
 			{
-				if (!m_BlockCreateManager.m_Panel_List[i].isBeatAnimation &&
-					m_BlockCreateManager.m_Panel_List[i].gameObject.activeInHierarchy)
+				if (!Data_Manager.Instance.m_Game_Manager.panelList[i].isBeatAnimation &&
+					Data_Manager.Instance.m_Game_Manager.panelList[i].gameObject.activeInHierarchy)
 				{
-					m_BlockCreateManager.m_Panel_List[i].IdleFaceAnim();
+					Data_Manager.Instance.m_Game_Manager.panelList[i].IdleFaceAnim();
 				}
 			}
 
@@ -93,9 +93,9 @@ public class Sound_Manager : MonoBehaviour
 		// Unlike IdleAnimation, this nudges every tile, whether hidden or already animating.
 		while (true)
 		{
-			for (int i = 0; i < m_BlockCreateManager.m_Panel_List.Count; i++)
+			for (int i = 0; i < Data_Manager.Instance.m_Game_Manager.panelList.Count; i++)
 			{
-				m_BlockCreateManager.m_Panel_List[i].IdleFaceAnim();
+				Data_Manager.Instance.m_Game_Manager.panelList[i].IdleFaceAnim();
 				
 			}
 		
@@ -145,9 +145,9 @@ public class Sound_Manager : MonoBehaviour
 			}
 
             //애니메이션도 같이 실행시킨다.
-            for (int i = 0; i < m_BlockCreateManager.m_Panel_List.Count; i++)
+            for (int i = 0; i < Data_Manager.Instance.m_Game_Manager.panelList.Count; i++)
             {
-                m_BlockCreateManager.m_Panel_List[i].StartAnimation(Data_Manager.Instance.m_Current_Sound_Set);
+                Data_Manager.Instance.m_Game_Manager.panelList[i].StartAnimation(Data_Manager.Instance.m_Current_Sound_Set);
             }
 
 			// Replays the first clip on the silent source each cycle so it tracks the same start
@@ -185,9 +185,9 @@ public class Sound_Manager : MonoBehaviour
 			}
 
 			//애니메이션도 같이 실행시킨다.
-			for (int i = 0; i < m_BlockCreateManager.m_Panel_List.Count; i++)
+			for (int i = 0; i < Data_Manager.Instance.m_Game_Manager.panelList.Count; i++)
 			{
-				m_BlockCreateManager.m_Panel_List[i].StartAnimation(Data_Manager.Instance.m_Current_Sound_Set);
+				Data_Manager.Instance.m_Game_Manager.panelList[i].StartAnimation(Data_Manager.Instance.m_Current_Sound_Set);
 			}
 
 			m_MuteSoundForTimer.clip = m_AudioList[0].clip;
@@ -328,13 +328,13 @@ public class Sound_Manager : MonoBehaviour
             {
                 m_AudioList[i].clip = SetA[i];
             }
-            for(int i=0; i<m_BlockCreateManager.m_Panel_List.Count; i++)
+            for(int i=0; i<Data_Manager.Instance.m_Game_Manager.panelList.Count; i++)
             {
                 // Only 2-value tiles restart their animation here; the rest pick up the new set on
                 // the next cycle.
-                if(m_BlockCreateManager.m_Panel_List[i].m_BlockNum == (int)BLOCK.MALE2)
+                if(Data_Manager.Instance.m_Game_Manager.panelList[i].m_BlockNum == (int)BLOCK.MALE2)
                 {
-                    m_BlockCreateManager.m_Panel_List[i].StartAnimation(SOUND_SET.SET_A);
+                    Data_Manager.Instance.m_Game_Manager.panelList[i].StartAnimation(SOUND_SET.SET_A);
                 }
             }
         }
@@ -345,11 +345,11 @@ public class Sound_Manager : MonoBehaviour
             {
                 m_AudioList[i].clip = SetB[i];
             }
-            for (int i = 0; i < m_BlockCreateManager.m_Panel_List.Count; i++)
+            for (int i = 0; i < Data_Manager.Instance.m_Game_Manager.panelList.Count; i++)
             {
-                if (m_BlockCreateManager.m_Panel_List[i].m_BlockNum == (int)BLOCK.MALE2)
+                if (Data_Manager.Instance.m_Game_Manager.panelList[i].m_BlockNum == (int)BLOCK.MALE2)
                 {
-                    m_BlockCreateManager.m_Panel_List[i].StartAnimation(SOUND_SET.SET_B);
+                    Data_Manager.Instance.m_Game_Manager.panelList[i].StartAnimation(SOUND_SET.SET_B);
                 }
             }
         }
@@ -360,11 +360,11 @@ public class Sound_Manager : MonoBehaviour
             {
                 m_AudioList[i].clip = SetC[i];
             }
-            for (int i = 0; i < m_BlockCreateManager.m_Panel_List.Count; i++)
+            for (int i = 0; i < Data_Manager.Instance.m_Game_Manager.panelList.Count; i++)
             {
-                if (m_BlockCreateManager.m_Panel_List[i].m_BlockNum == (int)BLOCK.MALE2)
+                if (Data_Manager.Instance.m_Game_Manager.panelList[i].m_BlockNum == (int)BLOCK.MALE2)
                 {
-                    m_BlockCreateManager.m_Panel_List[i].StartAnimation(SOUND_SET.SET_C);
+                    Data_Manager.Instance.m_Game_Manager.panelList[i].StartAnimation(SOUND_SET.SET_C);
                 }
             }
         }
@@ -375,11 +375,11 @@ public class Sound_Manager : MonoBehaviour
             {
                 m_AudioList[i].clip = SetD[i];
             }
-            for (int i = 0; i < m_BlockCreateManager.m_Panel_List.Count; i++)
+            for (int i = 0; i < Data_Manager.Instance.m_Game_Manager.panelList.Count; i++)
             {
-                if (m_BlockCreateManager.m_Panel_List[i].m_BlockNum == (int)BLOCK.MALE2)
+                if (Data_Manager.Instance.m_Game_Manager.panelList[i].m_BlockNum == (int)BLOCK.MALE2)
                 {
-                    m_BlockCreateManager.m_Panel_List[i].StartAnimation(SOUND_SET.SET_D);
+                    Data_Manager.Instance.m_Game_Manager.panelList[i].StartAnimation(SOUND_SET.SET_D);
                 }
             }
         }
@@ -390,11 +390,11 @@ public class Sound_Manager : MonoBehaviour
             {
                 m_AudioList[i].clip = SetE[i];
             }
-            for (int i = 0; i < m_BlockCreateManager.m_Panel_List.Count; i++)
+            for (int i = 0; i < Data_Manager.Instance.m_Game_Manager.panelList.Count; i++)
             {
-                if (m_BlockCreateManager.m_Panel_List[i].m_BlockNum == (int)BLOCK.MALE2)
+                if (Data_Manager.Instance.m_Game_Manager.panelList[i].m_BlockNum == (int)BLOCK.MALE2)
                 {
-                    m_BlockCreateManager.m_Panel_List[i].StartAnimation(SOUND_SET.SET_E);
+                    Data_Manager.Instance.m_Game_Manager.panelList[i].StartAnimation(SOUND_SET.SET_E);
                 }
             }
         }

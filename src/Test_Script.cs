@@ -40,6 +40,7 @@ public class Test_Script : MonoBehaviour
 				position = new Vector3(position.x, position.y + 0.15f, position.z);
 				GameObject obj = UnityEngine.Object.Instantiate(m_Panel_Prefab, position, Quaternion.identity, m_Root.transform);
 				Panel_Script component = obj.GetComponent<Panel_Script>();
+				component.OnSpawn();
 				component.SetPos(j, k, DRAG_DIRECTION.DOWN);
 				component.m_BlockNum = num2;
 				component.UpgradeBlock(false);

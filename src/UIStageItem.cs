@@ -175,7 +175,7 @@ public class UIStageItem
         }
         else if(starNum >= 1)
         {
-            starView.sprite = stars[1];
+            starView.sprite = stars[0];
         }
         else
         {

@@ -49,12 +49,13 @@ public enum SPRITE_NAME
 public enum BasicPopupType { OK, YES_NO }
 
 /// <summary>
-/// A tutorial step's kind; None lets every swipe through, TOUCH_NONE blocks them all.
+/// A tutorial step's kind. None and TOUCH_NONE are the same "no swipe filter" (UITutorial clears the
+/// filter with TOUCH_NONE, Touch_Manager tests None); a TOUCH_ direction lets only that swipe through.
 /// </summary>
 public enum TutorialEnum
 {
     None,
-    TOUCH_NONE,
+    TOUCH_NONE = None,
     TOUCH_LEFT,
     TOUCH_RIGHT,
     TOUCH_UP,

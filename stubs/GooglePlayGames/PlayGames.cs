@@ -194,7 +194,8 @@ namespace GooglePlayGames
 	class PlayGamesCallbacks : MonoBehaviour
 	{
 		static PlayGamesCallbacks runner;
-		readonly List<Action> pending = new List<Action>();
+		readonly List<KeyValuePair<float, Action>> pending = new List<KeyValuePair<float, Action>>();
+		const float RoundTrip = 0.25f; // an answer comes back after a network round trip, not in the same frame
 
 		public static void Queue(Action a)
 		{
@@ -205,13 +206,13 @@ namespace GooglePlayGames
 				DontDestroyOnLoad(go);
 				runner = go.AddComponent<PlayGamesCallbacks>();
 			}
-			runner.pending.Add(a);
+			runner.pending.Add(new KeyValuePair<float, Action>(Time.unscaledTime + RoundTrip, a));
 		}
 
 		void Update()
 		{
-			// Only what was queued before this frame; if one answer throws, the rest wait for the next frame.
-			for (int n = pending.Count; n > 0; n--) { Action a = pending[0]; pending.RemoveAt(0); a(); }
+			// Only the answers that are due, queued before this frame; if one throws, the rest wait for the next frame.
+			for (int n = pending.Count; n > 0 && pending[0].Key <= Time.unscaledTime; n--) { Action a = pending[0].Value; pending.RemoveAt(0); a(); }
 		}
 	}
 }

@@ -10,6 +10,9 @@ namespace UnityEngine
         private static readonly List<string> pending = new List<string>(), armed = new List<string>();
         private static int frame = -1;
 
+        // What the screen shows now: the last pass, or nothing when no GUI call was made in the last frame.
+        public static List<string> Shown => frame == Time.frameCount ? Labels : new List<string>();
+
         // The next pass's button (or toggle) with this caption answers as clicked.
         public static void Click(string caption) => pending.Add(caption);
 
@@ -99,6 +102,7 @@ namespace UnityEngine
         // A click on the caption flips the toggle.
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => GUIHost.Clicked(text) ? !value : value;
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => value;
-        public static float VerticalScrollbar(float value, float size, float topValue, float bottomValue, params GUILayoutOption[] options) => value;
+        // The value is kept within topValue..bottomValue - size, as the scrollbar's thumb is.
+        public static float VerticalScrollbar(float value, float size, float topValue, float bottomValue, params GUILayoutOption[] options) => Mathf.Clamp(value, Mathf.Min(topValue, bottomValue), Mathf.Max(topValue, bottomValue) - size);
     }
 }

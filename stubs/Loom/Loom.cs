@@ -68,6 +68,13 @@ public class Loom : MonoBehaviour
         return thread;
     }
 
+    /// <summary>For the host: lets the worker threads still running finish (as a device keeps running while the user leaves the app).</summary>
+    public static void WaitForWorkers(int timeoutMs = 10000)
+    {
+        var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+        while (Interlocked.CompareExchange(ref numThreads, 0, 0) > 0 && DateTime.UtcNow < end) Thread.Sleep(5);
+    }
+
     static void Report(Exception e)
     {
         string[] stack = (e.StackTrace ?? string.Empty).Split('\n');

@@ -17,6 +17,8 @@ namespace UnityEngine
         public static int DefaultArrayLength = 16;
         public static readonly Dictionary<string, Type[]> PrefabScripts = new Dictionary<string, Type[]>(); // "Type.field" or Resources path -> scripts its absent prefab carried
         public static readonly HashSet<string> StartsActive = new HashSet<string>(), StartsInactive = new HashSet<string>();
+        public static readonly Dictionary<string, string> Names = new Dictionary<string, string>();   // "Type.field" -> the name the scene gave that object
+        public static readonly Dictionary<string, Func<Component, object>> FieldValues = new Dictionary<string, Func<Component, object>>(); // "Type.field" -> the value the scene gave it (when still unset)
         static string persistent, streaming;
         public static string PersistentDataPath { get { if (persistent == null) PersistentDataPath = Path.Combine(AppContext.BaseDirectory, "save"); return persistent; } set { persistent = value; Directory.CreateDirectory(value); } }
         public static string StreamingAssetsPath { get { if (streaming == null) StreamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); return streaming; } set { streaming = value; Directory.CreateDirectory(value); } }

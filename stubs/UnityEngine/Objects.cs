@@ -196,11 +196,12 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays) => Engine.SetParent(this, p, worldPositionStays);
         public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
-        public int childCount => m_Children.Count;
+        // A placeholder's own children are unknown: GetChild(i) answers its blank "child{i}" (made on first use) and childCount
+        // counts those, apart from the named parts made for its fields.
+        public int childCount => m_GameObject.blank ? m_Children.Count(x => x.name.StartsWith("child") && int.TryParse(x.name.Substring(5), out _)) : m_Children.Count;
         public Transform GetChild(int index)
         {
-            if (index >= m_Children.Count && m_GameObject.blank)
-                for (int i = m_Children.Count; i <= index; i++) Engine.MakeChild(m_GameObject, "child" + i, true);
+            if (m_GameObject.blank) return m_Children.FirstOrDefault(x => x.name == "child" + index) ?? Engine.MakeChild(m_GameObject, "child" + index, true).m_Transform;
             return m_Children[index];
         }
         public Transform Find(string n)

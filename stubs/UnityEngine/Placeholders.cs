@@ -47,6 +47,8 @@ namespace UnityEngine
             {
                 var v = f.GetValue(target); var ft = f.FieldType;
                 string key = type.Name + "." + f.Name, key2 = f.DeclaringType.Name + "." + f.Name;
+                if (full && target is Component tc && (Host.FieldValues.TryGetValue(key, out var fv) || Host.FieldValues.TryGetValue(key2, out fv))
+                    && (v == null || ft.IsValueType && v.Equals(Activator.CreateInstance(ft)))) { f.SetValue(target, fv(tc)); continue; } // the value the scene gave this field
                 if (v == null || v is Object o && Object.Dead(o) && full)
                 {
                     var n = Make(ft, f.Name, key, key2, owner, full, depth);
@@ -73,7 +75,13 @@ namespace UnityEngine
                 if (!et.IsValueType) for (int i = 0; i < len; i++) a.SetValue(Make(et, name + i, key, key2, owner, true, depth, true), i);
                 return a;
             }
-            if (IsList(ft)) return Activator.CreateInstance(ft);
+            if (IsList(ft))
+            {   // a list the host gives a length for (Host.ArrayLengths) holds that many blank entries, as the scene's list did
+                var list = (IList)Activator.CreateInstance(ft);
+                if (full && (Host.ArrayLengths.TryGetValue(key, out var n) || Host.ArrayLengths.TryGetValue(key2, out n)))
+                    for (int i = 0; i < n; i++) list.Add(Make(ft.GetGenericArguments()[0], name + i, key, key2, owner, true, depth, true));
+                return list;
+            }
             if (typeof(Object).IsAssignableFrom(ft)) return full && owner != null ? MakeObject(ft, name, key, key2, owner, entry) : null;
             if (PlainSerializable(ft)) { var n = Activator.CreateInstance(ft, true); Fill(n, owner, full, depth + 1); return n; }
             return null;
@@ -81,6 +89,7 @@ namespace UnityEngine
         static bool ActiveFor(string key, string key2, bool dflt) => Has(Host.StartsActive, key, key2) ? true : Has(Host.StartsInactive, key, key2) ? false : dflt;
         static Object MakeObject(Type ft, string name, string key, string key2, GameObject owner, bool entry)
         {
+            if (!entry && (Host.Names.TryGetValue(key, out var named) || Host.Names.TryGetValue(key2, out named))) name = named;
             if (ft == typeof(GameObject))
             {
                 var g = Engine.MakeChild(owner, name, false);
@@ -108,11 +117,11 @@ namespace UnityEngine
             if (active) Engine.SetActive(g, true);
             return c;
         }
-        // The game scripts that the absent prefab behind this placeholder carried (Host.PrefabScripts).
+        // The game scripts that the absent prefab behind this placeholder carried (Host.PrefabScripts; "Type.fieldN" for an array's N-th entry).
         internal static void Scripts(GameObject g, string key, string key2)
         {
-            if (Host.PrefabScripts.TryGetValue(key, out var ts) || Host.PrefabScripts.TryGetValue(key2, out ts))
-                foreach (var t in ts) if (g.Get(t) == null) Engine.AddComponent(g, t, true, false);
+            if (Host.PrefabScripts.TryGetValue(key.Substring(0, key.LastIndexOf('.') + 1) + g.name, out var ts) || Host.PrefabScripts.TryGetValue(key, out ts) || Host.PrefabScripts.TryGetValue(key2, out ts))
+                for (int i = 0; i < ts.Length; i++) if (g.GetComponents(ts[i]).Length < ts.Take(i + 1).Count(x => x == ts[i])) Engine.AddComponent(g, ts[i], true, false); // a script listed n times: n components
         }
         internal static ScriptableObject Asset(Type ft, string name)
         {
