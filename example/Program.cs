@@ -25,6 +25,8 @@ static class Program
             Host.PersistentDataPath = Path.GetFullPath(save);
             Host.StreamingAssetsPath = Path.Combine(Host.PersistentDataPath, "StreamingAssets");
         }
+        int seed = Array.IndexOf(args, "--seed");
+        if (seed >= 0) UnityEngine.Random.InitState(int.Parse(args[seed + 1]));   // the same tiles every run
         RegisterScenes();
         Host.LoadScene("front");
         var before = Snapshot();

@@ -12,7 +12,7 @@ namespace Game.Tests
         public string Play(params string[] commands)
         {
             string host = Path.Combine(AppContext.BaseDirectory, "example.dll");
-            var psi = new ProcessStartInfo("dotnet", $"\"{host}\" --save \"{SaveDir}\"")
+            var psi = new ProcessStartInfo("dotnet", $"\"{host}\" --save \"{SaveDir}\" --seed 1")
             {
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
                 WorkingDirectory = AppContext.BaseDirectory,
