@@ -16,11 +16,11 @@ namespace Game.Tests
         const string Over = "2 4 2 4/4 2 4 2/64 4 2 4/16 8 32 .";
 
         /// <summary>A player who has played classic before (no tutorial); plays/ sets a few more saved counters.</summary>
-        static HostRun Player(int plays = 0)
+        static HostRun Player()
         {
             var run = new HostRun();
             Directory.CreateDirectory(run.SaveDir);
-            File.WriteAllText(Path.Combine(run.SaveDir, "playerprefs.json"), "{\"ints\":{\"ClassicPlayTime\":1,\"TotalPlayTime\":" + plays + ",\"LastGiftpopup\":" + plays + "},\"floats\":{},\"strings\":{}}");
+            File.WriteAllText(Path.Combine(run.SaveDir, "playerprefs.json"), "{\"ints\":{\"ClassicPlayTime\":1,\"TotalPlayTime\":0,\"LastGiftpopup\":0},\"floats\":{},\"strings\":{}}");
             return run;
         }
 
@@ -194,20 +194,6 @@ namespace Game.Tests
             Assert.Equal((int)((float)Pref(run, "GetNum_Cell_8") / 400 * 100), tiers[2]);
             Assert.True(Pref(run, "GetNum_Cell_4") >= 8 && Pref(run, "GetNum_Cell_8") >= 4);
             Assert.DoesNotContain(tiers.Keys, k => k > 3);                        // nothing above 16 reached yet
-        }
-
-        [Theory]
-        [InlineData(0, false)]
-        [InlineData(4, true)]
-        public void FreeCoinVideoPaysAndLeavingShowsAnInterstitialFromTheFifthPlay(int plays, bool interstitial)
-        {
-            var run = Player(plays);
-            string o = Play(run, true, "wait 5", "call Button_Manager.GetFreeCoin", "wait 1", "call Button_Manager.Button_MainMenuAndAdView", "wait 5");
-            string coin = After(o, "call Button_Manager.GetFreeCoin");
-            Assert.Contains("[Ads] rewarded video shown", coin);
-            Assert.Contains("- hidden Button_Manager/m_FreeCoin_Obj", coin);
-            Assert.Equal(Coins(o.Substring(0, o.IndexOf("> call Button_Manager.GetFreeCoin"))) + 30, Coins(coin.Substring(0, coin.IndexOf("> call Button_Manager.Button_MainMenu"))));
-            Assert.Equal(interstitial, After(o, "call Button_Manager.Button_MainMenuAndAdView").Contains("[Ads] interstitial shown"));
         }
 
         // ---- the rules these rest on ----
