@@ -19,10 +19,9 @@ static class Program
     static int Main(string[] args)
     {
         int i = Array.IndexOf(args, "--save");
-        string save = i >= 0 && i + 1 < args.Length ? args[i + 1] : Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
-        if (!string.IsNullOrEmpty(save))
+        if (i >= 0 && i + 1 < args.Length)
         {
-            Host.PersistentDataPath = Path.GetFullPath(save);
+            Host.PersistentDataPath = Path.GetFullPath(args[i + 1]);
             Host.StreamingAssetsPath = Path.Combine(Host.PersistentDataPath, "StreamingAssets");
         }
         int seed = Array.IndexOf(args, "--seed");
@@ -66,18 +65,22 @@ static class Program
         Host.PrefabScripts["BlockCreate_Manager.effect_Prefab"] = new[] { typeof(Panel_Script) }; // the mission flyer is a character
         Host.StartsActive.Add("Panel_Script.attr1TypeObject");
         Host.PrefabScripts["Panel_Script.attr1TypeObject3"] = new[] { typeof(SpriteRenderer) }; // the time bomb's sprite
+        Host.FieldValues["Panel_Script.timeBombCountTxt"] = c => { var t = ((Panel_Script)c).attr1TypeObject[3].transform.Find("timeBombCountTxt"); t.GetComponent<MeshRenderer>(); return t.GetComponent<TextMeshPro>(); }; // on the bomb, drawn by its renderer
         Host.ArrayLengths["BGPanel_Script.floorType"] = 4;              // floor brushes 1..4
         Host.StartsActive.Add("BGPanel_Manager.m_BGRoot");              // the board the cells sit on
         Host.Names["Data_Manager.m_ResultStage_Window"] = "clear_popup";
         Host.PrefabScripts["Data_Manager.m_ResultStage_Window"] = new[] { typeof(ResultStagePopup), typeof(PopupHelper) };
         Host.Names["Data_Manager.m_ItemStorePopup"] = "item_buy_popup";
         Host.PrefabScripts["Data_Manager.m_ItemStorePopup"] = new[] { typeof(ItemStorePopup), typeof(PopupHelper), typeof(PopupClose) };
-        Host.PrefabScripts["Tutorial/Tutorial_Stage1"] = new[] { typeof(UITutorial), typeof(TutorialSkipButton) }; // its steps are not here: one blank step
+        Host.PrefabScripts["Tutorial/Tutorial_Stage1"] = Host.PrefabScripts["Tutorial/Tutorial_Classic"] = new[] { typeof(UITutorial), typeof(TutorialSkipButton) }; // its steps are not here: one blank step
         Host.ArrayLengths["UITutorial.tutorials"] = 1;
         Host.ArrayLengths["MapEditor_ToolPanel.imageAssets"] = 17;
         Host.PrefabScripts["MapEditor.savePopup"] = new[] { typeof(MapEditor_SaveAs) };
         Host.PrefabScripts["MapEditor.conditionRoot"] = new[] { typeof(ConditionClear), typeof(ConditionClear), typeof(ConditionClear) };
         Host.StartsActive.Add("MapEditor.conditionRoot");
+        foreach (var f in new[] { "moveLimit_easy", "moveLimit_normal", "moveLimit_hard", "clearStar3", "clearStar2", "creationLimit", "creationLimitTable_easy",
+            "creationLimitTable_normal", "creationLimitTable_hard", "clearScore", "musicNumber", "testStartStage", "testEndStage", "testRepeatCount" })
+            Host.FieldValues["MapEditor." + f] = c => { var i = c.transform.Find(f).GetComponent<InputField>(); i.contentType = InputField.ContentType.IntegerNumber; return i; }; // the editor's number fields
         Host.StartsInactive.Add("MapEditor.newMapPopup"); Host.StartsInactive.Add("MapEditor.resetPopup");
         // The scene's silent timer source holds a loop's clip from the start (a game started directly draws its tiles before the first beat).
         Host.FieldValues["Sound_Manager.m_MuteSoundForTimer"] = c => { var g = new GameObject("m_MuteSoundForTimer"); g.transform.SetParent(c.transform, false); var a = g.AddComponent<AudioSource>(); a.clip = AudioClip.Create("timer", 8 * 44100, 2, 44100, false); return a; };
@@ -87,6 +90,8 @@ static class Program
         Host.PrefabScripts["DailyRewardPopup.bonusType2"] = new[] { typeof(DailyRewardType3) };
         Host.PrefabScripts["Button_Manager.m_Mission_Obj"] = new[] { typeof(MissionPopup), typeof(PopupHelper) };
         Host.StartsActive.Add("MissionPopup.m_TotalMissionProgressWindow");
+        Host.FieldValues["MissionPopup.m_MissionButton"] = c => Enumerable.Range(0, 3).Select(i => Wired(c, "m_MissionButton" + i, () => ((MissionPopup)c).ClickButton(i)).gameObject).ToArray();
+        Host.FieldValues["MissionPopup.m_MissionAllClear"] = c => Wired(c, "m_MissionAllClear", ((MissionPopup)c).ClickAllClearButton);
         Host.PrefabScripts["Button_Manager.m_RandomGiftPopup"] = new[] { typeof(RandomBoxPopup), typeof(PopupHelper) };
         Host.ArrayLengths["RandomBoxPopup.randomBoxItem"] = Host.ArrayLengths["RandomBoxPopup.touches"] = 3;
         Host.FieldValues["RandomBoxItem.boxType"] = c => (RandomBoxType)EntryIndex(c);              // free, video, VIP chest
@@ -94,7 +99,8 @@ static class Program
         Host.FieldValues["PopupClose.root"] = c => (c.GetComponentsInParent<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name.EndsWith("Popup")) ?? (Component)c).gameObject; // closes the popup it sits in
         Host.FieldValues["RandomBoxPopup.popupClose"] = Host.FieldValues["RandomBoxGetPopup.popupClose"] = Host.FieldValues["RandomBoxVipPopup.popupClose"] =
             Host.FieldValues["MyBGMSettingPopup.popupClose"] = Host.FieldValues["CollectionPreviewPopup.pupopClose"] = c => c.GetComponent<PopupClose>(); // each popup's own closer
-        Host.PrefabScripts["Button_Manager.m_RewardGiftPopup"] = new[] { typeof(RewardGiftPopup), typeof(PopupHelper) };
+        Host.PrefabScripts["Button_Manager.m_RewardGiftPopup"] = new[] { typeof(RewardGiftPopup), typeof(PopupHelper), typeof(PopupClose) }; // the back key closes it
+        Host.PrefabScripts["RewardGiftPopup.btnClose"] = new[] { typeof(PopupClose) };                // closes it with no prize
         Host.StartsActive.Add("RewardGiftPopup.btnClose"); Host.StartsActive.Add("RewardGiftPopup.btnAdView");
         Host.PrefabScripts["Button_Manager.m_MyBGMSetting_Obj"] = new[] { typeof(MyBGMSettingPopup), typeof(PopupHelper) };
         Host.ArrayLengths["MyBGMSettingPopup.slots"] = 3;
@@ -103,6 +109,7 @@ static class Program
         Host.PrefabScripts["CollectionPopup.collectionPrefab"] = new[] { typeof(CollectionItem) };
         Host.StartsActive.Add("CollectionPopup.collectionPrefab");      // a prefab is active; its copies show with the popup
         Host.PrefabScripts["Button_Manager.m_BeatSelect_Obj"] = new[] { typeof(BeatSelectPopup), typeof(PopupHelper) };
+        Host.FieldValues["BeatSelectPopup.scrollSnap"] = c => { var s = c.transform.Find("scrollSnap").GetComponent<ScrollUtil.ScrollSnap>(); s.itemCount = Enum.GetValues(typeof(SOUND_SET)).Length; return s; }; // a cell per album
         Host.PrefabScripts["Data_Manager.m_CollectionPreviewPopup"] = new[] { typeof(PopupHelper) };
         Host.ArrayLengths["MissionPopup.m_MissionSession"] = Host.ArrayLengths["MissionPopup.m_MissionProgressDesc"] = Host.ArrayLengths["MissionPopup.m_MissionProgress"] = Host.ArrayLengths["MissionPopup.m_MissionAchieveDesc"] = 3;
         // Store, settings, language, stats, help, exit and message popups; the back key presses a popup's close (PopupHelper.closeEvent).
@@ -115,10 +122,11 @@ static class Program
         Host.PrefabScripts["Button_Manager.m_Language_Obj"] = new[] { typeof(LanguagePopup), typeof(PopupHelper) };
         Host.PrefabScripts["Button_Manager.m_Stats_Obj"] = new[] { typeof(StatsPopup), typeof(PopupHelper), typeof(PopupClose) };
         Host.PrefabScripts["StatsPopup.m_DescScript"] = new[] { typeof(PopupHelper), typeof(PopupClose) };
+        Host.FieldValues["AnimalPopup.character"] = c => c.transform.Find("character").GetComponent<UICharacter>(); // its own, not the result's
         Host.ArrayLengths["StatsPopup.CellObjects"] = Host.ArrayLengths["StatsPopup.CellCountObjects"] = Host.ArrayLengths["StatsPopup.CellCountTexts"] = 12; // one per tier
         Host.PrefabScripts["Button_Manager.m_Help"] = new[] { typeof(HelpPopup), typeof(PopupHelper), typeof(PopupClose) };
         Host.PrefabScripts["Touch_Manager.m_ExitPopup"] = new[] { typeof(ExitPopup), typeof(PopupHelper) };
-        // The debug panel: Test_Script and a button per block number, named after it, each wired to SetBlock(itself).
+        // The debug panel: Test_Script and an object per block number, named after it (what SetBlock is handed).
         Host.FieldValues["MainSceneScript.debug_objects"] = c => { var p = c.transform.Find("debug_panel"); p.GetComponent<Test_Script>(); for (int n = 2; n <= 4096; n *= 2) p.Find(n.ToString()); return new[] { p.gameObject }; };
         Host.PrefabScripts["Test_Script.m_Panel_Prefab"] = new[] { typeof(Panel_Script) }; Host.StartsActive.Add("Test_Script.m_Root");
         Host.FieldValues["ResultPopup.m_Rate_Window"] = Host.FieldValues["ResultStagePopup.m_Rate_Window"] = c => // beside the result popup, which hides as it opens
@@ -129,8 +137,12 @@ static class Program
         Host.PrefabScripts["Data_Manager.m_EndingPopUp"] = new[] { typeof(EndingPopup), typeof(PopupHelper) };
         Host.PrefabScripts["Button_Manager.m_PausePopup"] = new[] { typeof(MenuPopup), typeof(PopupHelper), typeof(PopupClose) };
         Host.PrefabScripts["m_ComboScore_Pooler"] = new[] { typeof(SetTmpText) };    // the combo count that pops up over the board
+        Host.FieldValues["MainSceneScript.textCoin"] = c => Host.AllObjects().First(g => g.name == nameof(Data_Manager)).GetComponent<Data_Manager>().m_Label_MainCoin; // the one main coin label
         Host.FieldValues["Data_Manager.SoundManagerParent"] = c => Host.AllObjects().First(g => g.name == nameof(Sound_Manager)).transform; // holds the beat loops
     }
+
+    /// <summary>The placeholder button NAME under the component's object, its click wired to the action as the scene wired it.</summary>
+    static Button Wired(Component c, string name, UnityEngine.Events.UnityAction action) { var b = c.transform.Find(name).GetComponent<Button>(); b.onClick.AddListener(action); return b; }
 
     /// <summary>The index of a placeholder made for an array entry ("slots2" -> 2).</summary>
     static int EntryIndex(Component c) => int.Parse(new string(c.name.Reverse().TakeWhile(char.IsDigit).Reverse().ToArray()));
@@ -149,6 +161,7 @@ static class Program
             case "click": Click(rest); break;
             case "call": Call(w[1], w.Skip(2).ToArray()); break;
             case "type": Type(w[1], rest.Substring(w[1].Length).Trim()); break;
+            case "pause": Host.Pause(true); Run(AfterCommand); Host.Pause(false); break;   // home key, then back to the app
             case "screen": Screen(); return;
             default: Console.WriteLine("! unknown command " + w[0]); return;
         }
@@ -194,16 +207,17 @@ static class Program
         return k > 0 ? all.ElementAtOrDefault(k - 1) : all.LastOrDefault();
     }
 
-    /// <summary>Presses the button, toggle or pointer handler on the active object NAME; else an IMGUI button of that caption.</summary>
+    /// <summary>Presses the button, toggle or pointer handler on the active object NAME; else the on-screen IMGUI button of that caption.</summary>
     static void Click(string name)
     {
         GameObject go = Find(name);
         if (go == null)
         {
+            if (!GUIHost.Shown.Contains(name)) throw new ArgumentException("no active object or button " + name);
             GUIHost.Click(name);
-            Console.WriteLine("(gui button " + name + ")");
             return;
         }
+        if (go.GetComponentsInChildren<Graphic>().Any(g => !g.raycastTarget)) { Console.WriteLine("! " + name + " takes no clicks"); return; } // the event system's raycast passes it by
         var data = new PointerEventData(EventSystem.current);
         bool done = ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
         done |= ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
@@ -217,20 +231,15 @@ static class Program
         int dot = target.LastIndexOf('.');
         Type type = GameAssembly.GetType(target.Substring(0, dot)) ?? throw new ArgumentException("no type " + target.Substring(0, dot));
         string method = target.Substring(dot + 1);
-        MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
+        MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
             .FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length)
-            ?? throw new ArgumentException("no method " + target + " taking " + args.Length + " arguments");
-        object self = null;
-        if (!m.IsStatic)
-        {
-            var all = Host.AllObjects().SelectMany(g => g.GetComponents(type)).ToList();
-            self = all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault()
-                ?? throw new ArgumentException("no " + type.Name + " in the scene");
-        }
+            ?? throw new ArgumentException("no public method " + target + " taking " + args.Length + " arguments");
+        var all = Host.AllObjects().SelectMany(g => g.GetComponents(type)).ToList();
+        object self = all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault()
+            ?? throw new ArgumentException("no " + type.Name + " in the scene");
         var ps = m.GetParameters();
         object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-        object r = m.Invoke(self, values);
-        if (r is System.Collections.IEnumerator e && self is MonoBehaviour mb) mb.StartCoroutine(e);
+        m.Invoke(self, values);
     }
 
     static object Convert(string a, Type t)
@@ -254,6 +263,7 @@ static class Program
     static string TextOf(GameObject g)
     {
         if (g.transform.lossyScale.x == 0 || g.transform.lossyScale.y == 0) return null; // shrunk to nothing: not seen
+        if (g.TryGetComponent(out Renderer r) && !r.enabled) return null;                      // its renderer is off: not drawn
         if (g.TryGetComponent(out Text t) && t.enabled) return t.text;
         return g.TryGetComponent(out TMP_Text tmp) && tmp.enabled ? tmp.text : null;
     }

@@ -211,6 +211,11 @@ public class MapEditor : MonoBehaviour
         mapMissionType_tile.onValueChanged.AddListener((bool on) => { if (on) curMapMissionType = MapMissionType.Tile; });
         mapMissionType_bush.onValueChanged.AddListener((bool on) => { if (on) curMapMissionType = MapMissionType.Bush; });
         mapMissionType_score.onValueChanged.AddListener((bool on) => { if (on) curMapMissionType = MapMissionType.Score; });
+        // A change to any map setting marks the map modified.
+        foreach (InputField f in new[] { moveLimit_easy, moveLimit_normal, moveLimit_hard, clearStar3, clearStar2, creationLimit, creationLimitTable_easy, creationLimitTable_normal, creationLimitTable_hard, clearScore, musicNumber, memo, tutorialName })
+            f.onValueChanged.AddListener((string v) => SetMapSettingDirty(true));
+        foreach (Toggle t in new[] { mapMissionType_basic, mapMissionType_flag, mapMissionType_fruit, mapMissionType_tile, mapMissionType_bush, mapMissionType_score, itemLimit_Hammer, itemLimit_Shuffle, itemLimit_AddMove, bonusBox })
+            t.onValueChanged.AddListener((bool on) => SetMapSettingDirty(true));
     }
 
     private void Start()

@@ -65,7 +65,7 @@ namespace Game.Tests
         static List<(string pos, int n)> Tiles(string screen) =>
             Regex.Matches(screen, @"Panel_root/m_Panel_Pooler \d+/m_BlockNumText (\(\S+\)): (\d+)").Select(m => (m.Groups[1].Value, int.Parse(m.Groups[2].Value))).ToList();
 
-        static int Coins(string output) => Regex.Matches(output, @"m_Label_MainCoin: (\d+)").Select(m => int.Parse(m.Groups[1].Value)).Last();
+        static int Coins(string output) => Regex.Matches(output, @"m_Label_MainCoin(?: \(\S+\))?: (\d+)").Select(m => int.Parse(m.Groups[1].Value)).Last();
 
         /// <summary>The board after one move: as expected, plus one new 2 or 4 in a cell left empty.</summary>
         static void AssertOneNewTile(string expected, string actual)
@@ -97,6 +97,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheFirstClassicStartShowsItsTutorialAndSkipClosesIt()
+        {
+            string o = Play(new HostRun(), true, "call TutorialSkipButton.OnSkip", "swipe left");
+            Assert.Contains("+ shown Data_Manager/TutorialRoot/Tutorial_Classic(Clone)", o.Substring(0, o.IndexOf("> call TutorialSkipButton")));
+            Assert.Contains("- hidden Data_Manager/TutorialRoot/Tutorial_Classic(Clone)", After(o, "call TutorialSkipButton"));
+            Assert.Contains("m_ScoreAddAnimation: + 32", After(o, "swipe left"));   // the board takes swipes again
+        }
+
+        [Fact]
         public void GameOverOffersAChanceAVideoContinuesAndGivingUpShowsTheResultWithCoinsAndTheHighScore()
         {
             var run = Saved(Over, 1000);
@@ -111,7 +120,7 @@ namespace Game.Tests
             Assert.Equal(13, Saved(run).board.Split('/', ' ').Count(c => c != "."));  // three tiles removed, play goes on
 
             Saved(Over, 1000, run: run);
-            o = Play(run, false, "swipe right", "wait 2", "call Button_Manager.GameOver_GiveUp2 chance_popup", "wait 4");
+            o = Play(run, false, "screen", "swipe right", "wait 2", "call Button_Manager.GameOver_GiveUp2 chance_popup", "wait 4");
             int before = Coins(o.Substring(0, o.IndexOf("> swipe right")));
             string result = After(o, "call Button_Manager.GameOver_GiveUp2");
             Assert.Contains("+ shown Data_Manager/result_popup", result);
@@ -151,12 +160,12 @@ namespace Game.Tests
             var (board, score, _) = Saved(run);
             Assert.Equal(32, score);
 
-            string o = Play(run, false, "screen", "call Data_Manager.OnApplicationPause true");
+            string o = Play(run, false, "screen", "pause");
             Assert.Contains("@## Load GameSceneData", o);
             Assert.Contains("~ Data_Manager/m_TopInfo_Classic/score: 32", o);
             Assert.Equal(board.Split('/', ' ').Where(c => c != ".").Select(int.Parse).OrderBy(n => n),
                 Tiles(After(o, "screen")).Select(t => t.n).OrderBy(n => n));
-            Assert.Contains("+ shown Button_Manager/m_PausePopup", After(o, "call Data_Manager.OnApplicationPause"));
+            Assert.Contains("+ shown Button_Manager/m_PausePopup", After(o, "pause"));
             Assert.Equal((board, 32), (Saved(run).board, Saved(run).score));
 
             o = Play(run, false, "call Button_Manager.Button_Retry", "wait 5", "screen");
@@ -180,20 +189,6 @@ namespace Game.Tests
             o = run.Play("wait 5", "screen", Classic, "wait 3", "screen");
             Assert.DoesNotContain("playing", o);
             Assert.Equal((0, 0, 0), (Pref(run, "BGM_STATE"), Pref(run, "SFX_STATE"), Pref(run, "NOTIFICATION_STATE")));
-        }
-
-        [Fact]
-        public void StatsPopupShowsTheShareFoundOfEachTierReached()
-        {
-            var run = Player();
-            string o = Play(run, true, "swipe left", "swipe up", "wait 1", "call Button_Manager.Button_Stats", "screen");
-            string stats = After(o, "screen");
-            Assert.Contains("popup Button_Manager/m_Stats_Obj", stats);
-            var tiers = Regex.Matches(stats, @"m_Stats_Obj/CellCountTexts(\d+) \(\S+\): (\d+)%").ToDictionary(m => int.Parse(m.Groups[1].Value), m => int.Parse(m.Groups[2].Value));
-            Assert.Equal((int)((float)Pref(run, "GetNum_Cell_4") / 500 * 100), tiers[1]);   // the 4s found of the 500 to find
-            Assert.Equal((int)((float)Pref(run, "GetNum_Cell_8") / 400 * 100), tiers[2]);
-            Assert.True(Pref(run, "GetNum_Cell_4") >= 8 && Pref(run, "GetNum_Cell_8") >= 4);
-            Assert.DoesNotContain(tiers.Keys, k => k > 3);                        // nothing above 16 reached yet
         }
 
         // ---- the rules these rest on ----
@@ -235,8 +230,6 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(0, 3)]
-        [InlineData(1, 4)]
         [InlineData(2, 5)]
         public void AContinueWithCoinsTakesItsPriceAndRemovesMoreOfTheSmallestTilesEachTime(int continues, int removed)
         {

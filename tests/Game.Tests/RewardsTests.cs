@@ -76,19 +76,20 @@ namespace Game.Tests
             // a 4-block mission, one that needs a 4096 and a score mission of 8 points
             Missions(run, (1, 4, 10, 0), (1, 4096, 20, 0), (0, 8, 30, 0));
             string play = run.Play(Cmd(Start, "call MainSceneScript.OnClassic", "wait 4", Swipes(3),
-                "call Button_Manager.OnMissionButton", "wait 1", "screen", "call MissionPopup.ClickButton 0", "call MissionPopup.ClickButton 2", "wait 2", "screen"));
+                "call Button_Manager.OnMissionButton", "wait 1", "screen", "click m_MissionButton1", "click m_MissionButton0", "click m_MissionButton2", "wait 2", "screen"));
             Assert.Contains(Popup + "m_MissionProgressDesc0 (0,0): Make a 4 block 1 times", play);
             Assert.Contains(Popup + "m_MissionProgress0 (0,0): <color=#f9e159>1</color> / <color=#f9e159>1</color>", play);
             Assert.Contains(Popup + "m_MissionProgress1 (0,0): 0 / <color=#f9e159>1</color>", play);
             Assert.Contains(Popup + "m_MissionAchieveDesc2 (0,0): Score 8 points in one game", play);
             Assert.Contains(Popup + "m_TotalMissionProgressWindow/txt2 (0,0): 2 / <color=#f9e159>3</color>", play);
-            Assert.Contains(Gold + "360", play);                                     // 320 + 10 + 30
+            Assert.Contains(Gold + "360", play);                                     // 320 + 10 + 30: the uncleared one pays nothing
             string saved = File.ReadAllText(MissionFile(run));
             Assert.Equal(new[] { "1", "0", "1" }, Regex.Matches(saved, "<isRewarded>(\\d)</isRewarded>").Select(m => m.Groups[1].Value));
 
             // the 4096 is made later: after a restart the claimed missions are still claimed, the last one pays, then the all-clear
             Missions(run, (1, 4, 10, 1), (1, 4096, 20, 1), (0, 8, 30, 1));
-            string claim = run.Play(Start, "call Button_Manager.OnMissionButton", "wait 1", "call MissionPopup.ClickButton 1", "call MissionPopup.ClickAllClearButton", "wait 2", "screen",
+            File.WriteAllText(MissionFile(run), Set(File.ReadAllText(MissionFile(run)), "ClearMissionCount", 3));
+            string claim = run.Play(Start, "call Button_Manager.OnMissionButton", "wait 1", "click m_MissionButton1", "click m_MissionAllClear", "wait 2", "screen",
                 "call MissionPopup.Close", "wait 1", "call Button_Manager.OnMissionButton", "wait 1", "screen");
             Assert.Contains(Gold + "480", claim);                                    // + 20 + DAILY_MISSION_REWARD 100
             Assert.Contains("+ shown Button_Manager/m_Mission_Obj/m_MissionAllComplete", claim);

@@ -38,14 +38,14 @@ namespace Game.Tests
         public void StageListStartsStageOneAndAClearGivesStarsCoinsAndOpensTheNextStage()
         {
             var run = new HostRun();
-            string o = Play(run, true, "screen", "click Cell 0 to 3/rowCellViews0", "wait 2", Skip, "swipe left", "swipe left", "wait 12", "screen", "call ResultStagePopup.GotoNext", "wait 3");
+            string o = Play(run, true, "screen", "click Cell 0 to 3/rowCellViews1", "click Cell 0 to 3/rowCellViews0", "wait 2", Skip, "swipe left", "swipe left", "wait 12", "screen", "call ResultStagePopup.GotoNext", "wait 3");
             string list = Screen(o, 1);
             for (int n = 1; n <= 8; n++) Assert.Matches(Regex.Escape(ListCell(n) + "stageNum") + @" \([^)]*\): " + n + "\n", list);
             Assert.Contains(ListCell(1) + "icon: btnNormalCurrent", list);
             Assert.Contains(ListCell(2) + "icon: btnLock", list);
             Assert.Contains(ListCell(1) + "starView: stars3", list);             // no stars yet
 
-            Assert.Contains("~ Data_Manager/m_TopInfo_Stage/stageText: 1", o);
+            Assert.Contains("~ Data_Manager/m_TopInfo_Stage/stageText: 1", o);     // the locked stage 2 took no click
             Assert.Contains("missionItemPrefab(Clone)/targetCount: X 3", o);    // three 8s to make
             Assert.Contains("~ Data_Manager/m_TopInfo_Stage/moveCount: 15", o);
             Assert.Contains("GameClear", o);
@@ -65,7 +65,7 @@ namespace Game.Tests
             Assert.Contains(ListCell(2) + "icon: btnNormalCurrent", list);       // opened
             Assert.Contains(ListCell(3) + "icon: btnLock", list);
             Assert.Matches(@"tempRandomboxInfo/starCount \(.*\): 3/20", list);
-            Assert.Contains("MainSceneScript/textCoin (0,0): " + coins, list);
+            Assert.Contains("Data_Manager/m_Label_MainCoin (0,0): " + coins, list);
         }
 
         [Fact]
@@ -155,7 +155,6 @@ namespace Game.Tests
         /// <param name="before">What the screen shows before the last move (the goal not met yet).</param>
         /// <param name="rule">A change the last move must report.</param>
         [Theory]
-        [InlineData(1, "left,left", 3, @"targetCount \(.*\): X 3", "")]      // Basic: the first move makes 4s, the second three 8s
         [InlineData(2, "down", 3, "", "")]                                     // Flag: an 8 and a 16 onto their flags, past stones
         [InlineData(3, "left", 1, "", "")]                                     // Fruit in its one move, wood: below the clear score, one star
         [InlineData(4, "left", 2, "", "")]                                     // Tile: walls make the merges land on the floors

@@ -10,11 +10,11 @@ namespace Game.Tests
             var run = new HostRun();
             string first = run.Play("wait 5", "screen", "call Button_Manager.Button_Gold");
             Assert.Contains("~ scene New_UI", first);
-            Assert.Contains("MainSceneScript/textCoin (0,0): 300", first);
+            Assert.Contains("Data_Manager/m_Label_MainCoin (0,0): 300", first);
             Assert.Contains("~ Data_Manager/m_Label_MainCoin: 100300", first);
 
             string second = run.Play("wait 5", "screen");
-            Assert.Contains("MainSceneScript/textCoin (0,0): 100300", second);
+            Assert.Contains("Data_Manager/m_Label_MainCoin (0,0): 100300", second);
         }
     }
 }

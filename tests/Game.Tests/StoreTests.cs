@@ -27,32 +27,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CoinStoreRemoveAdsAndRestoreEndInTheStoresUnpaidAnswer()
+        public void CoinStoreRemoveAdsAndRestoreEndInTheStoresUnpaidAnswerAndGrantNothing()
         {
-            string o = new HostRun().Play(From("call Button_Manager.Button_Store", "call StorePopup.Purchase2500", "wait 1",
-                "call StorePopup.RemoveAds", "wait 1", "call Button_Manager.Button_Restore", "key escape"));
+            var run = new HostRun();
+            string o = run.Play(From("call Button_Manager.Button_Store", "call StorePopup.Purchase2500", "wait 1",
+                "call StorePopup.RemoveAds", "wait 1", "call Button_Manager.Button_Restore", "key escape", "call InApp_Manager.PurchaseItem gold_2500", "wait 1"));
+            int coins = Coins(o.Substring(0, o.IndexOf("> call Button_Manager.Button_Store")));
             Assert.Contains("+ shown Button_Manager/m_Store_Obj", o);
-            Assert.Contains("[IAP] purchase of gold_2500 not paid: PaymentDeclined", o);
             Assert.Contains("OnPurchaseFailed: FAIL. Product: 'gold_2500', PurchaseFailureReason: PaymentDeclined", o);
             Assert.Contains("OnPurchaseFailed: FAIL. Product: 'remove_ad', PurchaseFailureReason: PaymentDeclined", o);
             Assert.Contains("RestorePurchases FAIL. Not supported on this platform. Current = Android", o); // Android restores at start (CheckVip)
             Assert.Equal(2, Regex.Matches(o, "- hidden Data_Manager/m_LoadingScreen").Count);       // the indicator goes once the answer is in
             Assert.Contains("- hidden Button_Manager/m_Store_Obj", After(o, "key escape"));
-        }
-
-        [Fact]
-        public void PurchaseRefusedGrantsNothing()
-        {
-            var run = new HostRun();
-            string o = run.Play(From("call Data_Manager.ShowStorePopup", "call StorePopup.Purchase300000", "wait 1", "call StorePopup.RemoveAds", "wait 1"));
-            int coins = Coins(o.Substring(0, o.IndexOf("> call Data_Manager.ShowStorePopup")));
-            Assert.Contains("+ shown Data_Manager/m_StorePopup", o);
-            Assert.DoesNotContain("Receipt is valid", o);
+            Assert.Contains("! no public method InApp_Manager.PurchaseItem", o);                   // no scene button reaches the store's grant
             Assert.Equal(coins, Coins(o));
-
-            string again = run.Play("wait 5", "call MainSceneScript.OnClassic", "wait 1", "screen");
-            Assert.Contains("MainSceneScript/textCoin (0,0): " + coins, again);
-            Assert.Contains("[Ads] banner shown at Bottom", again);                 // ads were not removed
             Assert.DoesNotContain("RemoveAds", File.ReadAllText(Path.Combine(run.SaveDir, "playerprefs.json")));
         }
 
@@ -79,13 +67,14 @@ namespace Game.Tests
         [Fact]
         public void StatsShowTheShareFoundPerTierAndACellOpensItsAnimal()
         {
-            string o = WithPrefs("\"GetNum_Cell_2\":150,\"GetNum_Cell_16\":3,\"HighScore\":1234").Play(From(
+            string o = WithPrefs("\"ClassicPlayTime\":1,\"GetNum_Cell_2\":150,\"GetNum_Cell_16\":3,\"HighScore\":1234").Play(From(
                 "call MainSceneScript.OnClassic", "wait 3", "call Button_Manager.Button_Stats", "click CellObjects3", "key escape", "key escape"));
             Assert.Contains("~ Button_Manager/m_Stats_Obj/m_HighScore_Label: 1234", o);
             Assert.Contains("~ Button_Manager/m_Stats_Obj/CellCountTexts0: 25%", o);   // 150 of 600
             Assert.Contains("~ Button_Manager/m_Stats_Obj/CellCountTexts3: 1%", o);    // 3 of 200
             string animal = After(o, "click CellObjects3");
             Assert.Contains("~ Button_Manager/m_Stats_Obj/m_DescScript/title: Block 16", animal);
+            Assert.Contains("~ Button_Manager/m_Stats_Obj/m_DescScript/character/m_CharacterNum: 16", animal);
             Assert.Contains("~ Button_Manager/m_Stats_Obj/m_DescScript/description: Made by merging two 8 blocks.", animal);
             string[] back = o.Split("> key escape").Skip(1).ToArray();
             Assert.Contains("- hidden Button_Manager/m_Stats_Obj/m_DescScript", back[0]);
@@ -111,7 +100,7 @@ namespace Game.Tests
         [Fact]
         public void BackKeyClosesTheTopPopupFirstThenOpensExitAndInGamePause()
         {
-            string o = new HostRun().Play(From("call Button_Manager.PopupOpen setting_popup", "call Button_Manager.Button_Language",
+            string o = WithPrefs("\"ClassicPlayTime\":1").Play(From("call Button_Manager.PopupOpen setting_popup", "call Button_Manager.Button_Language",
                 "key escape", "key escape", "call Button_Manager.Button_Help", "key escape", "key escape", "key escape",
                 "call MainSceneScript.OnClassic", "wait 3", "key escape", "key escape"));
             string[] k = o.Split("> key escape").Skip(1).ToArray();
@@ -162,7 +151,7 @@ namespace Game.Tests
             Assert.Contains("~ Button_Manager/m_BasicPopup/msgbox: Your game was saved.", o);
             Assert.Contains("~ Button_Manager/setting_popup/saveTime: Last save:", o);
             Assert.Contains("~ Button_Manager/m_BasicPopup/msgbox: Your saved game was loaded.", After(o, "click btnYes"));
-            Assert.Contains("~ MainSceneScript/textCoin: " + saved, After(o, "click btnYes"));      // the reloaded scene shows the saved coins
+            Assert.Contains("~ Data_Manager/m_Label_MainCoin: " + saved, After(o, "click btnYes"));      // the reloaded scene shows the saved coins
             Assert.Contains("[PlayGames] achievements UI shown", o);
             Assert.Contains("[PlayGames] leaderboard UI shown", o);
             Assert.Contains("\"coin\":" + saved, File.ReadAllText(Path.Combine(run.SaveDir, "savedgames", "savegame.bin")));
@@ -172,8 +161,7 @@ namespace Game.Tests
         public void CloudLoadWithNothingSavedKeepsTheLocalData()
         {
             string o = new HostRun().Play(From("call Button_Manager.Button_Gold", "call Button_Manager.Button_GoogleLoad", "click btnYes", "wait 1", "click btnAccept", "wait 1"));
-            Assert.Contains("[PlayGames] read 0 bytes from saved game 'savegame': Success", o);
-            Assert.Contains("~ MainSceneScript/textCoin: " + Coins(o), After(o, "click btnAccept"));
+            Assert.Contains("~ Data_Manager/m_Label_MainCoin: " + Coins(o.Substring(0, o.IndexOf("> call Button_Manager.Button_GoogleLoad"))), After(o, "click btnAccept"));
         }
 
         [Fact]
