@@ -90,10 +90,11 @@ public class AIManager : MonoBehaviour {
 
 		ScrollUpdate ();
 
-		// Each stage start..end of the working folder is tested as TestCurrentStage tests one.
+		// Each stage start..end found in the working folder is tested as TestCurrentStage tests one.
 		List<TestResultData> resultDataList = new List<TestResultData> ();
 		for (int stage = startNumber; stage <= endNumber; ++stage)
-			yield return StartCoroutine(TestStage(resultDataList, Application.streamingAssetsPath + "/" + workingFolder + "/" + stage + ".json", repeat));
+			if (System.IO.File.Exists(Application.streamingAssetsPath + "/" + workingFolder + "/" + stage + ".json"))
+				yield return StartCoroutine(TestStage(resultDataList, Application.streamingAssetsPath + "/" + workingFolder + "/" + stage + ".json", repeat));
 
 		isTestWorking = false;
 	}
@@ -270,7 +271,7 @@ public class AIManager : MonoBehaviour {
 				isAutoUpdate = false;
 				// Leaving auto mode starts from the latest result, so "previous" lands one before
 				// it.
-				loggerPointer = resultLogger.resultCount - 2;
+				loggerPointer = resultLogger.resultCount - 1;
 			}
 			loggerPointer = Mathf.Max (0, loggerPointer - 1);
 		}

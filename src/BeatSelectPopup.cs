@@ -317,6 +317,7 @@ public class BeatSelectPopup : MonoBehaviour {
 
         string key = "ALBUM_" + (itemID + 1);
         PlayerData.instance.AddMusicItem(key);
+        PlayerData.instance.Save();
         
         // Marks the set owned in this popup's list and refreshes the buttons.
         PurchaseInfoList[itemID] = true;

@@ -279,6 +279,7 @@ public class MainSceneScript : MonoBehaviour {
 
         StartCoroutine("MainMusic");
         mode = GameMode.StageSelect;
+        stageFilename = null;
         Data_Manager.Instance.Play_SFX(SFX.BUTTON_SOUND);
         Data_Manager.Instance.CheckDailyReward();
         stageContents.SetActive(true);

@@ -39,6 +39,9 @@ public class MissionStagePopup : MonoBehaviour
 
     void OnEnable()
     {
+        closed = false;
+        foreach (Transform item in missionItemRoot)
+            Destroy(item.gameObject);
         stage.text = LeanLocalization.GetTranslation("COMMON_04").Text + " " + (MainSceneScript.stageNum + 1);
         txt_music_title.text = Data_Manager.Instance.m_Sound_Manager.GetAlbumTitle(Data_Manager.Instance.m_StageData.musicNumber);
 
@@ -171,7 +174,7 @@ public class MissionStagePopup : MonoBehaviour
     }
 
     /// <summary>
-    /// The closed flag makes the automatic and manual close run only once.
+    /// The closed flag makes the automatic and manual close run only once per opening.
     /// </summary>
     public void Close()
     {

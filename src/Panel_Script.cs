@@ -1328,8 +1328,9 @@ public class Panel_Script : MonoBehaviour
 
 		if (cellType == BlockType.Normal)
 		{
-			// Super cells only exist in Classic mode. The flag is set here and never cleared
-			// outside OnDespawn.
+			// Super cells only exist in Classic mode. The flag is cleared first so it follows the
+			// number the panel holds now.
+			isSuperCell = false;
 			if (Data_Manager.Instance.isSuperCell[returnArrayNum(m_BlockNum)] && MainSceneScript.mode == GameMode.Classic)
 			{
 				isSuperCell = true;

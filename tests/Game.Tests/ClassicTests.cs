@@ -142,6 +142,8 @@ namespace Game.Tests
         public void ReachingFourThousandNinetySixOpensTheEndingThenTheResult()
         {
             var run = Saved("2 4 8 16/. . . ./. . . ./2048 2048 . .", 40000);
+            string prefs = Path.Combine(run.SaveDir, "playerprefs.json");
+            File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"ints\":{", "\"ints\":{\"GetNum_Cell_2048\":8,"));   // the 2048s are super cells
             string o = Play(run, true, "swipe left", "wait 3", "call EndingPopup.Close", "wait 5");
             string ending = After(o, "swipe left");
             Assert.Contains("+ shown Data_Manager/m_EndingPopUp", ending);
@@ -149,6 +151,7 @@ namespace Game.Tests
             Assert.DoesNotContain("result_popup", ending.Substring(0, ending.IndexOf("> call EndingPopup.Close")));
             Assert.Contains("+ shown Data_Manager/result_popup", o);
             Assert.Contains("~ Data_Manager/result_popup/m_Character/m_CharacterNum: 4096", o);
+            Assert.Matches(@"result_popup/m_Label_Score: 5235[26]\n", o);      // 40000 + 4096, then each tile twice its number: the 4096 is no super cell
             Assert.False(File.Exists(SaveFile(run)));
         }
 

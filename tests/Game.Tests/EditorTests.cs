@@ -75,7 +75,7 @@ namespace Game.Tests
             string output = new HostRun().Play(Editor(
                 "type resetPopup/mapSize MAP_3x3", "click resetPopup/create",
                 Numbers + "10", Cell + "1", Cell + "4", "type moveLimit_hard 9", "click saveBtn",
-                "click playBtn", "wait 5", "screen", "swipe left"));
+                "click playBtn", "wait 5", "screen", "swipe left", "call Button_Manager.Button_MainMenuStage", "wait 5", "call MainSceneScript.OnStagePlay 0"));
             Assert.Contains("~ scene New_UI", output);
             string screen = After(output, "screen");
             Assert.Equal(2, Regex.Matches(screen, @"m_BlockNumText \([^)]*\): 512").Count);
@@ -83,6 +83,7 @@ namespace Game.Tests
             string move = After(output, "swipe left");
             Assert.Matches(@"m_BlockNumText: 1024\n", move);
             Assert.Contains("~ Data_Manager/m_TopInfo_Stage/moveCount: 8", move);
+            Assert.Contains("~ Data_Manager/m_TopInfo_Stage/moveCount: 15", After(output, "call MainSceneScript.OnStagePlay")); // the list's stage 1 is the shipped one
         }
 
         [Fact]
@@ -93,8 +94,8 @@ namespace Game.Tests
             var stage1 = Saved(run);
             string type2 = ((MissionKind)Saved(run, "2.json").GetProperty("mapType").GetInt32()).ToString();
             string output = run.Play(Editor("type testRepeatCount 2", "call MapEditor.TestCurrent", "wait 5", "screen",
-                "click 취소/닫기", "type testStartStage 1", "type testEndStage 2", "call MapEditor.TestDefault", "wait 12", "screen",
-                "click 취소/닫기", "screen"));
+                "click 취소/닫기", "type testStartStage 1", "type testEndStage 3", "call MapEditor.TestDefault", "wait 12", "screen",
+                "click 이전", "screen", "click 취소/닫기", "screen"));
             string current = After(output, "screen", 0), range = After(output, "screen", 1);
             Assert.Contains("gui == 테스터(현재) 작업시작 ==", current);
             Assert.Matches(@"테스트 시작 : .*/Normal/1\.json\n1\.+(Fail|Sucess)\n2\.+(Fail|Sucess)\n", current);
@@ -103,9 +104,11 @@ namespace Game.Tests
             Assert.Matches($@"Score :     {stage1.GetProperty("clearScore")}/\d+\r\nMoveLimit : {stage1.GetProperty("moveLimitArray")[0]}/\d+", current);
 
             Assert.Contains("gui == 테스터 작업시작 ==", range);
-            Assert.Matches(@"/Normal/1\.json\n1\.+(Fail|Sucess)\n2\.+(Fail|Sucess)\n테스트 시작 : .*/Normal/2\.json\n1\.+(Fail|Sucess)\n2\.+(Fail|Sucess)\n", range);
+            Assert.Matches(@"/Normal/1\.json\n1\.+(Fail|Sucess)\n2\.+(Fail|Sucess)\n테스트 시작 : .*/Normal/2\.json\n1\.+(Fail|Sucess)\n2\.+(Fail|Sucess)\n\s*gui Result", range); // no 3.json: the range ends
             Assert.Contains("MapMissionType :     " + type2, range);
-            Assert.DoesNotContain("gui ", After(output, "screen", 2));
+            int latest = int.Parse(Regex.Match(range, @"gui (\d+)\n").Groups[1].Value);
+            Assert.Contains($"gui {latest - 1}\n", After(output, "screen", 2));      // "previous" from Auto: the one before the latest
+            Assert.DoesNotContain("gui ", After(output, "screen", 3));
         }
 
         [Fact]

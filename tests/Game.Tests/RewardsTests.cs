@@ -317,6 +317,7 @@ namespace Game.Tests
             Assert.Contains(Beat + "m_Button_Purchase_txt: $0.01", output);
             var p = Player(run);
             Assert.DoesNotContain("ALBUM_4", p.musicItem);
+            Assert.Contains("ALBUM_2", p.musicItem);                                         // saved: still owned after a restart
             Assert.Equal((320, -1), (p.coin, p.GetExtraItem("vip")));
         }
     }

@@ -94,7 +94,8 @@ namespace Game.Tests
         [Fact]
         public void TheStageTutorialStartsAfterTheMissionIntroHoldsTheBoardAndSkipClosesIt()
         {
-            string o = Play(new HostRun(), true, "call MainSceneScript.OnStagePlay 0", "wait 2", "swipe left", Skip, "swipe left");
+            string o = Play(new HostRun(), true, "call MainSceneScript.OnStagePlay 0", "wait 2", "swipe left", Skip, "swipe left",
+                "call Button_Manager.OnMissionButton", "wait 1", "call MissionStagePopup.Close", "wait 2");
             Assert.Contains("tutorial prefabName:Tutorial/Tutorial_Stage1", o);   // asked for when the mission intro closes
             Assert.Contains("+ shown Data_Manager/TutorialRoot/Tutorial_Stage1(Clone)", o);
             Assert.Contains("GoogleAnalytics: event Stage_00001 / Tutorial1", o);
@@ -102,6 +103,8 @@ namespace Game.Tests
             Assert.DoesNotContain("moveCount: 14", steps.First(s => s.StartsWith("swipe left")));
             Assert.Contains("- hidden Data_Manager/TutorialRoot/Tutorial_Stage1(Clone)", steps.First(s => s.StartsWith(Skip)));
             Assert.Contains("~ Data_Manager/m_TopInfo_Stage/moveCount: 14", steps.Last(s => s.StartsWith("swipe left")));
+            Assert.Single(Regex.Matches(steps.First(s => s.StartsWith("call Button_Manager.OnMissionButton")), "m_MissionStage_Obj/missionItemRoot/.*targetCount: X 3"));
+            Assert.Contains("- hidden Button_Manager/m_MissionStage_Obj", steps.First(s => s.StartsWith("call MissionStagePopup.Close"))); // reopened: each goal once, and it closes
         }
 
         [Fact]
