@@ -1171,7 +1171,6 @@ public class Button_Manager : MonoBehaviour, IInit
 
         if (MainSceneScript.mode == GameMode.Stage && Data_Manager.Instance.m_Game_Manager.IsTimeBombOver())
         {
-            // The same "CONTINUE_ADD_TIMEBOMB" turns that ContinueStageTimeBombAction counts up.
             Data_Manager.Instance.m_Game_Manager.ContinueAddTimeBomb(Data_Manager.Instance.gameSettingDict["CONTINUE_ADD_TIMEBOMB"]);
             StartCoroutine(ContinueStageTimeBombAction());
         }

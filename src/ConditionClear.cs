@@ -32,10 +32,7 @@ public class ConditionClear : MonoBehaviour
         get
         {
             ConditionClearData data = new ConditionClearData();
-            if (dropdown.value >= 0 && dropdown.value < dropdown.options.Count)
-            {
-                int.TryParse(dropdown.options[dropdown.value].text, out data.blockID);
-            }
+            int.TryParse(dropdown.options[dropdown.value].text, out data.blockID);
             data.count = MapEditor.TryGetInt(count.text);
             return data;
         }

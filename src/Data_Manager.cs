@@ -2034,9 +2034,8 @@ public class Data_Manager : MonoBehaviour, IInit {
 					m_GameSceneData.m_PanelList.Add(temp);
 					if (temp.m_BlockNum > 256) {
 						m_GameSceneData.m_ExistHighNum256 = true;
-					}
-					if (temp.m_BlockNum > 1024) {
-						m_GameSceneData.m_ExistHighNum1024 = true;
+					} else if (temp.m_BlockNum > 1024) {
+						m_GameSceneData.m_ExistHighNum256 = true;
 					}
 				}
 			}
@@ -2150,8 +2149,8 @@ public class Data_Manager : MonoBehaviour, IInit {
 
 	public void SetNotification( bool flag ) {
 		if ( flag )
-			PlayerPrefs.SetInt( "NOTIFICATION_STATE", 1 );
-		else PlayerPrefs.SetInt( "NOTIFICATION_STATE", 0 );
+			PlayerPrefs.SetInt( "isNotification", 1 );
+		else PlayerPrefs.SetInt( "isNotification", 0 );
 	}
 
 	#endregion

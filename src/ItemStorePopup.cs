@@ -41,8 +41,7 @@ public class ItemStorePopup : MonoBehaviour
                 Data_Manager.FBLog("BuyItem_Item" + currentType);
 
                 Data_Manager.Instance.Play_SFX(SFX.COIN_SOUND);
-                // Each purchase adds four of the item, before the coins are spent so the save made
-                // there keeps them.
+                // Each purchase adds four of the item.
                 PlayerData.instance.AddItem(currentType, 4);
                 Data_Manager.Instance.UseCoin(currentPrice);
 

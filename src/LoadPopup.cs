@@ -11,14 +11,8 @@ public class LoadPopup : MonoBehaviour
 {
     public MapEditor mapEditor;
     public Transform content;
-    public Button cancel;
 
     List<GameObject> items = new List<GameObject>();
-
-    void Awake()
-    {
-        cancel.onClick.AddListener(() => { this.gameObject.SetActive(false); });
-    }
 
     public void Open(FileInfo[] files)
     {

@@ -386,7 +386,7 @@ public class Simulator
         {
             foreach (TileData m_TileData in m_StageData.tiles)
             {
-                if (m_TileData.targetBlock > 0)
+                if (m_TileData.targetBlock > -1)
                 {
                     int tmp = (int)Mathf.Log((float)m_TileData.targetBlock, 2f) - 1;
                     targetNumber[tmp]++;
@@ -478,7 +478,7 @@ public class Simulator
                 tileCount++;
             }
 
-            if (m_TileData.targetBlock > 0 && mapMissionType == MapMissionType.Flag)
+            if (m_TileData.targetBlock > -1 && mapMissionType == MapMissionType.Flag)
             {
                 flagCount++;
             }
