@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+	public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0 }
 
 	public static class Handheld
 	{

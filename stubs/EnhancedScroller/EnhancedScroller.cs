@@ -20,8 +20,6 @@ namespace EnhancedUI.EnhancedScroller
         [NonSerialized] public int cellIndex;
         [NonSerialized] public int dataIndex;
         [NonSerialized] public bool active;
-
-        public virtual void RefreshCellView() { }
     }
 
     /// <summary>
@@ -33,7 +31,7 @@ namespace EnhancedUI.EnhancedScroller
     public class EnhancedScroller : MonoBehaviour
     {
         public enum TweenType { immediate, linear, easeInQuad, easeOutQuad, easeInOutQuad }
-        public enum ScrollDirectionEnum { Vertical, Horizontal }
+        public enum ScrollDirectionEnum { Vertical }
 
         /// <summary>View length used when the scroller's RectTransform has no size.</summary>
         public const float DefaultViewSize = 1280f;
@@ -66,8 +64,6 @@ namespace EnhancedUI.EnhancedScroller
             get { return del; }
             set { del = value; reloadPending = true; }
         }
-
-        public int NumberOfCells { get { return sizes.Count; } }
 
         public float ScrollRectSize
         {

@@ -6,7 +6,7 @@ using GoogleMobileAds.Api.Mediation;
 
 namespace GoogleMobileAds.Api
 {
-	public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight, Center }
+	public enum AdPosition { Top, Bottom }
 
 	public class AdSize
 	{

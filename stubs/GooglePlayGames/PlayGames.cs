@@ -10,7 +10,7 @@ using GooglePlayGames.BasicApi.SavedGame;
 
 namespace GooglePlayGames.BasicApi
 {
-	public enum DataSource { ReadCacheOrNetwork, ReadNetworkOnly }
+	public enum DataSource { ReadCacheOrNetwork }
 
 	public struct PlayGamesClientConfiguration
 	{
@@ -27,7 +27,7 @@ namespace GooglePlayGames.BasicApi
 
 namespace GooglePlayGames.BasicApi.SavedGame
 {
-	public enum ConflictResolutionStrategy { UseLongestPlaytime, UseOriginal, UseUnmerged, UseManual, UseLastKnownGood, UseMostRecentlySaved }
+	public enum ConflictResolutionStrategy { UseLongestPlaytime, UseOriginal, UseUnmerged }
 	public enum SavedGameRequestStatus { Success = 1, TimeoutError = -1, InternalError = -2, AuthenticationError = -3, BadInputError = -4 }
 
 	public interface ISavedGameMetadata

@@ -43,7 +43,7 @@ namespace Heyzap
 
 	public class HZBannerShowOptions
 	{
-		public const string POSITION_TOP = "top", POSITION_BOTTOM = "bottom";
+		public const string POSITION_BOTTOM = "bottom";
 		public string Position = POSITION_BOTTOM;
 	}
 

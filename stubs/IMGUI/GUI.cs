@@ -87,7 +87,6 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static GUILayoutOption Width(float width) => new GUILayoutOption();
         public static GUILayoutOption Height(float height) => new GUILayoutOption();
         public static GUILayoutOption MaxWidth(float maxWidth) => new GUILayoutOption();
         public static GUILayoutOption MaxHeight(float maxHeight) => new GUILayoutOption();

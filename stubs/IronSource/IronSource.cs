@@ -7,7 +7,6 @@ public class IronSourcePlacement
 	readonly string name, rewardName;
 	readonly int rewardAmount;
 	public IronSourcePlacement(string placementName, string rewardName, int rewardAmount) { name = placementName; this.rewardName = rewardName; this.rewardAmount = rewardAmount; }
-	public string getPlacementName() { return name; }
 	public string getRewardName() { return rewardName; }
 	public int getRewardAmount() { return rewardAmount; }
 }
@@ -20,7 +19,7 @@ public class IronSourceBannerSize
 	public override string ToString() { return description; }
 }
 
-public enum IronSourceBannerPosition { TOP = 1, BOTTOM = 2 }
+public enum IronSourceBannerPosition { BOTTOM = 2 }
 
 public class IronSourceConfig
 {

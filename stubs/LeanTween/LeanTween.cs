@@ -16,7 +16,6 @@ public class LTDescr
 
     static int lastId;
     public readonly int uniqueId = ++lastId;
-    public int id { get { return uniqueId; } }
 
     internal Kind kind;
     internal GameObject target;
@@ -34,12 +33,8 @@ public class LTDescr
 
     public LTDescr setEase(LeanTweenType type) { ease = type; return this; }
     public LTDescr setEasePunch() { ease = LeanTweenType.punch; return this; }
-    public LTDescr setDelay(float seconds) { delay = seconds; return this; }
-    public LTDescr setIgnoreTimeScale(bool ignore) { ignoreTimeScale = ignore; return this; }
     public LTDescr setLoopPingPong() { loopsLeft = -1; return this; }
-    public LTDescr setLoopPingPong(int loops) { loopsLeft = loops > 0 ? loops * 2 - 1 : -1; return this; }
     public LTDescr setOnUpdate(Action<float> action) { onUpdateFloat = action; return this; }
-    public LTDescr setOnUpdate(Action<Vector3> action) { onUpdateVector3 = action; return this; }
     public LTDescr setOnUpdate(Action<Color> action) { onUpdateColor = action; return this; }
     public LTDescr setOnComplete(Action action) { onComplete = action; return this; }
 
@@ -184,14 +179,6 @@ public class LeanTween : MonoBehaviour
     public static LTDescr value(float from, float to, float time) { return FloatValue(null, from, to, time); }
     public static LTDescr value(GameObject go, float from, float to, float time) { return FloatValue(go, from, to, time); }
 
-    public static LTDescr value(GameObject go, Vector3 from, Vector3 to, float time)
-    {
-        var d = Add(LTDescr.Kind.Value, go, time);
-        d.Set(d.from, from);
-        d.Set(d.to, to);
-        return d;
-    }
-
     public static LTDescr value(GameObject go, Color from, Color to, float time)
     {
         var d = Add(LTDescr.Kind.Value, go, time);
@@ -222,11 +209,6 @@ public class LeanTween : MonoBehaviour
     }
 
     public static LTSeq sequence(bool initSequence = true) { init(); return new LTSeq(); }
-
-    public static bool isTweening(GameObject go)
-    {
-        return tweens.Exists(d => !d.done && d.hasTarget && d.target == go);
-    }
 
     public static void cancel(GameObject go, bool callOnComplete = false)
     {

@@ -6,13 +6,6 @@ public static class LocalNotification
 {
     public class Action
     {
-        public string Identifier, Title;
-
-        public Action(string identifier, string title)
-        {
-            Identifier = identifier;
-            Title = title;
-        }
     }
 
     public static void SendNotification(int id, TimeSpan delay, string title, string message, Color32 bgColor,

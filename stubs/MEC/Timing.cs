@@ -9,9 +9,6 @@ namespace MEC
     {
         readonly int id;
         internal CoroutineHandle(int id) { this.id = id; }
-        internal int Id { get { return id; } }
-        public bool IsValid { get { return id != 0; } }
-        public bool IsRunning { get { return Timing.IsRunning(this); } }
         public bool Equals(CoroutineHandle other) { return id == other.id; }
         public override bool Equals(object obj) { return obj is CoroutineHandle && Equals((CoroutineHandle)obj); }
         public override int GetHashCode() { return id; }
@@ -76,24 +73,9 @@ namespace MEC
             return new CoroutineHandle(p.id);
         }
 
-        public static bool IsRunning(CoroutineHandle handle)
-        {
-            return procs.Exists(p => p.id == handle.Id && !p.dead);
-        }
-
         public static int KillCoroutines(string tag)
         {
             return Kill(p => p.tag == tag);
-        }
-
-        public static int KillCoroutines(CoroutineHandle handle)
-        {
-            return Kill(p => p.id == handle.Id);
-        }
-
-        public static int KillCoroutines()
-        {
-            return Kill(p => true);
         }
 
         static int Kill(Predicate<Proc> match)

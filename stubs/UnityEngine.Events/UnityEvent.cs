@@ -16,7 +16,6 @@ namespace UnityEngine.Events
         private List<Delegate> Calls => calls ??= new List<Delegate>();
 
         protected void AddCall(Delegate call) { if (call != null) Calls.Add(call); }
-        protected void RemoveCall(Delegate call) { Calls.RemoveAll(c => c.Equals(call)); }
         // Listeners added or removed while invoking take effect from the next Invoke.
         protected Delegate[] Prepare() => Calls.ToArray();
         public void RemoveAllListeners() => Calls.Clear();
@@ -26,7 +25,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddCall(call);
-        public void RemoveListener(UnityAction call) => RemoveCall(call);
         public void Invoke() { foreach (var c in Prepare()) ((UnityAction)c)(); }
     }
 
@@ -34,15 +32,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
         public void Invoke(T0 arg0) { foreach (var c in Prepare()) ((UnityAction<T0>)c)(arg0); }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
-        public void Invoke(T0 arg0, T1 arg1) { foreach (var c in Prepare()) ((UnityAction<T0, T1>)c)(arg0, arg1); }
     }
 }

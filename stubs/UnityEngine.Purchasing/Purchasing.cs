@@ -5,8 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum ProductType { Consumable, NonConsumable }
+	public enum PurchaseProcessingResult { Complete }
 	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
 	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
 
@@ -101,7 +101,6 @@ namespace UnityEngine.Purchasing
 	public class PurchaseEventArgs
 	{
 		public Product purchasedProduct { get; private set; }
-		internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
 	}
 
 	public static class UnityPurchasing
@@ -138,18 +137,6 @@ namespace UnityEngine.Purchasing
 		{
 			Debug.Log("[IAP] restore transactions: nothing to restore");
 			callback(true);
-		}
-
-		/// <summary>TEST ONLY: marks a registered product paid (it gets a receipt) and hands it to the listener's ProcessPurchase, as a store does after a payment. Nothing in the game or the host calls this.</summary>
-		public static PurchaseProcessingResult GrantForTest(string productId)
-		{
-			StoreStandIn s = UnityPurchasing.store;
-			Product p = s != null ? s.collection.WithID(productId) : null;
-			if (p == null) throw new InvalidOperationException("store not initialised or unknown product: " + productId);
-			p.transactionID = "TEST." + Guid.NewGuid().ToString("N");
-			p.receipt = "{\"Store\":\"" + GooglePlay.Name + "\",\"TransactionID\":\"" + p.transactionID + "\",\"Payload\":\"" + p.definition.storeSpecificId + "\"}";
-			Debug.Log("[IAP] test grant of " + productId + " (transaction " + p.transactionID + ")");
-			return s.listener.ProcessPurchase(new PurchaseEventArgs(p));
 		}
 	}
 }

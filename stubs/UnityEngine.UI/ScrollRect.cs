@@ -10,8 +10,6 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         [SerializeField] private RectTransform m_Content;
-        [SerializeField] private bool m_Horizontal = true;
-        [SerializeField] private bool m_Vertical = true;
         [SerializeField] private bool m_Inertia = true;
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         private Vector2 position = new Vector2(0f, 1f);
@@ -22,10 +20,7 @@ namespace UnityEngine.UI
             get { if (m_Content == null) m_Content = transform.Find("Viewport/Content") as RectTransform; return m_Content; }
             set => m_Content = value;
         }
-        public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
-        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
         public bool inertia { get => m_Inertia; set => m_Inertia = value; }
-        public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged ??= new ScrollRectEvent(); set => m_OnValueChanged = value; }
 
         // 0..1 per axis (0,1 = top left); a change fires onValueChanged.
@@ -40,10 +35,7 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(position);
             }
         }
-        public float horizontalNormalizedPosition { get => position.x; set => normalizedPosition = new Vector2(value, position.y); }
         public float verticalNormalizedPosition { get => position.y; set => normalizedPosition = new Vector2(position.x, value); }
-
-        public void StopMovement() => velocity = Vector2.zero;
     }
 
     public class LayoutElement : UIBehaviour

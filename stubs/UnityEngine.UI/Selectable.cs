@@ -47,7 +47,6 @@ namespace UnityEngine.UI
 
         // Setting a new value fires onValueChanged.
         public bool isOn { get => m_IsOn; set => Set(value, true); }
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
         private void Set(bool value, bool notify)
         {

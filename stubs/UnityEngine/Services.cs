@@ -16,11 +16,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time - levelStart;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         internal static float levelStart;
@@ -34,66 +29,29 @@ namespace UnityEngine
     public static class Debug
     {
         static string S(object o) => o == null ? "Null" : o.ToString();
-        public static bool isDebugBuild => false;
-        public static bool developerConsoleVisible { get; set; }
         public static void Log(object message) => Host.Write(S(message));
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Host.Write("Warning: " + S(message));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Host.Write("Error: " + S(message));
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => Engine.LogException(e);
-        public static void LogException(Exception e, Object context) => Engine.LogException(e);
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError("Assertion failed: " + S(message)); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0f) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0f) { }
-        public static void Break() { }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-    public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
     public static class Application
     {
         public static string persistentDataPath => Host.PersistentDataPath;
         public static string streamingAssetsPath => Host.StreamingAssetsPath;
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string temporaryCachePath => Path.GetTempPath();
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
-        public static bool isPlaying => true;
-        public static bool isFocused => true;
         public static string version { get; set; } = "1.0.0";
         public static string identifier { get; set; } = "com.game.merge";
-        public static string bundleIdentifier => identifier;
-        public static string productName { get; set; } = "Game";
-        public static string companyName { get; set; } = "Company";
-        public static string unityVersion => "2018.4.0f1";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static bool quitRequested { get; internal set; }
         public static event Action quitting;
         public static void OpenURL(string url) => Host.Write("OpenURL " + url);
         public static void Quit() { Host.Write("Application.Quit"); quitRequested = true; quitting?.Invoke(); Host.Quit(); }
-        public static void Quit(int exitCode) => Quit();
         public static void CancelQuit() => quitRequested = false;
         public static void LoadLevel(string name) => UnityEngine.SceneManagement.SceneManager.LoadScene(name);
-        public static void LoadLevel(int index) => UnityEngine.SceneManagement.SceneManager.LoadScene(index);
-        public static string loadedLevelName => Host.CurrentScene;
-        public static int loadedLevel => Host.CurrentIndex;
     }
-
-    public struct Resolution { public int width, height, refreshRate; }
 
     public static class Screen
     {
@@ -101,27 +59,13 @@ namespace UnityEngine
         public static int height { get; private set; } = 1280;
         public static float dpi => 320f;
         public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-        public static bool autorotateToPortrait { get; set; } = true;
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; }
-        public static bool autorotateToLandscapeRight { get; set; }
-        public static Rect safeArea => new Rect(0, 0, width, height);
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-        public static void SetResolution(int w, int h, bool full, int refreshRate) => SetResolution(w, h, full);
-        public static void SetResolution(int w, int h, FullScreenMode mode) => SetResolution(w, h, mode != FullScreenMode.Windowed);
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -141,23 +85,9 @@ namespace UnityEngine
         public static bool GetKey(KeyCode k) => now.Contains(k);
         public static bool GetKeyDown(KeyCode k) => now.Contains(k) && !before.Contains(k);
         public static bool GetKeyUp(KeyCode k) => !now.Contains(k) && before.Contains(k);
-        public static bool GetKey(string k) => Enum.TryParse<KeyCode>(k, true, out var c) && GetKey(c);
-        public static bool GetKeyDown(string k) => Enum.TryParse<KeyCode>(k, true, out var c) && GetKeyDown(c);
-        public static bool GetKeyUp(string k) => Enum.TryParse<KeyCode>(k, true, out var c) && GetKeyUp(c);
-        public static bool anyKey => now.Count > 0 || mouseNow;
-        public static bool anyKeyDown => now.Except(before).Any() || GetMouseButtonDown(0);
         public static int touchCount => 0;
-        public static Touch[] touches => new Touch[0];
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
         public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported => true;
-        public static Vector3 acceleration => Vector3.zero;
-        public static float GetAxis(string axis) => 0f;
-        public static float GetAxisRaw(string axis) => 0f;
-        public static bool GetButton(string b) => false;
-        public static bool GetButtonDown(string b) => false;
-        public static bool GetButtonUp(string b) => false;
     }
 
     public enum KeyCode
@@ -175,11 +105,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier => "device-0000";
-        public static string deviceModel => "Android Device";
-        public static string deviceName => "Android";
-        public static string operatingSystem => "Android OS 9";
-        public static int systemMemorySize => 4096;
-        public static string graphicsDeviceName => "None";
     }
 
     public static class PlayerPrefs
@@ -201,14 +126,10 @@ namespace UnityEngine
         }
         static void Set<T>(Dictionary<string, T> d, string key, T v) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); d[key] = v; dirty = true; }
         public static void SetInt(string key, int value) => Set(S.ints, key, value);
-        public static void SetFloat(string key, float value) => Set(S.floats, key, value);
         public static void SetString(string key, string value) => Set(S.strings, key, value ?? "");
         public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
         public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
-        public static void DeleteKey(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); dirty = true; }
-        public static void DeleteAll() { S.ints.Clear(); S.floats.Clear(); S.strings.Clear(); dirty = true; }
         public static void Save() { if (store == null) return; File.WriteAllText(FilePath, JsonConvert.SerializeObject(store, Formatting.Indented)); dirty = false; }
         internal static void Flush() { if (dirty) Save(); }
     }
@@ -282,11 +203,8 @@ namespace UnityEngine
         public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text { get { var s = System.Text.Encoding.UTF8.GetString(data); return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s; } }
-        public byte[] bytes => data;
         public override string ToString() => text;
     }
-
-    public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
 
     public static class Resources
     {
@@ -302,7 +220,6 @@ namespace UnityEngine
         static string Leaf(string path) => path.Replace('\\', '/').Split('/').Last();
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             if (string.IsNullOrEmpty(path)) return null;
@@ -326,19 +243,5 @@ namespace UnityEngine
             else { o = (Object)Activator.CreateInstance(type, true); o.name = Leaf(path); }
             return cache[(type, path)] = o;
         }
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(TextAsset));
-        public static Object[] LoadAll(string path, Type type)
-        {
-            if (type != typeof(TextAsset) && type != typeof(Object)) return new Object[0];
-            var dir = Path.Combine(Root, path);
-            if (!Directory.Exists(dir)) return new Object[0];
-            return Directory.GetFiles(dir).Where(f => exts.Contains(Path.GetExtension(f))).OrderBy(f => f, StringComparer.Ordinal)
-                .Select(f => (Object)new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
-        }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest { asset = Load(path, type) }; r.Done(); return r; }
-        public static AsyncOperation UnloadUnusedAssets() { var a = new AsyncOperation(); a.Done(); return a; }
-        public static void UnloadAsset(Object o) { }
     }
 }
