@@ -28,7 +28,7 @@ namespace GooglePlayGames.BasicApi
 namespace GooglePlayGames.BasicApi.SavedGame
 {
 	public enum ConflictResolutionStrategy { UseLongestPlaytime, UseOriginal, UseUnmerged }
-	public enum SavedGameRequestStatus { Success = 1, TimeoutError = -1, InternalError = -2, AuthenticationError = -3, BadInputError = -4 }
+	public enum SavedGameRequestStatus { Success = 1 }
 
 	public interface ISavedGameMetadata
 	{
@@ -39,15 +39,13 @@ namespace GooglePlayGames.BasicApi.SavedGame
 	public struct SavedGameMetadataUpdate
 	{
 		public string UpdatedDescription { get; private set; }
-		public TimeSpan? UpdatedPlayedTime { get; private set; }
 
 		public class Builder
 		{
 			string description;
-			TimeSpan? playedTime;
 			public Builder WithUpdatedDescription(string description) { this.description = description; return this; }
-			public Builder WithUpdatedPlayedTime(TimeSpan playedTime) { this.playedTime = playedTime; return this; }
-			public SavedGameMetadataUpdate Build() { return new SavedGameMetadataUpdate { UpdatedDescription = description, UpdatedPlayedTime = playedTime }; }
+			public Builder WithUpdatedPlayedTime(TimeSpan playedTime) { return this; } // the played time is not kept
+			public SavedGameMetadataUpdate Build() { return new SavedGameMetadataUpdate { UpdatedDescription = description }; }
 		}
 	}
 
@@ -68,7 +66,7 @@ namespace GooglePlayGames
 		readonly LocalUser user = new LocalUser("Play Games");
 		readonly SavedGameFiles savedGames;
 
-		PlayGamesPlatform(PlayGamesClientConfiguration config) { this.config = config; savedGames = new SavedGameFiles(user); }
+		PlayGamesPlatform(PlayGamesClientConfiguration config) { this.config = config; savedGames = new SavedGameFiles(); }
 
 		public static bool DebugLogEnabled { get; set; }
 		public static PlayGamesPlatform Instance { get { return instance ?? (instance = new PlayGamesPlatform(new PlayGamesClientConfiguration())); } }
@@ -107,90 +105,52 @@ namespace GooglePlayGames
 		public void ShowLeaderboardUI() { Debug.Log("[PlayGames] leaderboard UI shown"); }
 	}
 
-	/// <summary>Saved game slots as files: persistentDataPath/savedgames/NAME.bin holds the bytes, NAME.meta the description and played time.
-	/// Answers arrive on a later frame, as they do from the service.</summary>
+	/// <summary>Saved game slots as files: persistentDataPath/savedgames/NAME.bin holds a slot's bytes.
+	/// Every call succeeds; its answer arrives a network round trip later, as it does from the service.</summary>
 	class SavedGameFiles : ISavedGameClient
 	{
 		class Slot : ISavedGameMetadata
 		{
-			public string Filename, Description = "";
-			public TimeSpan TotalTimePlayed;
-			public DateTime LastModifiedTimestamp;
-			public bool IsOpen;
-			string ISavedGameMetadata.Description { get { return Description; } }
-			DateTime ISavedGameMetadata.LastModifiedTimestamp { get { return LastModifiedTimestamp; } }
-			public override string ToString() { return "saved game '" + Filename + "' (" + Description + ")"; }
+			public string Filename;
+			public string Description { get; set; }
+			public DateTime LastModifiedTimestamp { get; set; }
+			public override string ToString() { return "saved game '" + Filename + "'"; }
 		}
 
-		readonly LocalUser user;
-		public SavedGameFiles(LocalUser user) { this.user = user; }
-
-		static string PathOf(string name, string ext) { return Path.Combine(Application.persistentDataPath, "savedgames", name + ext); }
+		static string PathOf(string name) { return Path.Combine(Application.persistentDataPath, "savedgames", name + ".bin"); }
 
 		public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
 		{
-			SavedGameRequestStatus status = Check(filename != null && filename.Length > 0 && filename.IndexOfAny(Path.GetInvalidFileNameChars()) < 0);
-			Slot slot = null;
-			if (status == SavedGameRequestStatus.Success)
-			{
-				slot = new Slot { Filename = filename, IsOpen = true };
-				string meta = PathOf(filename, ".meta"), bin = PathOf(filename, ".bin");
-				if (File.Exists(meta))
-				{
-					string[] lines = File.ReadAllLines(meta);
-					slot.Description = lines.Length > 0 ? lines[0] : "";
-					long ticks; if (lines.Length > 1 && long.TryParse(lines[1], out ticks)) slot.TotalTimePlayed = new TimeSpan(ticks);
-				}
-				if (File.Exists(bin)) slot.LastModifiedTimestamp = File.GetLastWriteTime(bin);
-			}
-			Debug.Log("[PlayGames] open saved game '" + filename + "': " + status);
-			Later(() => callback(status, slot));
+			Slot slot = new Slot { Filename = filename };
+			Debug.Log("[PlayGames] open saved game '" + filename + "': Success");
+			Later(() => callback(SavedGameRequestStatus.Success, slot));
 		}
 
 		public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate update, byte[] data, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
 		{
-			Slot slot = metadata as Slot;
-			SavedGameRequestStatus status = Check(slot != null && slot.IsOpen && data != null);
-			Slot written = null;
-			if (status == SavedGameRequestStatus.Success)
-			{
-				slot.IsOpen = false;
-				written = new Slot { Filename = slot.Filename, Description = update.UpdatedDescription ?? slot.Description,
-					TotalTimePlayed = update.UpdatedPlayedTime ?? slot.TotalTimePlayed };
-				string bin = PathOf(slot.Filename, ".bin");
-				Directory.CreateDirectory(Path.GetDirectoryName(bin));
-				File.WriteAllBytes(bin, data);
-				File.WriteAllLines(PathOf(slot.Filename, ".meta"), new[] { written.Description.Replace('\n', ' '), written.TotalTimePlayed.Ticks.ToString() });
-				written.LastModifiedTimestamp = File.GetLastWriteTime(bin);
-			}
-			Debug.Log("[PlayGames] commit " + (data == null ? 0 : data.Length) + " bytes to saved game '" + (slot != null ? slot.Filename : "?") + "': " + status);
-			Later(() => callback(status, written));
+			Slot slot = (Slot)metadata;
+			string file = PathOf(slot.Filename);
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			File.WriteAllBytes(file, data);
+			Slot written = new Slot { Filename = slot.Filename, Description = update.UpdatedDescription, LastModifiedTimestamp = File.GetLastWriteTime(file) };
+			Debug.Log("[PlayGames] commit " + data.Length + " bytes to saved game '" + slot.Filename + "': Success");
+			Later(() => callback(SavedGameRequestStatus.Success, written));
 		}
 
 		public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
 		{
-			Slot slot = metadata as Slot;
-			SavedGameRequestStatus status = Check(slot != null && slot.IsOpen);
-			byte[] data = null;
-			if (status == SavedGameRequestStatus.Success)
-			{
-				string bin = PathOf(slot.Filename, ".bin");
-				data = File.Exists(bin) ? File.ReadAllBytes(bin) : new byte[0];
-			}
-			Debug.Log("[PlayGames] read " + (data == null ? 0 : data.Length) + " bytes from saved game '" + (slot != null ? slot.Filename : "?") + "': " + status);
-			Later(() => completedCallback(status, data));
-		}
-
-		SavedGameRequestStatus Check(bool inputOk)
-		{
-			if (!user.authenticated) return SavedGameRequestStatus.AuthenticationError;
-			return inputOk ? SavedGameRequestStatus.Success : SavedGameRequestStatus.BadInputError;
+			Slot slot = (Slot)metadata;
+			string file = PathOf(slot.Filename);
+			byte[] data = File.Exists(file) ? File.ReadAllBytes(file) : new byte[0];
+			Debug.Log("[PlayGames] read " + data.Length + " bytes from saved game '" + slot.Filename + "': Success");
+			Later(() => completedCallback(SavedGameRequestStatus.Success, data));
 		}
 
 		static void Later(Action a) { PlayGamesCallbacks.Queue(a); }
 	}
 
-	/// <summary>Hidden object that hands service answers to the game on the next frame.</summary>
+	/// <summary>Hidden object that hands service answers to the game a round trip later. The delay matters: the game closes its
+	/// yes/no popup while a cloud load is on its way, and an answer on the next frame would reopen that popup with the result before the close ends, which then hides it.</summary>
 	class PlayGamesCallbacks : MonoBehaviour
 	{
 		static PlayGamesCallbacks runner;
