@@ -48,6 +48,7 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
     }
+    public class MeshRenderer : Renderer { }
 
     public struct SortingLayer
     {
