@@ -11,6 +11,7 @@ public class Mission_Manager : MonoBehaviour{
     private MissionDataFileList MissionDataList;
 
     private string DataPath;
+    private static readonly object saveLock = new object();
 
     public GameObject m_MissionChest;
     public bool isRewardAllClear = false;
@@ -25,12 +26,12 @@ public class Mission_Manager : MonoBehaviour{
     void Start ()
     {
         DateTime today = DateTime.Today;
-        // The fallback date is yesterday, so on the first run with no saved date the today >
-        // loadDate branch always runs and a new set is created.
+        // The first run has no saved date and creates a new set; a later day selects an unused
+        // set.
         DateTime loadDate = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("Mission_Date",today.AddDays(-1).ToBinary().ToString())));
 
         //First Time
-        if (today > loadDate)
+        if (!PlayerPrefs.HasKey("Mission_Date"))
         {
             PlayerPrefs.SetString("Mission_Date", today.ToBinary().ToString());
             CreateNewDailyMission();
@@ -161,10 +162,14 @@ public class Mission_Manager : MonoBehaviour{
         // persistentDataPath is read here, before the work leaves the main thread.
         DataPath = Application.persistentDataPath;
 
-        // The background task serializes m_CurrentMission and the flags as they are when it runs,
-        // not as they were when it was queued.
+        // The list and the flags are copied here, so the background task writes them as they were
+        // when it was queued, and one save at a time writes the file.
+        List<MissionDataFile> missions = new List<MissionDataFile>(m_CurrentMission);
+        bool rewardAllClear = isRewardAllClear;
+        int clearMissionCount = ClearMissionCount;
         Loom.RunAsync(() => 
         {
+            lock (saveLock)
             try
             {
                 if (DataPath == string.Empty || DataPath == null)
@@ -178,20 +183,20 @@ public class Mission_Manager : MonoBehaviour{
 
                 System.Xml.Serialization.XmlSerializer xmlSerializer = new System.Xml.Serialization.XmlSerializer (typeof(MissionDataFileList)); 
 
-                MissionDataList = new MissionDataFileList();
+                MissionDataFileList MissionDataList = new MissionDataFileList();
                 MissionDataList.m_MissionData_List = new List<MissionDataFile>();
 
-                MissionDataList.rewardAllClear = isRewardAllClear;
+                MissionDataList.rewardAllClear = rewardAllClear;
 
                 {
-                    int arrayLength = m_CurrentMission.Count;
+                    int arrayLength = missions.Count;
                     for (int Count = 0; Count < arrayLength; Count++)
                     {
-                        MissionDataList.m_MissionData_List.Add(m_CurrentMission[Count]);
+                        MissionDataList.m_MissionData_List.Add(missions[Count]);
                     }
                 }
 
-                MissionDataList.ClearMissionCount = ClearMissionCount;
+                MissionDataList.ClearMissionCount = clearMissionCount;
 
                 // FileMode.Create truncates any existing file. An exception during writing is
                 // swallowed and nothing is reported.
@@ -242,8 +247,7 @@ public class Mission_Manager : MonoBehaviour{
             SaveToFile();
         }
        
-        // After the catch, MissionDataList can still hold the list written by the save just
-        // queued, or it can stay null, in which case nothing below runs.
+        // After the catch, MissionDataList stays null, and nothing below runs.
         if (MissionDataList != null)
         {
 			if (MissionDataList.m_MissionData_List.Count != 0)

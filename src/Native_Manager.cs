@@ -303,22 +303,22 @@ public class Native_Manager : MonoBehaviour
                 id = "YOUR_ACHIEVEMENT_ID_SUPERCELL_64";
                 break;
             case ACHIEVEMENT.SuperCell_128:
-                id = "YOUR_ACHIEVEMENT_ID_128";
+                id = "YOUR_ACHIEVEMENT_ID_SUPERCELL_128";
                 break;
             case ACHIEVEMENT.SuperCell_256:   
-                id = "YOUR_ACHIEVEMENT_ID_256";
+                id = "YOUR_ACHIEVEMENT_ID_SUPERCELL_256";
                 break;
             case ACHIEVEMENT.SuperCell_512:   
-                id = "YOUR_ACHIEVEMENT_ID_512";
+                id = "YOUR_ACHIEVEMENT_ID_SUPERCELL_512";
                 break;
             case ACHIEVEMENT.SuperCell_1024:
-                id = "YOUR_ACHIEVEMENT_ID_1024";
+                id = "YOUR_ACHIEVEMENT_ID_SUPERCELL_1024";
                 break;
             case ACHIEVEMENT.SuperCell_2048:
-                id = "YOUR_ACHIEVEMENT_ID_2048";
+                id = "YOUR_ACHIEVEMENT_ID_SUPERCELL_2048";
                 break;
             case ACHIEVEMENT.SuperCell_4096:
-                id = "YOUR_ACHIEVEMENT_ID_4096";
+                id = "YOUR_ACHIEVEMENT_ID_SUPERCELL_4096";
                 break;
         }
 
@@ -398,8 +398,8 @@ public class Native_Manager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shared callback for both opens. If the open fails, it only logs a warning, and neither
-	/// OnSaveWorkSuccess nor OnSaveWorkFail is raised.
+	/// Shared callback for both opens. If the open fails, it logs a warning and raises
+	/// OnSaveWorkFail.
 	/// </summary>
 	public void SavedGameOpened(SavedGameRequestStatus status, ISavedGameMetadata game) {
 		// handle results
@@ -426,6 +426,10 @@ public class Native_Manager : MonoBehaviour
             }
         } else {
             Debug.LogWarning("Error opening game: " + status);
+
+            if(OnSaveWorkFail!=null){
+                OnSaveWorkFail();
+            }
         }
 	}
 	

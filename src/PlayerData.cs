@@ -329,7 +329,7 @@ public class PlayerData
 
 			// FileMode.Create truncates the existing file before writing, so a failed Serialize
 			// can leave it incomplete.
-			FileStream fileStream = new FileStream (path, FileMode.Create);
+			using FileStream fileStream = new FileStream (path, FileMode.Create);
 			bf.Serialize (fileStream, this);
 			fileStream.Close ();
 		} catch (Exception e) {
@@ -351,7 +351,7 @@ public class PlayerData
 		string path = destination + "/gb.bin";
 		PlayerData data = null;
 		try {
-			FileStream fileStream = new FileStream(path, FileMode.Open);
+			using FileStream fileStream = new FileStream(path, FileMode.Open);
 			BinaryFormatter bf = new BinaryFormatter ();
 			// The binder restricts which types the stream may create.
 			bf.Binder = new SaveDataBinder ();

@@ -26,6 +26,7 @@ public class SoundTimer : MonoBehaviour
 	{
 		timer.Reset();
 		timer.Start();
+		StopCoroutine("TimerOn");
 		StartCoroutine("TimerOn");
 	}
 

@@ -30,6 +30,7 @@ public class SplashImageScript : MonoBehaviour {
 					Application.LoadLevel ("New_UI");
 				}else{
 					NextStep();
+					yield break;
 				}
 			}
 			yield return new WaitForEndOfFrame();
