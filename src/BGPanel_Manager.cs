@@ -82,7 +82,7 @@ public class BGPanel_Manager : MonoBehaviour, IInit
          // Spacing is scaled only after the start points are set, because those already apply the
          // scale themselves.
          spaceX *= Mathf.Clamp01(4f / sizeX) * PanelScale2;
-         spaceY *= Mathf.Clamp01(4f / sizeY) * PanelScale2;
+         spaceY *= Mathf.Clamp01(4f / sizeX) * PanelScale2;
 
         StageData _data = Data_Manager.Instance.m_StageData;
     
@@ -106,7 +106,7 @@ public class BGPanel_Manager : MonoBehaviour, IInit
                     if((sizeX-1) > x)
                     {
                         // The wall right of cell (0,0) on a 4 by 4 grid is (3*2*7)+1 = 43.
-                        int brickIndex = ((sizeX - 1 - y) * 2 * xLength) + ((x * 2) + 1);
+                        int brickIndex = ((sizeY - 1 - y) * 2 * xLength) + ((x * 2) + 1);
                         
                         if(_data.bricks[brickIndex])
                         {
@@ -117,10 +117,10 @@ public class BGPanel_Manager : MonoBehaviour, IInit
                         }
                        
                     }
-                    if ((sizeX - 1) > y)
+                    if ((sizeY - 1) > y)
                     {
                         // The wall for cell (0,0) on a 4 by 4 grid is ((2*2)+1)*7 + 0 = 35.
-                        int brickIndex = (((sizeX-1 - (y + 1)) * 2 + 1) * xLength) + (x * 2);
+                        int brickIndex = (((sizeY-1 - (y + 1)) * 2 + 1) * xLength) + (x * 2);
                         
                         if (_data.bricks[brickIndex])
                         {
