@@ -272,11 +272,11 @@ public class Simulator
 
         if (MainSceneScript.isTypeNormal)
         {
-            tx = Resources.Load<TextAsset>("stage/Normal/" + (MainSceneScript.stageNum + 1));
+            tx = Resources.Load<TextAsset>("stage/Normal/" + stage);
         }
         else
         {
-            tx = Resources.Load<TextAsset>("stage/Normal_B/" + (MainSceneScript.stageNum + 1));
+            tx = Resources.Load<TextAsset>("stage/Normal_B/" + stage);
         }
 
         // A map played from the map editor is read from its file.
@@ -2074,8 +2074,8 @@ public class Simulator
             if (grid[i] == null)
             {
                 // Empty spots are kept as None placeholders so shuffling permutes positions over
-                // both tiles and gaps. i % mapSizeY assumes a square map.
-                list.Add(new SimCell(BlockType.None, new IntVector(i % mapSizeY, i / mapSizeY)));
+                // both tiles and gaps. The index is decoded as GetArray lays it out.
+                list.Add(new SimCell(BlockType.None, new IntVector(i % mapSizeX, i / mapSizeX)));
             }
             else
             {
