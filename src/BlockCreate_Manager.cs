@@ -300,10 +300,9 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
                 {
                     {
                         Vector3 pos = m_BGPanel_Manager.m_BG_List[i, j].transform.position;
-                        // Unlike the other spawn sites, this offset is not clamped. Boards shorter
-                        // than 4 rows get an offset larger than 0.15 here, while yOffset just
-                        // below is clamped, so the two agree only when mapSizeY >= 4.
-                        pos = new Vector3(pos.x, pos.y + 0.15f * (4f / mapSizeY), pos.z);
+                        // Clamped like the other spawn sites, so the offset agrees with yOffset just
+                        // below on every board height.
+                        pos = new Vector3(pos.x, pos.y + 0.15f * Mathf.Clamp01(4f / mapSizeY), pos.z);
                         GameObject go1 = ObjectPooler.Get(OBJECTPOOL.CHARACTER).Spawn(
                              m_Root.InverseTransformPoint(pos), Quaternion.identity, m_Root);
 
@@ -373,24 +372,28 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
                 {
                     continue;
                 }
-                // Empty cells are encoded as i + j * mapSizeY. On a 4x4 board, cell (i=1, j=2)
+                // Empty cells are encoded as i + j * mapSizeX. On a 4x4 board, cell (i=1, j=2)
                 // becomes 1 + 2*4 = 9. Decoding gives 9 % 4 = 1 and 9 / 4 = 2, so the pair comes
                 // back as (row 2, column 1) and is used swapped below.
-                emptySpcaePosList[emptyCount] = i + j * mapSizeY;   // 빈 공간 좌표 저장
+                emptySpcaePosList[emptyCount] = i + j * mapSizeX;   // 빈 공간 좌표 저장
                 emptyCount++;
             }
         }
 
 
-        // If there are no empty cells, emptyCount is 0 and Random.Range(0, 0) returns 0. The slot
-        // read then holds a stale index left over from an earlier scan, so callers are expected to
-        // create a tile only when space remains.
+        // With no empty cell left (a creation limit above 1 can fill the board) no tile is made,
+        // since the first slot would hold a stale index left over from an earlier scan.
+        if (emptyCount == 0)
+        {
+            isCreateEnd = true;
+            return;
+        }
         int selPosition = emptySpcaePosList[Random.Range(0, emptyCount)];           // 랜덤한 공간을 찾아
         // The remainder recovers i and the quotient recovers j, so newPanelPosY is the first array
         // index. The names are swapped relative to their meaning, but every use below (m_BG_List,
         // SetPos, SetPanel_Array) passes them in the same order, so they stay consistent.
-        int newPanelPosY = selPosition % mapSizeY;
-        int newPanelPosX = selPosition / mapSizeY;
+        int newPanelPosY = selPosition % mapSizeX;
+        int newPanelPosX = selPosition / mapSizeX;
         Vector3 pos = m_BGPanel_Manager.m_BG_List[newPanelPosY, newPanelPosX].transform.position;           // 빈공간의 Position을 잡아
         pos = new Vector3(pos.x, pos.y + 0.15f * Mathf.Clamp01(4f / mapSizeY), pos.z);
 
@@ -638,7 +641,7 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
                     }
 
                 } else {
-                    emptySpcaePosList[emptyCount] = i + j * mapSizeY;
+                    emptySpcaePosList[emptyCount] = i + j * mapSizeX;
                     emptyCount++;
                 }
             }
@@ -683,8 +686,9 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
 
     public void MovePanel(DRAG_DIRECTION drag_Direction)
     {
-        // At or past the stage move limit, swipes are ignored before any state changes.
-        if (MainSceneScript.mode == GameMode.Stage && (Data_Manager.Instance.m_StageData.moveLimitArray[Data_Manager.Instance.stageLevel] - Data_Manager.Instance.m_dragCount <= 0)) {
+        // At or past the stage move limit, swipes are ignored before any state changes. A limit of
+        // 0 means no limit, as in the move-over check.
+        if (MainSceneScript.mode == GameMode.Stage && Data_Manager.Instance.m_StageData.moveLimitArray[Data_Manager.Instance.stageLevel] > 0 && (Data_Manager.Instance.m_StageData.moveLimitArray[Data_Manager.Instance.stageLevel] - Data_Manager.Instance.m_dragCount <= 0)) {
             return;
         }
 
