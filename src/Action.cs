@@ -219,11 +219,12 @@ public class ActionSet
             case ActionType.CLEAR_BASICMISSION:
                 if (intValue > -1)
                 {
-                    // The lambda keeps this pooled instance, not copies of its fields. If the item
-                    // is despawned and reused before OnMergeComplete fires, the effect reads the
-                    // new position and blockNum.
+                    // The lambda keeps copies of the fields, because this pooled instance can be
+                    // despawned and reused before OnMergeComplete fires.
+                    IntVector clearPosition = position;
+                    int clearBlockNum = blockNum;
                     OnMergeComplete.AddListener(() => {
-                        Data_Manager.Instance.m_Game_Manager.MissionClearEffect(position.x, position.y, blockNum);
+                        Data_Manager.Instance.m_Game_Manager.MissionClearEffect(clearPosition.x, clearPosition.y, clearBlockNum);
                     });
                 }
                 break;
