@@ -289,10 +289,10 @@ public class Touch_Manager : MonoBehaviour
 	/// <returns></returns>
     public bool CheckScreenRect()
     {
-        // Always tests the mouse position, including for touch input.
+        // A touch tests the first finger's position; otherwise the mouse position is tested.
         return RectTransformUtility.RectangleContainsScreenPoint(
             Data_Manager.Instance.m_BGPanel_Manager.m_BoardCenter,
-            Input.mousePosition,
+            Input.touchCount > 0 ? Input.GetTouch(0).position : (Vector2)Input.mousePosition,
             MainSceneScript.Instance.camUI
         );
     }
