@@ -355,14 +355,6 @@ public class RandomBoxPopup : MonoBehaviour
         isRewardStart = true;
 
         Data_Manager.Instance.Play_SFX(SFX.REWARDCLICK);
-        if (MainSceneScript.mode == GameMode.Classic)
-        {
-            Data_Manager.Instance.m_TopInfo_Classic.ItemCountUpdateAll();
-        }
-        else
-        {
-            Data_Manager.Instance.m_TopInfo_Stage.ItemCountUpdateAll();
-        }
         ClosePopup();
 
         // Each collection spends one STAR_INTERVAL of stars, matching the rounded total shown in
@@ -382,6 +374,14 @@ public class RandomBoxPopup : MonoBehaviour
         randomBoxItem[0].RewardComplete();
         randomBoxItem[1].RewardComplete();
         randomBoxItem[2].RewardComplete();
+        if (MainSceneScript.mode == GameMode.Classic)
+        {
+            Data_Manager.Instance.m_TopInfo_Classic.ItemCountUpdateAll();
+        }
+        else
+        {
+            Data_Manager.Instance.m_TopInfo_Stage.ItemCountUpdateAll();
+        }
 
         int goldSum = randomBoxItem[0].lastRewardGold + randomBoxItem[1].lastRewardGold + randomBoxItem[2].lastRewardGold;
         if(goldSum > 0)

@@ -185,6 +185,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnItemPrizeCollectedAfterAStageClearShowsInTheStageItemCount()
+        {
+            var run = Player();
+            Player(run, p => p.totalStar = 40);
+            var box = new[] { "call ResultStagePopup.OpenRandomBox", "wait 1", "call RandomBoxPopup.ShowFreeGift", "wait 1", "call RandomBoxGetPopup.Close", "wait 1",
+                "call RandomBoxPopup.ShowAdGift", "wait 1", "call RandomBoxGetPopup.Close", "wait 1", "call RandomBoxPopup.Close", "wait 1" };
+            string output = run.Play(Cmd(Start, "call MainSceneScript.OnStagePlay 0", "wait 4", "key escape", "wait 2",
+                Enumerable.Repeat(new[] { "swipe left", "swipe down" }, 7).SelectMany(x => x).ToArray(), "wait 8", box, box));
+            string second = output.Split("> call ResultStagePopup.OpenRandomBox")[2];
+            Assert.Contains("randomboxGetPopup/itemName: Extra Moves", second);
+            Assert.Contains("~ Data_Manager/m_TopInfo_Stage/m_Item_AddMoveTxt: 4", second.Split("> call RandomBoxPopup.Close")[1]);
+        }
+
+        [Fact]
         public void BoxDrawsLeaveOutMusicWhosePiecesAreComplete()
         {
             var run = Player();
