@@ -126,6 +126,7 @@ public class RandomBoxPopup : MonoBehaviour
         // one.
         if (typeClear[1]) return;
         typeClear[1] = true;
+        randomBoxItem[1].forceSkip = false;
         touches[1].SetActive(false);
         btnGetAll.SetActive(false);
         Data_Manager.Instance.videoState = VIDEO_STATE.CONTINUE;
