@@ -1674,7 +1674,7 @@ public class Button_Manager : MonoBehaviour, IInit
                 Data_Manager.Instance.HideLoadingIndicator();
 
                 // The reload runs only after the player confirms the popup. The parse below
-                // happens first, and a parse failure is only logged, so the scene still reloads.
+                // happens first; a parse failure shows the failure message instead, with no reload.
                 m_BasicPopup.OnAccept = () =>
                 {
                     // Clearing the instance makes the reloaded scene read the data that was just
@@ -1691,6 +1691,8 @@ public class Button_Manager : MonoBehaviour, IInit
                 catch (Exception)
                 {
                     Debug.Log("Load Fail");
+                    m_BasicPopup.OnAccept = null;
+                    m_BasicPopup.Open(LeanLocalization.GetTranslation("NET_01").Text, BasicPopupType.OK);
                 }
             };
             Native_Manager.Instance.LoadFromCloud();

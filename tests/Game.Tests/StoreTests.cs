@@ -175,6 +175,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CloudLoadOfUnreadableDataSaysSoAndKeepsTheLocalData()
+        {
+            var run = new HostRun();
+            Directory.CreateDirectory(Path.Combine(run.SaveDir, "savedgames"));
+            File.WriteAllText(Path.Combine(run.SaveDir, "savedgames", "savegame.bin"), "not json");
+            string o = run.Play(From("call Button_Manager.Button_GoogleLoad", "click btnYes", "wait 1", "click btnAccept", "wait 1"));
+            Assert.Contains("~ Button_Manager/m_BasicPopup/msgbox: Please check your network connection.", After(o, "click btnYes"));
+            Assert.DoesNotContain("Your saved game was loaded.", o);
+            Assert.Contains("- hidden Button_Manager/m_BasicPopup", After(o, "click btnAccept"));
+            Assert.DoesNotContain("+ shown Data_Manager\n", After(o, "click btnAccept"));   // no reload
+        }
+
+        [Fact]
         public void DebugButtonsClearAndResetStagesAddCoinsAndSetBlocks()
         {
             var run = new HostRun();
