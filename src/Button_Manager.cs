@@ -657,13 +657,14 @@ public class Button_Manager : MonoBehaviour, IInit
                 Data_Manager.Instance.cannotMove = false;
             });
 
-            // Works only on cells with a floor above 0. Unlike do_item_hammer, this path takes the
-            // item even during a tutorial and records the use in the stage score.
+            // Works only on cells with a floor above 0. As in do_item_hammer, no item is taken
+            // during a tutorial; this path also records the use in the stage score.
             if (block.floor > 0)
             {
                 Data_Manager.Instance.m_Game_Manager.ItemBombFloor(block.x, block.y);
                 Data_Manager.Instance.Play_SFX(SFX.COIN_SOUND);
-                PlayerData.instance.UseItem(4);
+                if (UITutorial.currentTutorial == null)
+                    PlayerData.instance.UseItem(4);
                 if (MainSceneScript.mode == GameMode.Classic)
                     Data_Manager.Instance.m_TopInfo_Classic.ItemCountUpdate(4);
                 else
