@@ -2034,8 +2034,9 @@ public class Data_Manager : MonoBehaviour, IInit {
 					m_GameSceneData.m_PanelList.Add(temp);
 					if (temp.m_BlockNum > 256) {
 						m_GameSceneData.m_ExistHighNum256 = true;
-					} else if (temp.m_BlockNum > 1024) {
-						m_GameSceneData.m_ExistHighNum256 = true;
+					}
+					if (temp.m_BlockNum > 1024) {
+						m_GameSceneData.m_ExistHighNum1024 = true;
 					}
 				}
 			}
