@@ -848,7 +848,7 @@ public class Data_Manager : MonoBehaviour, IInit {
 		// Time of this session plus the seconds restored from the save.
 		float timeSum = Instance.timer.ElapsedMilliseconds * 0.001f + Instance.m_CurrentSecond;
 		hours = ((int)(timeSum / 3600));
-		min = ((int)(timeSum / 60));
+		min = ((int)(timeSum % 3600 / 60));
 		sec = (int)timeSum - ((int)(hours * 3600) + (int)(min * 60));
 		// From 25 hours on, the display is clamped to 24:59:59:99.
 		if (hours >= 25) {
