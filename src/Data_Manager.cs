@@ -750,10 +750,10 @@ public class Data_Manager : MonoBehaviour, IInit {
 			glowCoin.text = m_Coin + string.Empty;
 			if (count >= 50) {
 				m_CoinGlow.SetActive(false);
-				isSyncCoin = false;
 			}
 			yield return new WaitForSeconds(0.1f);
 		}
+		isSyncCoin = false;
 	}
 	#endregion
 
