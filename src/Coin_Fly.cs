@@ -21,11 +21,11 @@ public class Coin_Fly : MonoBehaviour {
 	}
 	public void SetType(int rewardIdx){
 		mainImage.sprite = rewardType[rewardIdx];
-		// Reward types 6 and 7 get a 120x120 size, but SetNativeSize on the next line resets it to
-		// the sprite's size.
+		// Reward types 6 and 7 get a 120x120 size; the others take the sprite's size.
 		if(rewardIdx == 6 || rewardIdx == 7)
 			mainImage.rectTransform.sizeDelta = new Vector2(120, 120);
-		mainImage.SetNativeSize();
+		else
+			mainImage.SetNativeSize();
 	}
 
 	public void SetDes(Vector3 DesPos, int getCoin, bool coinUpdate = true){
