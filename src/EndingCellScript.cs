@@ -38,10 +38,9 @@ public class EndingCellScript : MonoBehaviour
         float scale = 0.01f;
 
         yield return new WaitForSeconds(1f);
-        // The loop ends once either axis comes within 0.015 of zero, not both, because the test
-        // uses &&.
+        // The loop ends once both axes are within 0.015 of zero.
         while (Mathf.Abs(m_Cell.transform.position.x) > 0.015f
-            && Mathf.Abs(m_Cell.transform.position.y) > 0.015f)
+            || Mathf.Abs(m_Cell.transform.position.y) > 0.015f)
         {
             // Each frame moves 2% of the remaining distance toward the origin, so the motion slows
             // as it closes in.
