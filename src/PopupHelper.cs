@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -22,8 +23,7 @@ public class PopupHelper : MonoBehaviour
     {
         forceRemoved = false;
 
-        // Pop in OnDisable assumes popups close in reverse order of opening; closing out of order
-        // pops a different entry.
+        // OnDisable takes out this entry, so a popup closed out of order leaves the others in place.
         popupStack.Push(this);
 
         ++openPopupCount;
@@ -39,7 +39,7 @@ public class PopupHelper : MonoBehaviour
         if (forceRemoved)
             return;
 
-        popupStack.Pop();
+        popupStack = new Stack<PopupHelper>(popupStack.Where(p => p != this).Reverse());
 
         --openPopupCount;
         // The count is clamped at zero so extra disables cannot drive it negative.

@@ -150,7 +150,7 @@ namespace Game.Tests
             string output = run.Play(Start, "screen", "call RandomBoxInfo.RewardOpen", "wait 1",
                 "call RandomBoxPopup.ShowFreeGift", "wait 1", "screen", "call RandomBoxGetPopup.Close", "wait 1",
                 "call RandomBoxPopup.ShowAdGift", "wait 1", "call RandomBoxGetPopup.Close", "wait 1",
-                "call RandomBoxPopup.ShowVipGift", "wait 1", "call RandomBoxVipPopup.Close", "wait 1", "call RandomBoxPopup.Close", "wait 1");
+                "call RandomBoxPopup.ShowVipGift", "wait 1", "call RandomBoxVipPopup.Close", "wait 1", "call RandomBoxPopup.Close", "wait 1", "key escape", "wait 1");
             Assert.Contains("Data_Manager/tempRandomboxInfo/starCount (0,0): 45/20", output);
             Assert.Contains("Data_Manager/tempRandomboxInfo/boxCount (0,0): 2", output);
             Assert.Contains("+ shown " + Box, output);
@@ -159,6 +159,7 @@ namespace Game.Tests
             Assert.Contains("+ shown " + Box + "/randomboxVipPopup", output);
             Assert.Contains("+ shown Data_Manager/m_StorePopup", output);
             Assert.Contains("- hidden " + Box, output);
+            Assert.Contains("- hidden Data_Manager/m_StorePopup", output.Split("> key escape")[1]);   // the store, still open over the closed box
             Assert.Contains("~ Data_Manager/tempRandomboxInfo/starCount: 25/20", output);
             var after = Player(run);
             Assert.Equal(20, after.usedStar);
