@@ -49,10 +49,13 @@ public class PopupClose : MonoBehaviour
     }
 
     /// <summary>
-    /// Skips the animation-state check, so it can restart a close that is already running.
+    /// Skips the animation-state check; a close that is already running is left to finish.
     /// </summary>
     public void CloseForce()
     {
+        if (startClose)
+            return;
+
 		Data_Manager.Instance.Play_SFX(SFX.BUTTON_SOUND);
 
 		animator.SetTrigger("close");
@@ -62,10 +65,12 @@ public class PopupClose : MonoBehaviour
     public void CloseNoSet() {
         noSet = true;
         Close();
+        noSet = false;
     }
 
     IEnumerator CloseTransition()
 	{
+        bool setState = !noSet;
         startClose = true;
 		yield return 0;
 		yield return 0;
@@ -77,10 +82,11 @@ public class PopupClose : MonoBehaviour
 		yield return 0;
 
         root.SetActive(false);
+        startClose = false;
 
         // The checks run in order, so the last popup found wins; the settings popup takes priority
         // over the others.
-        if(!noSet) {
+        if(setState) {
             if (Data_Manager.Instance.state == MENU_STATE.STATS_DESC) {
                 Data_Manager.Instance.state = MENU_STATE.STATS;
                 yield break;
@@ -117,7 +123,5 @@ public class PopupClose : MonoBehaviour
                 }
             }
         }
-
-        startClose = false;
     }
 }

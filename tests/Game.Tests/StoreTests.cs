@@ -31,7 +31,9 @@ namespace Game.Tests
         {
             var run = new HostRun();
             string o = run.Play(From("call Button_Manager.Button_Store", "call StorePopup.Purchase2500", "wait 1",
-                "call StorePopup.RemoveAds", "wait 1", "call Button_Manager.Button_Restore", "key escape", "call InApp_Manager.PurchaseItem gold_2500", "wait 1"));
+                "call StorePopup.RemoveAds", "wait 1", "call Button_Manager.Button_Restore", "key escape", "call InApp_Manager.PurchaseItem gold_2500", "wait 1",
+                "call Button_Manager.Button_Store", "wait 1", "call PopupClose.CloseNoSet", "wait 1", "call Button_Manager.PopupClose m_Store_Obj",
+                "call Button_Manager.Button_Store", "wait 1", "call PopupClose.Close", "wait 1", "call Button_Manager.Button_Store", "wait 1"));
             int coins = Coins(o.Substring(0, o.IndexOf("> call Button_Manager.Button_Store")));
             Assert.Contains("+ shown Button_Manager/m_Store_Obj", o);
             Assert.Contains("OnPurchaseFailed: FAIL. Product: 'gold_2500', PurchaseFailureReason: PaymentDeclined", o);
@@ -42,6 +44,7 @@ namespace Game.Tests
             Assert.Contains("! no public method InApp_Manager.PurchaseItem", o);                   // no scene button reaches the store's grant
             Assert.Equal(coins, Coins(o));
             Assert.DoesNotContain("RemoveAds", File.ReadAllText(Path.Combine(run.SaveDir, "playerprefs.json")));
+            Assert.Contains("+ shown Button_Manager/m_Store_Obj", o.Split("> call Button_Manager.Button_Store").Last()); // a plain close after a no-set close frees the menu again
         }
 
         [Fact]
