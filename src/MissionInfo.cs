@@ -27,6 +27,8 @@ public class MissionInfo : MonoBehaviour
 
     private void OnEnable()
     {
+        foreach (Transform item in missionItemRoot)
+            Destroy(item.gameObject);
         // Recreated on every enable, so list indexes only refer to items made in this pass.
         missionItemList = new List<MissionItem>();
         missionScore.SetActive(false);
