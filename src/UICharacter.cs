@@ -80,8 +80,12 @@ public class UICharacter : MonoBehaviour, IPointerClickHandler
     // 셀 속성 표시를 켜고, isSmile 로 Emotion 변경해 준다
     public void SetCharacter(int num, bool isSmile = false)
     {
-        // Trait overlays are only switched on here, so an overlay from an earlier call stays
-        // active.
+        // Overlays and special prefabs from an earlier call are switched off first.
+        foreach (GameObject overlay in new[] { typeFruit, typeBomb, typeReverse, typeTimeBomb, typeStop, typeLeaf1, typeLeaf2, typeLeaf3, typeLeaf4 })
+            overlay.SetActive(false);
+        foreach (GameObject type in blockType)
+            type.SetActive(false);
+
         switch (attrType1)
         {
             case CellType1.None:
@@ -158,12 +162,10 @@ public class UICharacter : MonoBehaviour, IPointerClickHandler
                 m_MouthSprite.sprite = Sprite_Manager.Instance.Get_Mouth_Normal(BlockBalance);
             }
 
-            // An image is hidden when the sprite manager has no sprite for this value.
-            if (!m_EyeSprite.sprite)
-                m_EyeSprite.enabled = false;
+            // An image shows only while the sprite manager has a sprite for this value.
+            m_EyeSprite.enabled = m_EyeSprite.sprite;
 
-            if (!m_MouthSprite.sprite)
-                m_MouthSprite.enabled = false;
+            m_MouthSprite.enabled = m_MouthSprite.sprite;
 
             m_EyeSprite.SetNativeSize();
             m_MouthSprite.SetNativeSize();
