@@ -50,8 +50,8 @@ public class MyBGMSlot : MonoBehaviour {
         } else {
             boxSave.enabled = true;
             boxEmpty.enabled = false;
-            iconStop.enabled = true;
-            iconPlay.enabled = false;
+            iconStop.enabled = !forceSave && PlayerData.instance.selectedBgm != slotID;
+            iconPlay.enabled = !forceSave && PlayerData.instance.selectedBgm == slotID;
         }
     }
 
