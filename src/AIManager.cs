@@ -35,6 +35,8 @@ public class AIManager : MonoBehaviour {
 	void OnDestroy()
 	{
 		instance = null;
+		if (background != null)
+			Destroy (background);
 	}
 
 	string debugstr = string.Empty;
@@ -213,7 +215,9 @@ public class AIManager : MonoBehaviour {
 
 	void OnGUI2 () {
 		GUIStyle style = new GUIStyle (GUI.skin.label);
-		style.normal.background = MakeTex(2, 2, new Color32(56, 56, 56, 255));
+		if (background == null)
+			background = MakeTex(2, 2, new Color32(56, 56, 56, 255));
+		style.normal.background = background;
 		style.padding = new RectOffset (10,10,10,10);
 		GUILayout.BeginArea(new Rect (0, 0, Screen.width, Screen.height), style);
 		GUILayout.BeginHorizontal ();
@@ -224,11 +228,14 @@ public class AIManager : MonoBehaviour {
 	}
 
 	public float vSbarValue;
+	Texture2D background;
 
 	void OnGUI () {
 		if (isWorking) {
 			GUIStyle style = new GUIStyle (GUI.skin.label);
-			style.normal.background = MakeTex (2, 2, new Color32 (56, 56, 56, 255));
+			if (background == null)
+				background = MakeTex (2, 2, new Color32 (56, 56, 56, 255));
+			style.normal.background = background;
 			style.padding = new RectOffset (10, 10, 10, 10);
 			GUILayout.BeginArea (new Rect (0, 0, Screen.width, Screen.height), style);
 			if (GUILayout.Button ("취소/닫기", GUILayout.Height (Screen.height * 0.05f), GUILayout.MaxWidth(300f))) {
