@@ -298,7 +298,7 @@ public class AIManager : MonoBehaviour {
 			GUILayout.Label (loggerPointer + "\n" + resultLogger.GetLastResult ());
 		} 
 		else {
-			GUILayout.Label (loggerPointer + "\n" + resultLogger.GetResult (loggerPointer));
+			GUILayout.Label (loggerPointer + "\n" + (resultLogger.resultCount > 0 ? resultLogger.GetResult (loggerPointer) : string.Empty));
 		}
 	} 
 

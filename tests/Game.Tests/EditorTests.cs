@@ -95,7 +95,7 @@ namespace Game.Tests
             string type2 = ((MissionKind)Saved(run, "2.json").GetProperty("mapType").GetInt32()).ToString();
             string output = run.Play(Editor("type testRepeatCount 2", "call MapEditor.TestCurrent", "wait 5", "screen",
                 "click 취소/닫기", "type testStartStage 1", "type testEndStage 3", "call MapEditor.TestDefault", "wait 12", "screen",
-                "click 이전", "screen", "click 취소/닫기", "screen"));
+                "click 이전", "screen", "click 취소/닫기", "screen", "call MapEditor.TestGenerate", "click 이전", "screen"));
             string current = After(output, "screen", 0), range = After(output, "screen", 1);
             Assert.Contains("gui == 테스터(현재) 작업시작 ==", current);
             Assert.Matches(@"테스트 시작 : .*/Normal/1\.json\n1\.+(Fail|Sucess)\n2\.+(Fail|Sucess)\n", current);
@@ -109,6 +109,9 @@ namespace Game.Tests
             int latest = int.Parse(Regex.Match(range, @"gui (\d+)\n").Groups[1].Value);
             Assert.Contains($"gui {latest - 1}\n", After(output, "screen", 2));      // "previous" from Auto: the one before the latest
             Assert.DoesNotContain("gui ", After(output, "screen", 3));
+            Assert.Contains("gui == 제네레이터 작업시작 ==", After(output, "screen", 4)); // no results yet, Auto off
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("gui Auto\n", After(output, "screen", 4));
         }
 
         [Fact]
