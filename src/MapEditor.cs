@@ -180,7 +180,7 @@ public class MapEditor : MonoBehaviour
         });
         levelSelectNext.onClick.AddListener(delegate ()
         {
-            if (stageloaderIdx + 1 > 9998)
+            if (stageloaderIdx + 1 > 9999)
             {
                 stageloaderIdx = 0;
             }

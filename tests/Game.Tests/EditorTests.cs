@@ -122,7 +122,8 @@ namespace Game.Tests
                 Numbers + "2", Cell + "1", "key ctrl+z", "key ctrl+shift+z", "key ctrl+z", "key ctrl+y",
                 Numbers + "3", Cell + "2", "key ctrl+z", Cell + "3", "key ctrl+y",
                 "click saveBtn", "key ctrl+z", Cell + "4", "click levelSelectNext", "click savePopup/cancel",
-                "click saveBtn", "key ctrl+z", "click levelSelectNext", "click savePopup/cancel", "key ctrl+y", "click levelSelectNext"));
+                "click saveBtn", "key ctrl+z", "click levelSelectNext", "click savePopup/cancel", "key ctrl+y", "click levelSelectNext",
+                "type levelSelectField 9999", "click levelSelectNext"));
             const string Text = "~ MapEditor/root/cellPrefab(Clone)/cellText: ";
             Assert.Contains(Text + "2", After(output, Cell + "1"));
             Assert.Contains(Text + "\n", After(output, "key ctrl+z", 0) + "\n");
@@ -140,6 +141,7 @@ namespace Game.Tests
             string next = After(output, "click levelSelectNext", 2);
             Assert.DoesNotContain("savePopup", next);
             Assert.Contains("+ shown MapEditor/resetPopup", next);
+            Assert.Contains("Stage10000", After(output, "click levelSelectNext", 3)); // the last stage is reached before the wrap
         }
 
         [Fact]
