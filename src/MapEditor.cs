@@ -746,9 +746,9 @@ public class MapEditor : MonoBehaviour
         brickList.Clear();
 
         SetMissionMapType(MapMissionType.Basic);
+         moveLimit_hard.text = null;
          moveLimit_easy.text = null;
          moveLimit_normal.text = null;
-         moveLimit_hard.text = null;
          clearStar3.text = null;
          clearStar2.text = null;
          clearScore.text = null;

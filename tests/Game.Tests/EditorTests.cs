@@ -158,7 +158,8 @@ namespace Game.Tests
                 "click group1/toolItemPrefab(Clone)#15", "click root_bricks/brickPrefab(Clone)#2",
                 "type conditionRoot/dropdown#2 256", "type conditionRoot/count#2 3",
                 "type moveLimit_hard 12", "type moveLimit_easy 40", "type clearStar3 900", "type creationLimit 2",
-                "click mapMissionType_bush", "click saveBtn"));
+                "click mapMissionType_bush", "click saveBtn",
+                "click levelSelectNext", "click resetPopup/create", "click saveBtn"));
             string text = File.ReadAllText(Path.Combine(Folder(run), "1.json"));
             Assert.Contains("\n", text);
             Assert.Contains("\"mapType\": 5,", text);
@@ -182,6 +183,8 @@ namespace Game.Tests
             Assert.Equal("[12,22,40]", map.GetProperty("moveLimitArray").GetRawText().Replace(" ", "").Replace("\n", ""));
             Assert.Equal("[1,2,3]", map.GetProperty("creationLimitTable").GetRawText().Replace(" ", "").Replace("\n", ""));
             Assert.Equal((2, 900, 0), (map.GetProperty("creationLimit").GetInt32(), map.GetProperty("clearStar3").GetInt32(), map.GetProperty("clearScore").GetInt32()));
+            // The new map after it starts with empty move limits.
+            Assert.Equal("[0,0,0]", Saved(run, "2.json").GetProperty("moveLimitArray").GetRawText().Replace(" ", "").Replace("\n", ""));
         }
 
         [Fact]
