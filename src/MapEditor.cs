@@ -569,10 +569,6 @@ public class MapEditor : MonoBehaviour
         // whatever name the map was given.
         mapName = ((curStageIdx + 1)).ToString();
 
-        // Cleared before writing, so a failed int.Parse further down still leaves the map marked
-        // saved.
-        CellEditor.historyManager.SetSave();
-        SetMapSettingDirty(false);
         // Before an existing stage file is overwritten, it is copied to backup_<n>_<k>.json, where
         // k is one above the highest existing k.
         if (File.Exists(currWorkingFolder + "/" + mapName + ".json"))
@@ -640,6 +636,9 @@ public class MapEditor : MonoBehaviour
         Debug.Log(json);
 
         File.WriteAllText(currWorkingFolder + "/" + mapName + ".json", json);
+        // Cleared only once written, so a failed int.Parse above leaves the map marked modified.
+        CellEditor.historyManager.SetSave();
+        SetMapSettingDirty(false);
 
     }
 

@@ -148,7 +148,7 @@ namespace Game.Tests
         public void SavedFileHoldsLayersWallsGoalsAndLimitsInTheStageFormat()
         {
             var run = new HostRun();
-            run.Play(Editor(
+            string output = run.Play(Editor(
                 "type resetPopup/mapSize MAP_5x5", "click resetPopup/create",
                 Numbers + "3", Cell + "1",
                 "click group1/toolItemPrefab(Clone)#5", Cell + "1", Cell + "1", "click group1/toolItemPrefab(Clone)#6", Cell + "1",
@@ -159,7 +159,8 @@ namespace Game.Tests
                 "type conditionRoot/dropdown#2 256", "type conditionRoot/count#2 3",
                 "type moveLimit_hard 12", "type moveLimit_easy 40", "type clearStar3 900", "type creationLimit 2",
                 "click mapMissionType_bush", "click saveBtn",
-                "click levelSelectNext", "click resetPopup/create", "click saveBtn"));
+                "click levelSelectNext", "click resetPopup/create", "click saveBtn",
+                "type clearScore 99999999999", "click saveBtn", "click levelSelectPrev"));
             string text = File.ReadAllText(Path.Combine(Folder(run), "1.json"));
             Assert.Contains("\n", text);
             Assert.Contains("\"mapType\": 5,", text);
@@ -183,8 +184,9 @@ namespace Game.Tests
             Assert.Equal("[12,22,40]", map.GetProperty("moveLimitArray").GetRawText().Replace(" ", "").Replace("\n", ""));
             Assert.Equal("[1,2,3]", map.GetProperty("creationLimitTable").GetRawText().Replace(" ", "").Replace("\n", ""));
             Assert.Equal((2, 900, 0), (map.GetProperty("creationLimit").GetInt32(), map.GetProperty("clearStar3").GetInt32(), map.GetProperty("clearScore").GetInt32()));
-            // The new map after it starts with empty move limits.
+            // The new map after it starts with empty move limits, and a score too large to save keeps it unsaved.
             Assert.Equal("[0,0,0]", Saved(run, "2.json").GetProperty("moveLimitArray").GetRawText().Replace(" ", "").Replace("\n", ""));
+            Assert.Contains("+ shown MapEditor/savePopup", After(output, "click levelSelectPrev"));
         }
 
         [Fact]
