@@ -227,22 +227,22 @@ public class MapEditor : MonoBehaviour
     public void OnWorkingFolderChanged(int v)
     {
 
-        PlayerPrefs.SetString("WORKINGFOLODER", workingFolder.options[v].text);
-        currWorkingFolder = Application.streamingAssetsPath + "/" + workingFolder.options[v].text;
-        currWorkingFolderName = workingFolder.options[v].text;
-        Debug.Log("working foloder : " + currWorkingFolder);
-
         if (!ignoreStageLoad)
         {
             // Changing the folder goes through the unsaved-changes prompt and then loads the
-            // current stage number from the new folder.
+            // current stage number from the new folder. The new path is set after the prompt's
+            // save, so the edited map is saved into the folder it came from.
             OpenLoadStage(() =>
             {
+                PlayerPrefs.SetString("WORKINGFOLODER", workingFolder.options[v].text);
+                currWorkingFolder = Application.streamingAssetsPath + "/" + workingFolder.options[v].text;
+                currWorkingFolderName = workingFolder.options[v].text;
+                Debug.Log("working foloder : " + currWorkingFolder);
             }, () =>
             {
                 // Setting workingFolder.value below fires OnWorkingFolderChanged again. This flag
-                // makes that reentrant call switch the path back without prompting or loading; the
-                // call itself clears the flag.
+                // makes that reentrant call neither prompt nor load; the call itself clears the
+                // flag.
                 ignoreStageLoad = true;
 
                 resetPopup.Close();

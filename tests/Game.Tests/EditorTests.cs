@@ -58,7 +58,9 @@ namespace Game.Tests
             Directory.CreateDirectory(Folder(run, "Hard"));
             File.WriteAllText(Path.Combine(Folder(run, "Hard"), "1.json"), File.ReadAllText(Path.Combine(Folder(run), "1.json")).Replace("\"uid\": 64,", "\"uid\": 128,"));
             string second = run.Play(Editor("screen", Numbers + "2", Cell + "2", "click levelSelectNext", "click savePopup/save",
-                "click levelSelectPrev", "type workingFolder Hard"));
+                "click levelSelectPrev", "type workingFolder Hard",
+                Cell + "3", "type workingFolder Normal", "click savePopup/cancel", "type workingFolder Normal", "click savePopup/save",
+                Cell + "4", "type workingFolder Hard", "click savePopup/cancel", "type workingFolder Hard", "click savePopup/cancel"));
             string shown = After(second, "screen");
             Assert.Contains("MapEditor/root/cellPrefab(Clone)/cellText (0,0): 64", shown);
             Assert.Contains("MapEditor/root/cellPrefab(Clone)/cellText (0,0): Stone", shown);
@@ -67,6 +69,9 @@ namespace Game.Tests
             Assert.DoesNotContain("\"uid\": 2,", File.ReadAllText(Path.Combine(Folder(run), "backup_1_1.json")));
             Assert.Contains(Saved(run).GetProperty("stages").EnumerateArray(), c => c.GetProperty("uid").GetInt32() == 2);
             Assert.Contains("cellText: 128\n", After(second, "type workingFolder Hard"));
+            // Saved from the prompt of a folder switch: into the folder the map came from.
+            Assert.Contains("\"uid\": 2,", File.ReadAllText(Path.Combine(Folder(run, "Hard"), "1.json")));
+            Assert.DoesNotContain("\"uid\": 128,", File.ReadAllText(Path.Combine(Folder(run), "1.json")));
         }
 
         [Fact]
