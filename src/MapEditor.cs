@@ -238,6 +238,7 @@ public class MapEditor : MonoBehaviour
                 currWorkingFolder = Application.streamingAssetsPath + "/" + workingFolder.options[v].text;
                 currWorkingFolderName = workingFolder.options[v].text;
                 Debug.Log("working foloder : " + currWorkingFolder);
+                prevWorkingFolderIdx = v;
             }, () =>
             {
                 // Setting workingFolder.value below fires OnWorkingFolderChanged again. This flag

@@ -72,6 +72,9 @@ namespace Game.Tests
             // Saved from the prompt of a folder switch: into the folder the map came from.
             Assert.Contains("\"uid\": 2,", File.ReadAllText(Path.Combine(Folder(run, "Hard"), "1.json")));
             Assert.DoesNotContain("\"uid\": 128,", File.ReadAllText(Path.Combine(Folder(run), "1.json")));
+            // A cancelled switch returns to the folder being left, whichever it is, so it can be asked again.
+            Assert.Contains("+ shown MapEditor/savePopup", After(second, "type workingFolder Normal", 1));
+            Assert.Contains("+ shown MapEditor/savePopup", After(second, "type workingFolder Hard", 2));
         }
 
         [Fact]
