@@ -156,6 +156,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ASignedInPlayerMakingASuperCellUnlocksTheSuperCellAchievement()
+        {
+            var run = Saved("128 128 . ./. . . ./. . . ./. . . .");
+            string prefs = Path.Combine(run.SaveDir, "playerprefs.json");
+            File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("\"ints\":{", "\"ints\":{\"GetNum_Cell_256\":500,"));   // 256 is a super cell
+            string o = Play(run, true, "call Button_Manager.ShowAchieveMent", "swipe left", "wait 1");
+            Assert.Contains("[PlayGames] achievement YOUR_ACHIEVEMENT_ID_SUPERCELL_256 progress 100", o);
+        }
+
+        [Fact]
         public void LeavingSavesTheGameTheNextClassicStartResumesItAndRetryStartsAfresh()
         {
             var run = Player();

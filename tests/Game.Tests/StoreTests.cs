@@ -161,16 +161,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASignedInPlayerMakingASuperCellUnlocksTheSuperCellAchievement()
-        {
-            var run = WithPrefs("\"ClassicPlayTime\":1,\"GetNum_Cell_256\":500");      // 256 is a super cell
-            string tile = "{\"m_BlockNum\":128,\"m_PosX\":@,\"m_PosY\":3,\"blockType\":1,\"attrValue1\":-1}";
-            File.WriteAllText(Path.Combine(run.SaveDir, "GameSceneData.bin"), "{\"m_Score\":0,\"m_ContinueCount\":0,\"m_TempAddScore\":[],\"m_PanelList\":[" + tile.Replace("@", "0") + "," + tile.Replace("@", "1") + "]}");
-            string o = run.Play(From("call Button_Manager.ShowAchieveMent", "call MainSceneScript.OnClassic", "wait 3", "swipe left", "wait 1"));
-            Assert.Contains("[PlayGames] achievement YOUR_ACHIEVEMENT_ID_SUPERCELL_256 progress 100", o);
-        }
-
-        [Fact]
         public void CloudLoadWithNothingSavedKeepsTheLocalData()
         {
             string o = new HostRun().Play(From("call Button_Manager.Button_Gold", "call Button_Manager.Button_GoogleLoad", "click btnYes", "wait 1", "click btnAccept", "wait 1"));
