@@ -13,7 +13,7 @@ public class BeatSelectPopup : MonoBehaviour {
     private SOUND_SET lastBeat;
     private SOUND_SET OriginBeat;
     private void Awake() {
-        SOUND_SET selected = (SOUND_SET)PlayerPrefs.GetInt("SELECTED_BEAT", (int)0);
+        SOUND_SET selected = (SOUND_SET)PlayerPrefs.GetInt("SELECTED_BEAT", 0);
         // Stored selections above 4 fall outside the five sets and are reset to SET_A.
         if((int)selected > 4) {
             PlayerPrefs.SetInt("SELECTED_BEAT", 0);
@@ -87,7 +87,7 @@ public class BeatSelectPopup : MonoBehaviour {
         else {
             PurchaseInfoList.Clear();
             lastBeat = SOUND_SET.SET_E;
-            currentBeat = OriginBeat = (SOUND_SET)PlayerPrefs.GetInt("SELECTED_BEAT", (int)0);
+            currentBeat = OriginBeat = (SOUND_SET)PlayerPrefs.GetInt("SELECTED_BEAT", 0);
             // One entry per set up to SET_E: index 0 is always owned, index i checks ALBUM_{i+1},
             // e.g. i=2 checks ALBUM_3.
             for (int i = 0; i < ((int)lastBeat + 1); i++) {
