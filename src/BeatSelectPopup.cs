@@ -15,8 +15,8 @@ public class BeatSelectPopup : MonoBehaviour {
     private void Awake() {
         SOUND_SET selected = (SOUND_SET)PlayerPrefs.GetInt("SELECTED_BEAT", 0);
         // Stored selections above 4 fall outside the five sets and are reset to SET_A.
-        if((int)selected > 4) {
-            PlayerPrefs.SetInt("SELECTED_BEAT", 0);
+        if((int)selected > (int)SOUND_SET.SET_E) {
+            PlayerPrefs.SetInt("SELECTED_BEAT", (int)SOUND_SET.SET_A);
             Data_Manager.Instance.m_Current_Sound_Set = currentBeat = SOUND_SET.SET_A;
         }
         else {
