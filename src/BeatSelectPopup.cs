@@ -329,9 +329,8 @@ public class BeatSelectPopup : MonoBehaviour {
 
     public bool IsPlaying {
         get {
-            bool a = true;
             // True while layer 0 is in any state other than End.
-            return animator.GetCurrentAnimatorStateInfo(0).IsName("End") == a ? false : true;
+            return animator.GetCurrentAnimatorStateInfo(0).IsName("End") == true ? false : true;
         }
     }
 
