@@ -200,8 +200,7 @@ public class DailyRewardPopup : MonoBehaviour
     {
         get
         {
-            bool b = true;
-            return !(animator.GetCurrentAnimatorStateInfo(0).IsName("End") == b);
+            return !(animator.GetCurrentAnimatorStateInfo(0).IsName("End") == true);
         }
     }
 
