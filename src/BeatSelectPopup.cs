@@ -132,14 +132,14 @@ public class BeatSelectPopup : MonoBehaviour {
         // Walks the five cells from the first shown one and moves to the cell whose index mod 5
         // equals the saved set, e.g. startIdx 7 and OriginBeat 3: i=8 gives 3, so MoveToIndex(1).
         int startIdx = scrollSnap.actualIndex - scrollSnap.cellIndex;
-        int count = 0;
+        int offset = 0;
 
         for (int i = startIdx; i < startIdx + 5; i++) {
             if((i % 5) == (int)OriginBeat) {
-                scrollSnap.MoveToIndex(count);
+                scrollSnap.MoveToIndex(offset);
                 break;
             }
-            count++;
+            offset++;
             
         }
 
@@ -181,11 +181,11 @@ public class BeatSelectPopup : MonoBehaviour {
     }
 
     private IEnumerator CheckShowTime() {
-        int count = 0;
+        int elapsed = 0;
         while (true) {
             yield return new WaitForSeconds(5f);
-            count += 5;            
-            if (count >= 30) {
+            elapsed += 5;            
+            if (elapsed >= 30) {
             }
         }
 
@@ -364,11 +364,11 @@ public class BeatSelectPopup : MonoBehaviour {
     }
 
     IEnumerator CheckTime1min() {
-        int count = 0;
+        int elapsed = 0;
         while (true) {
             yield return new WaitForSeconds(5f);
-            count += 5;
-            if (count >= 60) {
+            elapsed += 5;
+            if (elapsed >= 60) {
                 break;
             }
         }
