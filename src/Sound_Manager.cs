@@ -132,13 +132,13 @@ public class Sound_Manager : MonoBehaviour
         {
             // Only values that have at least one tile on the board get their loop restarted; the
             // others stay silent this cycle.
-            int[] list = Data_Manager.Instance.Cell_Count;
+            int[] cellCount = Data_Manager.Instance.Cell_Count;
             
 			for (int i = 0; i < 12; i++)
             {
 				// stop 안해주면 몇몇 효과음이 값이 겹쳐져서 소리가 너무 요상해짐.
                 m_AudioList[i].Stop();
-                if (list[i] > 0)
+                if (cellCount[i] > 0)
                 {
                     m_AudioList[i].Play();
 				}
@@ -172,13 +172,13 @@ public class Sound_Manager : MonoBehaviour
     {
         while (true)
         {
-			int[] list = Data_Manager.Instance.Cell_Count;
+			int[] cellCount = Data_Manager.Instance.Cell_Count;
 			for (int i = 0; i < 12; i++)
 			{
 				// stop 안해주면 몇몇 효과음이 값이 겹쳐져서 소리가 너무 요상해짐.
 				m_AudioList[i].Stop();
 
-				if (list[i] > 0)
+				if (cellCount[i] > 0)
 				{
 					m_AudioList[i].Play();
 				}
@@ -231,13 +231,13 @@ public class Sound_Manager : MonoBehaviour
         StopCoroutine("EightSecondCheck");
         StopCoroutine("InstantEightSecondCheck");
         StartCoroutine("InstantEightSecondCheck");
-        int[] list = Data_Manager.Instance.Cell_Count;
+        int[] cellCount = Data_Manager.Instance.Cell_Count;
         for (int i = 0; i < 12; i++)
         {
             // stop 안해주면 몇몇 효과음이 값이 겹쳐져서 소리가 너무 요상해짐.
             m_AudioList[i].Stop();
 
-            if (list[i] > 0)
+            if (cellCount[i] > 0)
             {
                 m_AudioList[i].Play();
             }
