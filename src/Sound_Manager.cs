@@ -55,8 +55,7 @@ public class Sound_Manager : MonoBehaviour
 
 		// A saved value outside the SOUND_SET range matches no branch in ChangeSet, and the clips
 		// stay as they were.
-		SOUND_SET nowSoundSet = (SOUND_SET)PlayerPrefs.GetInt("SELECTED_BEAT", 0);
-		ChangeSet(nowSoundSet);
+		ChangeSet((SOUND_SET)PlayerPrefs.GetInt("SELECTED_BEAT", 0));
     }
 
 	/// <summary>
