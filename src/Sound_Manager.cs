@@ -424,7 +424,7 @@ public class Sound_Manager : MonoBehaviour
         // matches no set.
         Data_Manager.Instance.m_Button_Manager.ChangeBG((int)set);
         // Value 0 is loaded with the SetA clips; the Original array is never used here.
-        if ((int)set == 0)
+        if ((int)set == (int)SOUND_SET.SET_A)
         {
             for (int i = 0; i < m_AudioList.Count; i++)
             {
