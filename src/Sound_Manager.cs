@@ -313,12 +313,12 @@ public class Sound_Manager : MonoBehaviour
 
     //사운드 변경용 함수(TimeAttackPopup에서 사용중)
     //변경된 SetXX 에 맞춰 사운드도 변경해주도록 처리 완료 기존엔 이름만 바꿔줬다.
-    public void ChangeSetName(GameObject obj)
+    public void ChangeSetName(GameObject setButton)
     {
         // The set is picked from the GameObject name, so the button objects must be named exactly
         // SetA to SetE.
-        string name = obj.transform.name;
-        if (name == "SetA")
+        string setName = setButton.transform.name;
+        if (setName == "SetA")
         {
             Data_Manager.Instance.m_Current_Sound_Set = SOUND_SET.SET_A;
             // Needs each set array to hold at least as many clips as m_AudioList, which Init fills
@@ -337,7 +337,7 @@ public class Sound_Manager : MonoBehaviour
                 }
             }
         }
-        else if (name == "SetB")
+        else if (setName == "SetB")
         {
             Data_Manager.Instance.m_Current_Sound_Set = SOUND_SET.SET_B;
             for (int i = 0; i < m_AudioList.Count; i++)
@@ -352,7 +352,7 @@ public class Sound_Manager : MonoBehaviour
                 }
             }
         }
-        else if (name == "SetC")
+        else if (setName == "SetC")
         {
             Data_Manager.Instance.m_Current_Sound_Set = SOUND_SET.SET_C;
             for (int i = 0; i < m_AudioList.Count; i++)
@@ -367,7 +367,7 @@ public class Sound_Manager : MonoBehaviour
                 }
             }
         }
-        else if (name == "SetD")
+        else if (setName == "SetD")
         {
             Data_Manager.Instance.m_Current_Sound_Set = SOUND_SET.SET_D;
             for (int i = 0; i < m_AudioList.Count; i++)
@@ -382,7 +382,7 @@ public class Sound_Manager : MonoBehaviour
                 }
             }
         }
-        else if (name == "SetE")
+        else if (setName == "SetE")
         {
             Data_Manager.Instance.m_Current_Sound_Set = SOUND_SET.SET_E;
             for (int i = 0; i < m_AudioList.Count; i++)
