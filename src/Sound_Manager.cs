@@ -252,63 +252,63 @@ public class Sound_Manager : MonoBehaviour
 	/// <summary>
 	/// 현재 숫자에서 몇번째 오디오 소스가 재생되어야하는지 찾아준다.
 	/// </summary>
-	/// <param name="num"></param>
+	/// <param name="blockNum"></param>
 	/// <returns></returns>
-    int GetNum(int num)
+    int GetAudioIndex(int blockNum)
     {
         // Maps tile value 2^(n+1) to index n, for example 64 gives 5. Any value not listed falls
         // back to 0, the same as 2.
-        int outputNum = 0;
-        if (num == 2)
+        int audioIndex = 0;
+        if (blockNum == 2)
         {
-            outputNum = 0;
+            audioIndex = 0;
         }
-        else if (num == 4)
+        else if (blockNum == 4)
         {
-            outputNum = 1;
+            audioIndex = 1;
         }
-        else if (num == 8)
+        else if (blockNum == 8)
         {
-            outputNum = 2;
+            audioIndex = 2;
         }
-        else if (num == 16)
+        else if (blockNum == 16)
         {
-            outputNum = 3;
+            audioIndex = 3;
         }
-        else if (num == 32)
+        else if (blockNum == 32)
         {
-            outputNum = 4;
+            audioIndex = 4;
         }
-        else if (num == 64)
+        else if (blockNum == 64)
         {
-            outputNum = 5;
+            audioIndex = 5;
         }
-        else if (num == 128)
+        else if (blockNum == 128)
         {
-            outputNum = 6;
+            audioIndex = 6;
         }
-        else if (num == 256)
+        else if (blockNum == 256)
         {
-            outputNum = 7;
+            audioIndex = 7;
         }
-        else if (num == 512)
+        else if (blockNum == 512)
         {
-            outputNum = 8;
+            audioIndex = 8;
         }
-        else if (num == 1024)
+        else if (blockNum == 1024)
         {
-            outputNum = 9;
+            audioIndex = 9;
         }
-        else if (num == 2048)
+        else if (blockNum == 2048)
         {
-            outputNum = 10;
+            audioIndex = 10;
         }
-        else if(num == 4096)
+        else if(blockNum == 4096)
         {
-            outputNum = 11;
+            audioIndex = 11;
         }
 
-        return outputNum;
+        return audioIndex;
     }
 
     //사운드 변경용 함수(TimeAttackPopup에서 사용중)
