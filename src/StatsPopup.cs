@@ -36,10 +36,10 @@ public class StatsPopup : MonoBehaviour
 		}
 	}
 
-	private void CellOnOff(int num, bool flag)
+	private void CellOnOff(int idx, bool isOn)
 	{
-		CellObjects[num].SetActive(flag);
-		CellCountObjects[num].SetActive(flag);
+		CellObjects[idx].SetActive(isOn);
+		CellCountObjects[idx].SetActive(isOn);
 	}
 
 	private void OnEnable()
@@ -51,15 +51,15 @@ public class StatsPopup : MonoBehaviour
 			// Tiers with nothing collected are hidden entirely.
 			if (Data_Manager.Instance.m_GetNumCell[i] == 0)
 			{
-				CellOnOff(i, flag: false);
+				CellOnOff(i, isOn: false);
 				continue;
 			}
-			CellOnOff(i, flag: true);
+			CellOnOff(i, isOn: true);
 			// Found count over table total as a percentage, capped at 100; for example 3 of 12
 			// shows "25%".
-			float num = (float)Data_Manager.Instance.m_GetNumCell[i] / (float)Data_Manager.Instance.gamedata.hiddenCellTable[i] * 100f;
-			num = Mathf.Min(num, 100f);
-			CellCountTexts[i].text = (int)num + "%";
+			float percent = (float)Data_Manager.Instance.m_GetNumCell[i] / (float)Data_Manager.Instance.gamedata.hiddenCellTable[i] * 100f;
+			percent = Mathf.Min(percent, 100f);
+			CellCountTexts[i].text = (int)percent + "%";
 		}
 	}
 
@@ -71,13 +71,13 @@ public class StatsPopup : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Maps tier index to block value, 2 to the power (num + 1), so 0 gives 2 and 11 gives 4096;
+	/// Maps tier index to block value, 2 to the power (idx + 1), so 0 gives 2 and 11 gives 4096;
 	/// any other index gives 0.
 	/// </summary>
-	private int returnBlockNum(int num)
+	private int returnBlockNum(int idx)
 	{
 		int result = 0;
-		switch (num)
+		switch (idx)
 		{
 		case 0:
 			result = 2;
