@@ -117,7 +117,7 @@ public class CollectionItem : MonoBehaviour
             viewRewardNone.SetActive(true);
         }
 
-        for (int icons = collectIcons.Length, i = 0; i < icons; i++)
+        for (int iconCount = collectIcons.Length, i = 0; i < iconCount; i++)
         {
             if(PlayerData.instance.CheckCollectionStatus(mcDataSet.set, mcDataSet.missionData[i].key))
             {
