@@ -16,8 +16,8 @@ public class MissionItem : MonoBehaviour
 
     LTDescr punch;
 
-    Vector3 scale1 = new Vector3(0.75f,0.75f,0.75f );
-    Vector3 scale2 = new Vector3(1.5f,1.5f,1.5f );
+    Vector3 punchStartScale = new Vector3(0.75f,0.75f,0.75f );
+    Vector3 punchScale = new Vector3(1.5f,1.5f,1.5f );
 
     public int lastCount;
 
@@ -69,8 +69,8 @@ public class MissionItem : MonoBehaviour
                 punch = null;
             }
 
-            missionIcon.transform.localScale = scale1;
-            punch = LeanTween.scale(missionIcon.gameObject, scale2, 0.5f).setEasePunch();
+            missionIcon.transform.localScale = punchStartScale;
+            punch = LeanTween.scale(missionIcon.gameObject, punchScale, 0.5f).setEasePunch();
             
         }
 
