@@ -377,8 +377,8 @@ public class Simulator
                 {
                     // Mission numbers are powers of two mapped to slot log2(n)-1: 2 -> 0, 4 -> 1,
                     // 4096 -> 11, matching the 12-entry target arrays.
-                    int tmp = (int)Mathf.Log((float)defClear.blockID, 2f) - 1;
-                    targetNumber[tmp] = defClear.count;
+                    int idx = (int)Mathf.Log((float)defClear.blockID, 2f) - 1;
+                    targetNumber[idx] = defClear.count;
                 }
             }
         }
@@ -388,8 +388,8 @@ public class Simulator
             {
                 if (m_TileData.targetBlock > -1)
                 {
-                    int tmp = (int)Mathf.Log((float)m_TileData.targetBlock, 2f) - 1;
-                    targetNumber[tmp]++;
+                    int idx = (int)Mathf.Log((float)m_TileData.targetBlock, 2f) - 1;
+                    targetNumber[idx]++;
                 }
             }
         }
@@ -1289,8 +1289,8 @@ public class Simulator
             {
                 flagClearCount++;
                 // ターゲット減らす
-                int tmp = (int)Mathf.Log((float)t.targetBlock, 2f) - 1;
-                targetNumberClear[tmp]++;
+                int idx = (int)Mathf.Log((float)t.targetBlock, 2f) - 1;
+                targetNumberClear[idx]++;
                 if (isReal)
                     ActionSet.AddAction(ActionType.CLEAR_FLAG, flagCount - flagClearCount, script.uid, script.position);
 
