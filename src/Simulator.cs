@@ -1275,21 +1275,21 @@ public class Simulator
 
     private void CheckFlag(SimCell script)
     {
-        TileData t = tile[GetArray(script.position.x, script.position.y)];
-        if (t == null)
+        TileData tileData = tile[GetArray(script.position.x, script.position.y)];
+        if (tileData == null)
         {
             return;
         }
 
         // A flag is cleared when a tile of its target value stands on it; the tile entry is then
         // dropped so it cannot count twice.
-        if (t.targetBlock > 0 && t.targetBlock == script.uid)
+        if (tileData.targetBlock > 0 && tileData.targetBlock == script.uid)
         {
             if (!script.willbedestroy)
             {
                 flagClearCount++;
                 // ターゲット減らす
-                int idx = (int)Mathf.Log((float)t.targetBlock, 2f) - 1;
+                int idx = (int)Mathf.Log((float)tileData.targetBlock, 2f) - 1;
                 targetNumberClear[idx]++;
                 if (isReal)
                     ActionSet.AddAction(ActionType.CLEAR_FLAG, flagCount - flagClearCount, script.uid, script.position);
@@ -1301,19 +1301,19 @@ public class Simulator
 
     public void CheckFloor(IntVector position)
     {
-        TileData t = tile[GetArray(position.x, position.y)];
-        if (t == null)
+        TileData tileData = tile[GetArray(position.x, position.y)];
+        if (tileData == null)
             return;
 
-        if (t.floor > 0)
+        if (tileData.floor > 0)
         {
-            t.floor--;
+            tileData.floor--;
             if (isReal)
-                ActionSet.AddAction(ActionType.BREAK_TILE, t.floor, 0f, position);
+                ActionSet.AddAction(ActionType.BREAK_TILE, tileData.floor, 0f, position);
 
             // A floor at zero is removed from the tile array, which is what checkStageClear looks
             // for on Tile stages.
-            if (t.floor == 0)
+            if (tileData.floor == 0)
             {
                 tileClearCount++;
                 if (mapMissionType == MapMissionType.Tile && isReal)
