@@ -1273,9 +1273,9 @@ public class Simulator
         }
     }
 
-    private void CheckFlag(SimCell script)
+    private void CheckFlag(SimCell cell)
     {
-        TileData tileData = tile[GetArray(script.position.x, script.position.y)];
+        TileData tileData = tile[GetArray(cell.position.x, cell.position.y)];
         if (tileData == null)
         {
             return;
@@ -1283,18 +1283,18 @@ public class Simulator
 
         // A flag is cleared when a tile of its target value stands on it; the tile entry is then
         // dropped so it cannot count twice.
-        if (tileData.targetBlock > 0 && tileData.targetBlock == script.uid)
+        if (tileData.targetBlock > 0 && tileData.targetBlock == cell.uid)
         {
-            if (!script.willbedestroy)
+            if (!cell.willbedestroy)
             {
                 flagClearCount++;
                 // ターゲット減らす
                 int idx = (int)Mathf.Log((float)tileData.targetBlock, 2f) - 1;
                 targetNumberClear[idx]++;
                 if (isReal)
-                    ActionSet.AddAction(ActionType.CLEAR_FLAG, flagCount - flagClearCount, script.uid, script.position);
+                    ActionSet.AddAction(ActionType.CLEAR_FLAG, flagCount - flagClearCount, cell.uid, cell.position);
 
-                tile[GetArray(script.position.x, script.position.y)] = null;
+                tile[GetArray(cell.position.x, cell.position.y)] = null;
             }
         }
     }
@@ -1324,70 +1324,70 @@ public class Simulator
         }
     }
 
-    private void CheckBush(SimCell script)
+    private void CheckBush(SimCell cell)
     {
-        if (script == null || script.willbedestroy)
+        if (cell == null || cell.willbedestroy)
         {
             return;
         }
 
-        switch (script.blockType)
+        switch (cell.blockType)
         {
             // Bush1 is marked for destruction and removed on the next MoveReset; higher bushes
             // step down one level per hit.
             case BlockType.Bush1:
                 bushClearCount++;
                 if (isReal)
-                    ActionSet.AddAction(ActionType.BREAK_BUSH, -1, 0f, script.position);
+                    ActionSet.AddAction(ActionType.BREAK_BUSH, -1, 0f, cell.position);
 
                 if (isReal)
-                    ActionSet.AddAction(ActionType.CLEAR_BUSH, bushCount - bushClearCount, 0f, script.position);
-                grid[GetArray(script.position.x, script.position.y)].willbedestroy = true;
+                    ActionSet.AddAction(ActionType.CLEAR_BUSH, bushCount - bushClearCount, 0f, cell.position);
+                grid[GetArray(cell.position.x, cell.position.y)].willbedestroy = true;
                 break;
             case BlockType.Bush2:
-                script.blockType = BlockType.Bush1;
+                cell.blockType = BlockType.Bush1;
                 if (isReal)
-                    ActionSet.AddAction(ActionType.BREAK_BUSH, (int)script.blockType - 1, 0f, script.position);
+                    ActionSet.AddAction(ActionType.BREAK_BUSH, (int)cell.blockType - 1, 0f, cell.position);
                 break;
             case BlockType.Bush3:
-                script.blockType = BlockType.Bush2;
+                cell.blockType = BlockType.Bush2;
                 if (isReal)
-                    ActionSet.AddAction(ActionType.BREAK_BUSH, (int)script.blockType - 1, 0f, script.position);
+                    ActionSet.AddAction(ActionType.BREAK_BUSH, (int)cell.blockType - 1, 0f, cell.position);
                 break;
             case BlockType.Bush4:
-                script.blockType = BlockType.Bush3;
+                cell.blockType = BlockType.Bush3;
                 if (isReal)
-                    ActionSet.AddAction(ActionType.BREAK_BUSH, (int)script.blockType - 1, 0f, script.position);
+                    ActionSet.AddAction(ActionType.BREAK_BUSH, (int)cell.blockType - 1, 0f, cell.position);
                 break;
             default:
                 break;
         }
     }
 
-    private void CheckLeaves(SimCell script)
+    private void CheckLeaves(SimCell cell)
     {
-        if (script == null)
+        if (cell == null)
         {
             return;
         }
 
-        switch (script.attrType3)
+        switch (cell.attrType3)
         {
             case CellType3.Leave1:
                 if (isReal)
-                    ActionSet.AddAction(ActionType.BREAK_LEAF, -1, 0f, script.position);
+                    ActionSet.AddAction(ActionType.BREAK_LEAF, -1, 0f, cell.position);
                 if (isReal)
-                    ActionSet.AddAction(ActionType.CLEAR_LEAF, 0, 0f, script.position);
-                script.attrType3 = CellType3.None;
+                    ActionSet.AddAction(ActionType.CLEAR_LEAF, 0, 0f, cell.position);
+                cell.attrType3 = CellType3.None;
                 break;
             case CellType3.Leave2:
             case CellType3.Leave3:
             case CellType3.Leave4:
                 if (isReal)
-                    ActionSet.AddAction(ActionType.BREAK_LEAF, (int)script.blockType - 1, 0f, script.position);
+                    ActionSet.AddAction(ActionType.BREAK_LEAF, (int)cell.blockType - 1, 0f, cell.position);
                 // Relies on Leave1..Leave4 being consecutive enum values; one hit on Leave2 leaves
                 // Leave1.
-                script.attrType3--;
+                cell.attrType3--;
                 break;
             default:
                 break;
@@ -1950,54 +1950,54 @@ public class Simulator
 
     public bool ItemBomb(int x, int y)
     {
-        SimCell _script = grid[GetArray(x, y)];
-        if (_script != null && _script.blockType != BlockType.Wood && _script.blockType != BlockType.Stone)
+        SimCell cell = grid[GetArray(x, y)];
+        if (cell != null && cell.blockType != BlockType.Wood && cell.blockType != BlockType.Stone)
         {
             MoveReset();
 
             if (isReal)
-                ActionSet.AddAction(ActionType.BOMB, 0, 0f, _script.position, true);
+                ActionSet.AddAction(ActionType.BOMB, 0, 0f, cell.position, true);
 
-            if (_script.isLeaf)
+            if (cell.isLeaf)
             {
-                CheckLeaves(_script);
+                CheckLeaves(cell);
 
                 missionClear = checkStageClear();
 
                 return true;
             }
-            else if (_script.isVine)
+            else if (cell.isVine)
             {
-                _script.attrType2 = CellType2.None;
+                cell.attrType2 = CellType2.None;
                 if (isReal)
-                    ActionSet.AddAction(ActionType.PARTICLE, (int)ParticleID.VINE_MERGE, 0f, _script.position, true);
+                    ActionSet.AddAction(ActionType.PARTICLE, (int)ParticleID.VINE_MERGE, 0f, cell.position, true);
 
                 missionClear = checkStageClear();
 
                 return true;
             }
-            else if (_script.isBush)
+            else if (cell.isBush)
             {
-                CheckBush(_script);
+                CheckBush(cell);
 
                 missionClear = checkStageClear();
 
                 return true;
             }
 
-            if (_script.attrType1 == CellType1.Fruit)
+            if (cell.attrType1 == CellType1.Fruit)
             {
                 fruitClearCount++;
                 if (isReal)
-                    ActionSet.AddAction(ActionType.CLEAR_FRUIT, fruitCount - fruitClearCount, 0f, _script.position, true);
+                    ActionSet.AddAction(ActionType.CLEAR_FRUIT, fruitCount - fruitClearCount, 0f, cell.position, true);
 
-                _script.attrType1 = CellType1.None;
+                cell.attrType1 = CellType1.None;
             }
 
             // The bombed tile is marked, not removed, so its floor and neighbours are processed
             // this turn and the cell counts as free.
-            _script.willbedestroy = true;
-            CheckFloor(_script.position);
+            cell.willbedestroy = true;
+            CheckFloor(cell.position);
 
             //残りのタイル
             int left = GetArray(x - 1, y);
