@@ -1404,8 +1404,8 @@ public class Simulator
 
         x += vector.x;
         y += vector.y;
-        int xx = (mapSizeX - 1) + mapSizeX;//3*2 -1
-        int index = x + y * xx;
+        int rowWidth = (mapSizeX - 1) + mapSizeX;//3*2 -1
+        int index = x + y * rowWidth;
 
         // Out-of-range indices, including an empty bricks array, mean "no wall", so the board edge
         // itself is handled by WithinBounds rather than here.
