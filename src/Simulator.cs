@@ -1723,19 +1723,19 @@ public class Simulator
     /// <returns></returns>
     public bool movesAvailable()
     {
-        bool cellsAvailableb = cellsAvailable();
-        bool tileMatchesAvailableb = tileMatchesAvailable();
-        bool tileMoveAvailableb = tileMoveAvailable();
+        bool hasEmptyCell = cellsAvailable();
+        bool canMerge = tileMatchesAvailable();
+        bool canMove = tileMoveAvailable();
 
         //移動条件
         //タイルを増やせるブロックがないなら
-        if (!cellsAvailableb && !tileMatchesAvailableb)
+        if (!hasEmptyCell && !canMerge)
         {
             return false;
         }
 
         //このターンで削除されるマスがないなら
-        if (!tileMatchesAvailableb && !tileMoveAvailableb)
+        if (!canMerge && !canMove)
         {
             return false;
         }
@@ -1752,9 +1752,9 @@ public class Simulator
         {
             for (int j = 0; j < mapSizeY; j++)
             {
-                var grid_ = grid[GetArray(i, j)];
+                var cell = grid[GetArray(i, j)];
 
-                if (grid_ == null || grid_.willbedestroy)
+                if (cell == null || cell.willbedestroy)
                 {
                     return true;
                 }
@@ -2030,8 +2030,8 @@ public class Simulator
             missionClear = checkStageClear();
 
             //動けるマスがないんだったらマスを生成する
-            bool tMover = tileMoveAvailable();
-            if (!tMover && !missionClear)
+            bool canMove = tileMoveAvailable();
+            if (!canMove && !missionClear)
             {
                 for (var i = 0; i < creationLimit; ++i)
                 {
