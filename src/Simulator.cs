@@ -2110,8 +2110,8 @@ public class Simulator
         }
 
         //再配置
-        int nno = list.Count;
-        for (int i = 0; i < nno; ++i)
+        int total = list.Count;
+        for (int i = 0; i < total; ++i)
         {
             // Placeholders are dropped; stones, bushes and vines were never removed, so they keep
             // their cells.
