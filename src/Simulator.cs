@@ -570,24 +570,24 @@ public class Simulator
                 }
                 else
                 {
-                    string f, g;
-                    f = g = string.Empty;
+                    string targetText, floorText;
+                    targetText = floorText = string.Empty;
                     if (tile[GetArray(x, y)].targetBlock > 0)
                     {
-                        f = "T" + tile[GetArray(x, y)].targetBlock;
+                        targetText = "T" + tile[GetArray(x, y)].targetBlock;
                     }
                     if (tile[GetArray(x, y)].floor > 0)
                     {
-                        g = "(F" + tile[GetArray(x, y)].floor + ")";
+                        floorText = "(F" + tile[GetArray(x, y)].floor + ")";
                     }
 
-                    if (string.IsNullOrEmpty(f) && string.IsNullOrEmpty(g))
+                    if (string.IsNullOrEmpty(targetText) && string.IsNullOrEmpty(floorText))
                     {
                         tline += "-\t";
                     }
                     else
                     {
-                        tline += f + g + "\t";
+                        tline += targetText + floorText + "\t";
                     }
                 }
 
@@ -597,38 +597,38 @@ public class Simulator
                 }
                 else
                 {
-                    string num = string.Empty;
+                    string label = string.Empty;
                     string color = "white";
                     switch (grid[GetArray(x, y)].blockType)
                     {
                         case BlockType.None:
                             break;
                         case BlockType.Normal:
-                            num = grid[GetArray(x, y)].uid.ToString();
+                            label = grid[GetArray(x, y)].uid.ToString();
                             color = colormap[(int)(Mathf.Log((float)grid[GetArray(x, y)].uid, 2f)) - 1];
                             break;
                         case BlockType.Stone:
-                            num = "S";
+                            label = "S";
                             color = "silver";
                             break;
                         case BlockType.Wood:
-                            num = "W";
+                            label = "W";
                             color = "brown";
                             break;
                         case BlockType.Bush1:
-                            num = "B1";
+                            label = "B1";
                             color = "green";
                             break;
                         case BlockType.Bush2:
-                            num = "B2";
+                            label = "B2";
                             color = "green";
                             break;
                         case BlockType.Bush3:
-                            num = "B3";
+                            label = "B3";
                             color = "green";
                             break;
                         case BlockType.Bush4:
-                            num = "B4";
+                            label = "B4";
                             color = "green";
                             break;
                         default:
@@ -687,7 +687,7 @@ public class Simulator
                             break;
                     }
 
-                    line += "<color=" + color + ">" + num + "</color>" + type + "\t";
+                    line += "<color=" + color + ">" + label + "</color>" + type + "\t";
                 }
             }
 
