@@ -294,8 +294,7 @@ public class Simulator
     {
         lastMapFile = mapPath;
 
-        string mapText = System.IO.File.ReadAllText(mapPath);
-        var m_StageData = JsonUtility.FromJson<StageData>(mapText);
+        var m_StageData = JsonUtility.FromJson<StageData>(System.IO.File.ReadAllText(mapPath));
 
         TextAsset tx;
         tx = Resources.Load<TextAsset>("CreationLevelTable");
