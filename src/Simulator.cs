@@ -280,11 +280,11 @@ public class Simulator
         }
 
         // A map played from the map editor is read from its file.
-        var m_StageData = JsonUtility.FromJson<StageData>(MainSceneScript.stageFilename != null ? System.IO.File.ReadAllText(MainSceneScript.stageFilename) : tx.text);
+        var stageData = JsonUtility.FromJson<StageData>(MainSceneScript.stageFilename != null ? System.IO.File.ReadAllText(MainSceneScript.stageFilename) : tx.text);
         tx = Resources.Load<TextAsset>("CreationLevelTable");
         creationTable = JsonUtility.FromJson<CreationLevelTable>(tx.text);
 
-        Setting(m_StageData, creationTable);
+        Setting(stageData, creationTable);
     }
 
     /// <summary>
@@ -294,13 +294,13 @@ public class Simulator
     {
         lastMapFile = mapPath;
 
-        var m_StageData = JsonUtility.FromJson<StageData>(System.IO.File.ReadAllText(mapPath));
+        var stageData = JsonUtility.FromJson<StageData>(System.IO.File.ReadAllText(mapPath));
 
         TextAsset tx;
         tx = Resources.Load<TextAsset>("CreationLevelTable");
         creationTable = JsonUtility.FromJson<CreationLevelTable>(tx.text);
 
-        Setting(m_StageData, creationTable);
+        Setting(stageData, creationTable);
     }
 
     /// <summary>
@@ -316,16 +316,16 @@ public class Simulator
                 emptyStage.Add(new CellData() {uid=2, blockType=BlockType.Normal, attrType1=CellType1.None, attrType2=CellType2.None, attrType3=CellType3.None, attrValue1 = -1, attrValue2 = -1, attrValue3 = -1, x=i, y=j});
             }
         }
-        var m_StageData = new StageData() { mapType = MapMissionType.Classic, mapSize = MAPSIZE.MAP_4x4, stages = emptyStage.ToArray(), tiles = new TileData[0], bricks = new bool[0] };
-        m_StageData.moveLimitArray = new int[3];
-        m_StageData.creationLimitTable = new int[] { 1, 1, 1 };
-        m_StageData.creationLimit = 1;
+        var stageData = new StageData() { mapType = MapMissionType.Classic, mapSize = MAPSIZE.MAP_4x4, stages = emptyStage.ToArray(), tiles = new TileData[0], bricks = new bool[0] };
+        stageData.moveLimitArray = new int[3];
+        stageData.creationLimitTable = new int[] { 1, 1, 1 };
+        stageData.creationLimit = 1;
 
         TextAsset tx;
         tx = Resources.Load<TextAsset>("CreationLevelTable");
         creationTable = JsonUtility.FromJson<CreationLevelTable>(tx.text);
 
-        Setting(m_StageData, creationTable);
+        Setting(stageData, creationTable);
     }
 
     /// <summary>
@@ -340,37 +340,37 @@ public class Simulator
             //uid, blockType, attrType1, attrType2, attrType3, attrValue1, attrValue2, attrValue3, x, y
             emptyStage.Add(new CellData() { uid = v.m_BlockNum, blockType = v.blockType, attrType1 = v.attrType1, attrType2 = v.attrType2, attrType3 = v.attrType3, attrValue1 = v.attrValue1, attrValue2 = -1, attrValue3 = -1, x = v.m_PosX, y = v.m_PosY });
         }
-        var m_StageData = new StageData() { mapType = MapMissionType.Classic, mapSize = MAPSIZE.MAP_4x4, stages = emptyStage.ToArray(), tiles = new TileData[0], bricks = new bool[0] };
+        var stageData = new StageData() { mapType = MapMissionType.Classic, mapSize = MAPSIZE.MAP_4x4, stages = emptyStage.ToArray(), tiles = new TileData[0], bricks = new bool[0] };
         score = gameSceneData.m_Score;
-        m_StageData.moveLimitArray = new int[3];
-        m_StageData.creationLimitTable = new int[] { 1, 1, 1 };
-        m_StageData.creationLimit = 1;
+        stageData.moveLimitArray = new int[3];
+        stageData.creationLimitTable = new int[] { 1, 1, 1 };
+        stageData.creationLimit = 1;
 
         TextAsset tx;
         tx = Resources.Load<TextAsset>("CreationLevelTable");
         creationTable = JsonUtility.FromJson<CreationLevelTable>(tx.text);
 
-        Setting(m_StageData, creationTable);
+        Setting(stageData, creationTable);
     }
 
     /// <summary>
     /// Setup の下請け
     /// </summary>
-    public void Setting(StageData m_StageData, CreationLevelTable creationTable)
+    public void Setting(StageData stageData, CreationLevelTable creationTable)
     {
-        mapMissionType = m_StageData.mapType;
+        mapMissionType = stageData.mapType;
 
-        moveLimit = m_StageData.moveLimitArray[isReal ? Data_Manager.Instance.stageLevel : 0];
-        creationLimit = m_StageData.creationLimit;
+        moveLimit = stageData.moveLimitArray[isReal ? Data_Manager.Instance.stageLevel : 0];
+        creationLimit = stageData.creationLimit;
 
-        targetScore1 = m_StageData.clearScore;
-        targetScore2 = m_StageData.clearStar2;
-        targetScore3 = m_StageData.clearStar3;
-        creationTableID = m_StageData.creationLimitTable[isReal ? Data_Manager.Instance.stageLevel : 0];
+        targetScore1 = stageData.clearScore;
+        targetScore2 = stageData.clearStar2;
+        targetScore3 = stageData.clearStar3;
+        creationTableID = stageData.creationLimitTable[isReal ? Data_Manager.Instance.stageLevel : 0];
 
         if (mapMissionType == MapMissionType.Basic)
         {
-            foreach (var defClear in m_StageData.conditionClears)
+            foreach (var defClear in stageData.conditionClears)
             {
                 if (defClear.count > 0)
                 {
@@ -383,11 +383,11 @@ public class Simulator
         }
         else if (mapMissionType == MapMissionType.Flag)
         {
-            foreach (TileData m_TileData in m_StageData.tiles)
+            foreach (TileData tileData in stageData.tiles)
             {
-                if (m_TileData.targetBlock > -1)
+                if (tileData.targetBlock > -1)
                 {
-                    int idx = (int)Mathf.Log((float)m_TileData.targetBlock, 2f) - 1;
+                    int idx = (int)Mathf.Log((float)tileData.targetBlock, 2f) - 1;
                     targetNumber[idx]++;
                 }
             }
@@ -396,12 +396,12 @@ public class Simulator
         //add grid setting
 
         // Pull in the grid sizes.
-        mapSizeX = m_StageData.mapSizeX;
-        mapSizeY = m_StageData.mapSizeY;
+        mapSizeX = stageData.mapSizeX;
+        mapSizeY = stageData.mapSizeY;
 
         // A named map size overrides mapSizeX/mapSizeY from the data; other values keep the
         // explicit sizes.
-        switch (m_StageData.mapSize)
+        switch (stageData.mapSize)
         {
             case MAPSIZE.MAP_3x3:
                 mapSizeX = mapSizeY = 3;
@@ -438,7 +438,7 @@ public class Simulator
         }
 
         // Setup the inital titles.
-        foreach (CellData cellData in m_StageData.stages)
+        foreach (CellData cellData in stageData.stages)
         {
             if (cellData.blockType != BlockType.None)
             {
@@ -463,21 +463,21 @@ public class Simulator
             }
         }
 
-        foreach (TileData m_TileData in m_StageData.tiles)
+        foreach (TileData tileData in stageData.tiles)
         {
-            tile[GetArray(m_TileData.x, m_TileData.y)] = new TileData();
-            tile[GetArray(m_TileData.x, m_TileData.y)].data = m_TileData.data;
-            tile[GetArray(m_TileData.x, m_TileData.y)].floor = m_TileData.floor;
-            tile[GetArray(m_TileData.x, m_TileData.y)].targetBlock = m_TileData.targetBlock;
-            tile[GetArray(m_TileData.x, m_TileData.y)].x = m_TileData.x;
-            tile[GetArray(m_TileData.x, m_TileData.y)].y = m_TileData.y;
+            tile[GetArray(tileData.x, tileData.y)] = new TileData();
+            tile[GetArray(tileData.x, tileData.y)].data = tileData.data;
+            tile[GetArray(tileData.x, tileData.y)].floor = tileData.floor;
+            tile[GetArray(tileData.x, tileData.y)].targetBlock = tileData.targetBlock;
+            tile[GetArray(tileData.x, tileData.y)].x = tileData.x;
+            tile[GetArray(tileData.x, tileData.y)].y = tileData.y;
 
-            if (m_TileData.floor > 0 && mapMissionType == MapMissionType.Tile)
+            if (tileData.floor > 0 && mapMissionType == MapMissionType.Tile)
             {
                 tileCount++;
             }
 
-            if (m_TileData.targetBlock > -1 && mapMissionType == MapMissionType.Flag)
+            if (tileData.targetBlock > -1 && mapMissionType == MapMissionType.Flag)
             {
                 flagCount++;
             }
@@ -486,7 +486,7 @@ public class Simulator
         }
 
 
-        bricks = m_StageData.bricks;
+        bricks = stageData.bricks;
 
         // 盤面の最高数を獲得 → ブロック登場率テーブルへ渡し、現盤面に適した比率のランダマイザを作る。
         GetHighNumber();
