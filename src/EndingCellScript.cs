@@ -35,7 +35,7 @@ public class EndingCellScript : MonoBehaviour
     }
     IEnumerator MoveToCenter()
     {
-        float scale = 0.01f;
+        float growSpeed = 0.01f;
 
         yield return new WaitForSeconds(1f);
         // The loop ends once both axes are within 0.015 of zero.
@@ -49,22 +49,22 @@ public class EndingCellScript : MonoBehaviour
             if(m_CellSprite.transform.localScale.x < 2f)
             {
                 m_CellSprite.transform.localScale = new Vector3(
-                    m_CellSprite.transform.localScale.x + scale,
-                    m_CellSprite.transform.localScale.y + scale,
-                    m_CellSprite.transform.localScale.z + scale);
+                    m_CellSprite.transform.localScale.x + growSpeed,
+                    m_CellSprite.transform.localScale.y + growSpeed,
+                    m_CellSprite.transform.localScale.z + growSpeed);
             }
             yield return new WaitForEndOfFrame();
         }
         yield return new WaitForSeconds(1f);
-        // Despite the name, this is a per-frame step on x scale that shrinks the sprite to flat
+        // This is a per-frame step on x scale that shrinks the sprite to flat
         // and widens it again, giving a card-flip look.
-        float rotationSpeed = 0.1f;
+        float flipSpeed = 0.1f;
         // Stops once x drops below zero, so the last frame can leave a slightly negative scale,
         // briefly mirroring the sprite.
         while (m_CellSprite.transform.localScale.x >= 0f)
         {
             m_CellSprite.transform.localScale = new Vector3(
-            m_CellSprite.transform.localScale.x - rotationSpeed,
+            m_CellSprite.transform.localScale.x - flipSpeed,
             m_CellSprite.transform.localScale.y,
             m_CellSprite.transform.localScale.z);
             yield return new WaitForEndOfFrame();
@@ -74,7 +74,7 @@ public class EndingCellScript : MonoBehaviour
         while (m_CellSprite.transform.localScale.x <= 2f)
         {
             m_CellSprite.transform.localScale = new Vector3(
-            m_CellSprite.transform.localScale.x + rotationSpeed,
+            m_CellSprite.transform.localScale.x + flipSpeed,
             m_CellSprite.transform.localScale.y,
             m_CellSprite.transform.localScale.z);
             yield return new WaitForEndOfFrame();
