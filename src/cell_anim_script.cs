@@ -48,7 +48,7 @@ public class Cell_Anim_Script : MonoBehaviour
 	public void AnimationStart(int BlockNum, bool isSuperCell, SOUND_SET soundSet)
 	{
 		// Unmapped values fall back to index 0, so they show the same animation as a 2 tile.
-		int num = this.returnArrayNum(BlockNum);
+		int animIndex = this.returnArrayNum(BlockNum);
 		if (soundSet == SOUND_SET.SET_A)
 		{
 			// The controller is swapped only when it differs, because assigning a
@@ -71,12 +71,12 @@ public class Cell_Anim_Script : MonoBehaviour
 			// so every tile's face moves in step with the music. Example: 3.0 s into a 12.0 s clip
 			// gives 0.25, so each state starts a quarter of the way through. A zero-length clip
 			// would make this NaN or infinity.
-			float num2 = time / length;
+			float normalizedTime = time / length;
 			// Layer -1 lets the Animator play the named state on whichever layer contains it. The
 			// name lists are indexed by returnArrayNum, so each list needs at least 14 entries.
-			this.m_FaceAnimator.Play(Data_Manager.Instance.m_Face_Anim_Name[num], -1, num2);
-			this.m_EyeAnimator.Play(Data_Manager.Instance.m_Eye_Anim_Name[num], -1, num2);
-			this.m_MouthAnimator.Play(Data_Manager.Instance.m_Mouth_Anim_Name[num], -1, num2);
+			this.m_FaceAnimator.Play(Data_Manager.Instance.m_Face_Anim_Name[animIndex], -1, normalizedTime);
+			this.m_EyeAnimator.Play(Data_Manager.Instance.m_Eye_Anim_Name[animIndex], -1, normalizedTime);
+			this.m_MouthAnimator.Play(Data_Manager.Instance.m_Mouth_Anim_Name[animIndex], -1, normalizedTime);
 		}
 		else if (soundSet == SOUND_SET.SET_B)
 		{
@@ -92,12 +92,12 @@ public class Cell_Anim_Script : MonoBehaviour
 			{
 				this.m_MouthAnimator.runtimeAnimatorController = this.Mouth_SET_B;
 			}
-			float time2 = Data_Manager.Instance.m_Sound_Manager.m_MuteSoundForTimer.time;
-			float length2 = Data_Manager.Instance.m_Sound_Manager.m_MuteSoundForTimer.clip.length;
-			float num3 = time2 / length2;
-			this.m_FaceAnimator.Play(Data_Manager.Instance.m_Face_Anim_Name_B[num], -1, num3);
-			this.m_EyeAnimator.Play(Data_Manager.Instance.m_Eye_Anim_Name_B[num], -1, num3);
-			this.m_MouthAnimator.Play(Data_Manager.Instance.m_Mouth_Anim_Name_B[num], -1, num3);
+			float time = Data_Manager.Instance.m_Sound_Manager.m_MuteSoundForTimer.time;
+			float length = Data_Manager.Instance.m_Sound_Manager.m_MuteSoundForTimer.clip.length;
+			float normalizedTime = time / length;
+			this.m_FaceAnimator.Play(Data_Manager.Instance.m_Face_Anim_Name_B[animIndex], -1, normalizedTime);
+			this.m_EyeAnimator.Play(Data_Manager.Instance.m_Eye_Anim_Name_B[animIndex], -1, normalizedTime);
+			this.m_MouthAnimator.Play(Data_Manager.Instance.m_Mouth_Anim_Name_B[animIndex], -1, normalizedTime);
 		}
 		else
 		{
@@ -113,12 +113,12 @@ public class Cell_Anim_Script : MonoBehaviour
 			{
 				this.m_MouthAnimator.runtimeAnimatorController = this.Mouth_SET_A;
 			}
-			float time3 = Data_Manager.Instance.m_Sound_Manager.m_MuteSoundForTimer.time;
-			float length3 = Data_Manager.Instance.m_Sound_Manager.m_MuteSoundForTimer.clip.length;
-			float num4 = time3 / length3;
-			this.m_FaceAnimator.Play(Data_Manager.Instance.m_Face_Anim_Name[num], -1, num4);
-			this.m_EyeAnimator.Play(Data_Manager.Instance.m_Eye_Anim_Name[num], -1, num4);
-			this.m_MouthAnimator.Play(Data_Manager.Instance.m_Mouth_Anim_Name[num], -1, num4);
+			float time = Data_Manager.Instance.m_Sound_Manager.m_MuteSoundForTimer.time;
+			float length = Data_Manager.Instance.m_Sound_Manager.m_MuteSoundForTimer.clip.length;
+			float normalizedTime = time / length;
+			this.m_FaceAnimator.Play(Data_Manager.Instance.m_Face_Anim_Name[animIndex], -1, normalizedTime);
+			this.m_EyeAnimator.Play(Data_Manager.Instance.m_Eye_Anim_Name[animIndex], -1, normalizedTime);
+			this.m_MouthAnimator.Play(Data_Manager.Instance.m_Mouth_Anim_Name[animIndex], -1, normalizedTime);
 		}
 	}
 
