@@ -1045,11 +1045,11 @@ public class Panel_Script : MonoBehaviour
 	{
 		if (isSuperCell)
 		{
-			Data_Manager.Instance.AddScore((int)(m_BlockNum * 2));
+			Data_Manager.Instance.AddScore(m_BlockNum * 2);
 		}
 		else
 		{
-			Data_Manager.Instance.AddScore((int)m_BlockNum);
+			Data_Manager.Instance.AddScore(m_BlockNum);
 		}
 	}
 
@@ -1082,11 +1082,11 @@ public class Panel_Script : MonoBehaviour
 			// The tally awards double the tile value, and double again for a super cell. For
 			// example, 64 gives 128, or 256 as a super cell. The amount is held in TempAddScore
 			// until the flying number arrives.
-			Data_Manager.Instance.TempAddScore.Add((int)(m_BlockNum * 2 * 2));
+			Data_Manager.Instance.TempAddScore.Add(m_BlockNum * 2 * 2);
 		}
 		else
 		{
-			Data_Manager.Instance.TempAddScore.Add((int)(m_BlockNum * 2));
+			Data_Manager.Instance.TempAddScore.Add(m_BlockNum * 2);
 		}
 
 		yield return new WaitForSeconds(0.01f);
@@ -1142,7 +1142,7 @@ public class Panel_Script : MonoBehaviour
 
 		if (isSuperCell)
 		{
-			int temsScore = (int)(m_BlockNum * 2 * 2);
+			int temsScore = m_BlockNum * 2 * 2;
 			Data_Manager.Instance.AddScore(temsScore);
 			// The pending amount removed must equal the one added above, or a stale entry stays in
 			// TempAddScore.
@@ -1150,8 +1150,8 @@ public class Panel_Script : MonoBehaviour
 		}
 		else
 		{
-			int tempScore = (int)(m_BlockNum * 2);
-			Data_Manager.Instance.AddScore((int)(m_BlockNum * 2));
+			int tempScore = m_BlockNum * 2;
+			Data_Manager.Instance.AddScore(m_BlockNum * 2);
 			Data_Manager.Instance.TempAddScore.Remove(tempScore);
 		}
 		Destroy(go);
