@@ -118,17 +118,17 @@ public class Panel_Script : MonoBehaviour
 		attr1TypeObject[2].transform.parent = head.transform;
 	}
 
-	private void SetRendererChild(GameObject[] gameObjects, List<Renderer[]> objectList)
+	private void SetRendererChild(GameObject[] gameObjects, List<Renderer[]> rendererList)
 	{
-		foreach (var o in gameObjects)
+		foreach (var typeObject in gameObjects)
 		{
-			objectList.Add(o.GetComponentsInChildren<Renderer>());
+			rendererList.Add(typeObject.GetComponentsInChildren<Renderer>());
 		}
 	}
 
-	private void SetRenderer(GameObject go, out Renderer[] objectList)
+	private void SetRenderer(GameObject go, out Renderer[] renderers)
 	{
-		objectList = go.GetComponentsInChildren<Renderer>();
+		renderers = go.GetComponentsInChildren<Renderer>();
 	}
 
 	void Start()
@@ -988,11 +988,11 @@ public class Panel_Script : MonoBehaviour
 	IEnumerator CreateSmokeEffectCoroutine(bool isBlack)
 	{
 		// The int overload of Random.Range excludes the maximum, so 3 to 6 puffs are made.
-		int randNum = UnityEngine.Random.Range(3, 7);
+		int puffCount = UnityEngine.Random.Range(3, 7);
 		int minusXCount = 0;
 		int minusYCount = 0;
 
-		for (int i = 0; i < randNum; i++)
+		for (int i = 0; i < puffCount; i++)
 		{
 			float xDir;
 			float yDir;
@@ -1002,7 +1002,7 @@ public class Panel_Script : MonoBehaviour
 
 			// At most half the puffs, rounded down, go in the negative direction. For example, 5
 			// puffs give (int)2.5 = 2.
-			if (randSign1 == 0 && minusXCount < (int)(randNum * 0.5f))
+			if (randSign1 == 0 && minusXCount < (int)(puffCount * 0.5f))
 			{
 				xDir = UnityEngine.Random.Range(-1f, -0.3f);
 				minusXCount++;
@@ -1010,7 +1010,7 @@ public class Panel_Script : MonoBehaviour
 			else
 				xDir = UnityEngine.Random.Range(0.3f, 1f);
 
-			if (randSign2 == 0 && minusYCount < (int)(randNum * 0.5f))
+			if (randSign2 == 0 && minusYCount < (int)(puffCount * 0.5f))
 			{
 				yDir = UnityEngine.Random.Range(-1f, -0.3f);
 				minusYCount++;
@@ -1142,11 +1142,11 @@ public class Panel_Script : MonoBehaviour
 
 		if (isSuperCell)
 		{
-			int temsScore = m_BlockNum * 2 * 2;
-			Data_Manager.Instance.AddScore(temsScore);
+			int tempScore = m_BlockNum * 2 * 2;
+			Data_Manager.Instance.AddScore(tempScore);
 			// The pending amount removed must equal the one added above, or a stale entry stays in
 			// TempAddScore.
-			Data_Manager.Instance.TempAddScore.Remove(temsScore);
+			Data_Manager.Instance.TempAddScore.Remove(tempScore);
 		}
 		else
 		{
@@ -1765,98 +1765,98 @@ public class Panel_Script : MonoBehaviour
 
 	int returnArrayNum(int blockNum)
 	{
-		int num = 0;
+		int arrayNum = 0;
 		switch (blockNum)
 		{
 			case 2:
-				num = 0;
+				arrayNum = 0;
 				break;
 			case 4:
-				num = 1;
+				arrayNum = 1;
 				break;
 			case 8:
-				num = 2;
+				arrayNum = 2;
 				break;
 			case 16:
-				num = 3;
+				arrayNum = 3;
 				break;
 			case 32:
-				num = 4;
+				arrayNum = 4;
 				break;
 			case 64:
-				num = 5;
+				arrayNum = 5;
 				break;
 			case 128:
-				num = 6;
+				arrayNum = 6;
 				break;
 			case 256:
-				num = 7;
+				arrayNum = 7;
 				break;
 			case 512:
-				num = 8;
+				arrayNum = 8;
 				break;
 			case 1024:
-				num = 9;
+				arrayNum = 9;
 				break;
 			case 2048:
-				num = 10;
+				arrayNum = 10;
 				break;
 			case 4096:
-				num = 11;
+				arrayNum = 11;
 				break;
 			case 10000:
-				num = 12;
+				arrayNum = 12;
 				break;
 			case 10002:
-				num = 13;
+				arrayNum = 13;
 				break;
 		}
-		return num;
+		return arrayNum;
 	}
 
-	int returnBlockNum(int num)
+	int returnBlockNum(int blockNum)
 	{
-		int blocknum = 0;
-		switch (num)
+		int arrayNum = 0;
+		switch (blockNum)
 		{
 			case 2:
-				blocknum = 0;
+				arrayNum = 0;
 				break;
 			case 4:
-				blocknum = 1;
+				arrayNum = 1;
 				break;
 			case 8:
-				blocknum = 2;
+				arrayNum = 2;
 				break;
 			case 16:
-				blocknum = 3;
+				arrayNum = 3;
 				break;
 			case 32:
-				blocknum = 4;
+				arrayNum = 4;
 				break;
 			case 64:
-				blocknum = 5;
+				arrayNum = 5;
 				break;
 			case 128:
-				blocknum = 6;
+				arrayNum = 6;
 				break;
 			case 256:
-				blocknum = 7;
+				arrayNum = 7;
 				break;
 			case 512:
-				blocknum = 8;
+				arrayNum = 8;
 				break;
 			case 1024:
-				blocknum = 9;
+				arrayNum = 9;
 				break;
 			case 2048:
-				blocknum = 10;
+				arrayNum = 10;
 				break;
 			case 4096:
-				blocknum = 11;
+				arrayNum = 11;
 				break;
 		}
-		return blocknum;
+		return arrayNum;
 	}
 
 	private void PlayLeaderSFX()
@@ -2047,20 +2047,20 @@ public class Panel_Script : MonoBehaviour
 		if (Data_Manager.Instance == null)
 			return;
 
-		int cellArray = returnArrayNum(m_BlockNum);
+		int cellIndex = returnArrayNum(m_BlockNum);
 
 		// Indices above 11 (the wood and stone codes) have no beat sound to stop.
-		if (cellArray > 11)
+		if (cellIndex > 11)
 		{
 			return;
 		}
 
 		if (Data_Manager.Instance.Cell_Count != null)
 		{
-			if (Data_Manager.Instance.Cell_Count[cellArray] <= 0)
+			if (Data_Manager.Instance.Cell_Count[cellIndex] <= 0)
 			{
 
-				Data_Manager.Instance.m_Sound_Manager.StopBeatSound(cellArray);
+				Data_Manager.Instance.m_Sound_Manager.StopBeatSound(cellIndex);
 
 
 			}
@@ -2087,7 +2087,7 @@ public class Panel_Script : MonoBehaviour
 			{
 
 
-				Data_Manager.Instance.m_Sound_Manager.StopBeatSound(cellArray);
+				Data_Manager.Instance.m_Sound_Manager.StopBeatSound(cellIndex);
 
 			}
 		}
@@ -2196,8 +2196,8 @@ public class Panel_Script : MonoBehaviour
 
 	IEnumerator IdleFaceAnimCoroutine()
 	{
-		Transform trm = m_Face_SpriteRenderer.transform;
-		OriginFacePos = trm.localPosition;
+		Transform faceTransform = m_Face_SpriteRenderer.transform;
+		OriginFacePos = faceTransform.localPosition;
 
 		while (true)
 		{
