@@ -120,8 +120,7 @@ public class LanguagePopup : MonoBehaviour
     {
         get
         {
-            bool b = true;
-            return !(animator.GetCurrentAnimatorStateInfo(0).IsName("End") == b);
+            return !(animator.GetCurrentAnimatorStateInfo(0).IsName("End") == true);
         }
     }
 
