@@ -73,16 +73,16 @@ public class MissionStagePopup : MonoBehaviour
                 // Counts flag tiles per target block, e.g. three tiles targeting 4 give a single
                 // item showing 3.
                 Dictionary<int, int> flagMissions = new Dictionary<int, int>();
-                foreach (var tiles in Data_Manager.Instance.m_StageData.tiles)
+                foreach (var tileData in Data_Manager.Instance.m_StageData.tiles)
                 {
-                    if (tiles.targetBlock > 0)
+                    if (tileData.targetBlock > 0)
                     {
-                        if (flagMissions.ContainsKey(tiles.targetBlock))
+                        if (flagMissions.ContainsKey(tileData.targetBlock))
                         {
-                            flagMissions[tiles.targetBlock]++;
+                            flagMissions[tileData.targetBlock]++;
                         }
                         else {
-                            flagMissions.Add(tiles.targetBlock, 1);
+                            flagMissions.Add(tileData.targetBlock, 1);
                         }
                     } 
                 }
@@ -153,8 +153,8 @@ public class MissionStagePopup : MonoBehaviour
                     }
                 }
 
-                MissionItem bushs = Instantiate(missionItemPrefab, missionItemRoot);
-                bushs.SetItem(bushIcon, bush_count, false);
+                MissionItem bush = Instantiate(missionItemPrefab, missionItemRoot);
+                bush.SetItem(bushIcon, bush_count, false);
 
                 txt_mission_text.text = LeanLocalization.GetTranslation("STAGE_07").Text;
                 break;
@@ -210,8 +210,8 @@ public class MissionStagePopup : MonoBehaviour
     {
         get
         {
-            bool isPlaying = animator.GetCurrentAnimatorStateInfo(0).IsName("End");
-            return !isPlaying;
+            bool isAtEnd = animator.GetCurrentAnimatorStateInfo(0).IsName("End");
+            return !isAtEnd;
         }
     }
 }
