@@ -17,9 +17,9 @@ public class Particle_Manager: MonoBehaviour
         if (MainSceneScript.playCount == 0)
         {
             int i = 0;
-            foreach (GameObject go in prefabParticle)
+            foreach (GameObject prefab in prefabParticle)
             {
-                GameObject container = new GameObject("Pool_" + go.name);
+                GameObject container = new GameObject("Pool_" + prefab.name);
                 Lean.Pool.LeanGameObjectPool pool = container.AddComponent<Lean.Pool.LeanGameObjectPool>();
                 
                 // The array index is cast to PARTICLEEFFECT, so the prefab order must match the
@@ -78,7 +78,7 @@ public class Particle_Manager: MonoBehaviour
                         break;
                 }
 
-                pool.Prefab = go;
+                pool.Prefab = prefab;
                 pool.PreloadAll();
 
                 DontDestroyOnLoad(container);
@@ -145,20 +145,20 @@ public class Particle_Manager: MonoBehaviour
 
         center = center + (dir * 5.0F);
 
-        Transform thisTransform = particle.transform;
+        Transform particleTransform = particle.transform;
         
         LeanTween.value(go, 0, 1.0f, time).setOnUpdate((float v) =>
         {
-            Vector3 dir1 = _from - center;
-            Vector3 dir2 = _to - center;
+            Vector3 fromOffset = _from - center;
+            Vector3 toOffset = _to - center;
 
             // Slerping the two offsets around the shifted centre curves the path. Setting z to 8
             // keeps the light at a fixed depth in UI camera space.
-            Vector3 dir3 = Vector3.Slerp(dir1, dir2, v);
+            Vector3 offset = Vector3.Slerp(fromOffset, toOffset, v);
 
-            dir3.z = 8.0f;
+            offset.z = 8.0f;
 
-            thisTransform.position = MainSceneScript.Instance.camUI.transform.TransformPoint(dir3 + center);
+            particleTransform.position = MainSceneScript.Instance.camUI.transform.TransformPoint(offset + center);
         }).setOnComplete(()=> {
             // The despawn delay is twice the tween time, for example 1 second for time 0.5.
             // onComplete must not be null.
