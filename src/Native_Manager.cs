@@ -228,13 +228,13 @@ public class Native_Manager : MonoBehaviour
             return;
         }
 
-        string ach = string.Empty;
+        string achievementId = string.Empty;
         Debug.Log("업적보고 : " + achieve);
-        ach = GetAchieveIDandroid(achieve);
+        achievementId = GetAchieveIDandroid(achieve);
 
         // Reporting 100 unlocks the achievement in one step. Enum values with no case send an
         // empty id.
-        Social.ReportProgress(ach, 100.0f, (bool success) => {
+        Social.ReportProgress(achievementId, 100.0f, (bool success) => {
                     // handle success or failure
                     if(success){
                     }
@@ -331,10 +331,10 @@ public class Native_Manager : MonoBehaviour
             return;
         }
 
-        string ach = string.Empty;
-        ach = GetAchieveIDandroid(achieve);
+        string achievementId = string.Empty;
+        achievementId = GetAchieveIDandroid(achieve);
 
-        Social.ReportProgress(ach, 100.0f, (bool success) => {
+        Social.ReportProgress(achievementId, 100.0f, (bool success) => {
                     // handle success or failure
                     if(success){
                     }
@@ -412,13 +412,13 @@ public class Native_Manager : MonoBehaviour
                 byte[] savedData = System.Text.Encoding.UTF8.GetBytes(PlayerData.instance.ToJson());
                 // The played time stored in the metadata comes from PlayerData, not from this
                 // session.
-                System.TimeSpan sp = PlayerData.instance.TotalPlayTime;
+                System.TimeSpan playedTime = PlayerData.instance.TotalPlayTime;
                 SavedGameMetadataUpdate.Builder builder = new SavedGameMetadataUpdate.Builder()
-                    .WithUpdatedPlayedTime(sp)
+                    .WithUpdatedPlayedTime(playedTime)
                     .WithUpdatedDescription("Saved Game at " + System.DateTime.Now);
 
-                SavedGameMetadataUpdate parameter = builder.Build();
-                ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(game, parameter, savedData, SavedGameWritten);
+                SavedGameMetadataUpdate metadataUpdate = builder.Build();
+                ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(game, metadataUpdate, savedData, SavedGameWritten);
             }
             else {
                 // handle loading game data
