@@ -183,25 +183,25 @@ public class Mission_Manager : MonoBehaviour{
 
                 System.Xml.Serialization.XmlSerializer xmlSerializer = new System.Xml.Serialization.XmlSerializer (typeof(MissionDataFileList)); 
 
-                MissionDataFileList MissionDataList = new MissionDataFileList();
-                MissionDataList.m_MissionData_List = new List<MissionDataFile>();
+                MissionDataFileList saveData = new MissionDataFileList();
+                saveData.m_MissionData_List = new List<MissionDataFile>();
 
-                MissionDataList.rewardAllClear = rewardAllClear;
+                saveData.rewardAllClear = rewardAllClear;
 
                 {
                     int arrayLength = missions.Count;
                     for (int Count = 0; Count < arrayLength; Count++)
                     {
-                        MissionDataList.m_MissionData_List.Add(missions[Count]);
+                        saveData.m_MissionData_List.Add(missions[Count]);
                     }
                 }
 
-                MissionDataList.ClearMissionCount = clearMissionCount;
+                saveData.ClearMissionCount = clearMissionCount;
 
                 // FileMode.Create truncates any existing file. An exception during writing is
                 // swallowed and nothing is reported.
                 System.IO.FileStream cFile = new System.IO.FileStream(strTmpFile, System.IO.FileMode.Create); 
-                xmlSerializer.Serialize(cFile, MissionDataList);
+                xmlSerializer.Serialize(cFile, saveData);
                 cFile.Close(); 
             }
             catch
@@ -338,9 +338,9 @@ public class Mission_Manager : MonoBehaviour{
         SaveToFile();
     }
 
-    public void MissionMark(bool flag)
+    public void MissionMark(bool isActive)
     {
-        if(flag == true)
+        if(isActive == true)
         {
             m_MissionMark.SetActive(true);
             m_MissionAnimator.enabled = true;
@@ -358,9 +358,9 @@ public class Mission_Manager : MonoBehaviour{
         }
     }
 
-    public void MissionButtonActive(bool flag)
+    public void MissionButtonActive(bool isActive)
     {
-        m_MissionButton.SetActive(flag);
+        m_MissionButton.SetActive(isActive);
     }
     
 
