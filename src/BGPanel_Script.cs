@@ -36,9 +36,9 @@ public class BGPanel_Script : MonoBehaviour, IPointerClickHandler {
             thisSpriteRenderer.color = new Color32(115, 128, 143, 255);
         else
             thisSpriteRenderer.color = new Color32(125, 118, 99, 255);
-        foreach (var item in floorType) {
-            foreach (var floor in item.set) {
-                floor.SetActive(false);
+        foreach (var floorSet in floorType) {
+            foreach (var floorObject in floorSet.set) {
+                floorObject.SetActive(false);
             }
         }
     }
@@ -86,9 +86,9 @@ public class BGPanel_Script : MonoBehaviour, IPointerClickHandler {
             // Level 0 or below hides every floor and resets the type to index 0.
             lastfloor = null;
             initFloor = 0;
-            foreach (var item in floorType) {
-                foreach (var floor in item.set) {
-                    floor.SetActive(false);
+            foreach (var floorSet in floorType) {
+                foreach (var floorObject in floorSet.set) {
+                    floorObject.SetActive(false);
                 }
             }
         }
