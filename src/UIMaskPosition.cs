@@ -25,16 +25,16 @@ public class UIMaskPosition : MonoBehaviour {
 	}
 
 	static public Vector2 WorldToCanvasPosition(RectTransform canvas, Camera camera, Vector3 position) {
-		Vector2 temp = camera.WorldToViewportPoint(position);
-		temp.x *= canvas.sizeDelta.x;
-		temp.y *= canvas.sizeDelta.y;
+		Vector2 canvasPosition = camera.WorldToViewportPoint(position);
+		canvasPosition.x *= canvas.sizeDelta.x;
+		canvasPosition.y *= canvas.sizeDelta.y;
 		
 		// Viewport x 0.75 on a 1000-wide canvas with pivot 0.5 gives 750 − 500 = 250, which is
 		// then scaled by the aspect.
-		temp.x -= canvas.sizeDelta.x * canvas.pivot.x;
-		temp.y -= canvas.sizeDelta.y * canvas.pivot.y;
-		temp.x *= camera.aspect;
+		canvasPosition.x -= canvas.sizeDelta.x * canvas.pivot.x;
+		canvasPosition.y -= canvas.sizeDelta.y * canvas.pivot.y;
+		canvasPosition.x *= camera.aspect;
 		
-		return temp;
+		return canvasPosition;
 	}
 }
