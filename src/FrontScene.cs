@@ -24,11 +24,11 @@ public class FrontScene : MonoBehaviour {
 
         float height = Screen.height;
         float aspect = (float)Screen.width / (float)Screen.height;
-        float newHeight = 1280;
+        float maxHeight = 1280;
         if(Application.platform == RuntimePlatform.Android) {
             // On Android the height is capped at 1280 and the width follows the aspect ratio, e.g.
             // 1440x2560 becomes 720x1280.
-            height = Screen.height > newHeight ? newHeight : Screen.height;
+            height = Screen.height > maxHeight ? maxHeight : Screen.height;
         }
         Screen.SetResolution((int)(height * aspect) , (int)height , true);
 
