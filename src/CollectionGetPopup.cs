@@ -53,17 +53,17 @@ public class CollectionGetPopup : MonoBehaviour
     /// <summary>
     /// If no set matches, mcDataSet keeps its previous value.
     /// </summary>
-    public void SetItem(MusicCollectionData dataSet)
+    public void SetItem(MusicCollectionData collectionData)
     {
-        foreach(var mcds in Data_Manager.Instance.gamedata.musicCollectionDataSet)
+        foreach(var dataSet in Data_Manager.Instance.gamedata.musicCollectionDataSet)
         {
-            if(mcds.set == dataSet.collectionSet)
+            if(dataSet.set == collectionData.collectionSet)
             {
-                mcDataSet = mcds;
+                mcDataSet = dataSet;
                 break;
             }
         }
-        currentKey = dataSet.key;
+        currentKey = collectionData.key;
 
         txtDescription.text = LeanLocalization.GetTranslation(mcDataSet.missionData[0].languageKey).Text;
 
