@@ -280,9 +280,9 @@ public class Data_Manager : MonoBehaviour, IInit {
 		// The static default is replaced by the value from the game data asset.
 		MAX_STAGE = gamedata.MaxStage;
 
-		TextAsset jsonString = Resources.Load<TextAsset>("CreationLevelTable");
+		TextAsset creationTableAsset = Resources.Load<TextAsset>("CreationLevelTable");
 		// A missing CreationLevelTable resource would stop Awake at this line.
-		m_BlockCreate_Manager.creationTable = JsonUtility.FromJson<CreationLevelTable>(jsonString.text);
+		m_BlockCreate_Manager.creationTable = JsonUtility.FromJson<CreationLevelTable>(creationTableAsset.text);
 
 		gameSettingDict = gamedata.GetDictionary();
 
@@ -542,11 +542,11 @@ public class Data_Manager : MonoBehaviour, IInit {
 		// The last child of SoundManagerParent is excluded from the volume update.
 		for ( int i = 0 ; i < SoundManagerParent.childCount - 1 ; ++i ) {
 
-			var tempObject = SoundManagerParent.GetChild( i ).GetComponent<AudioSource>();
+			var beatSource = SoundManagerParent.GetChild( i ).GetComponent<AudioSource>();
 
 			if ( isBGMOn == true )
-				tempObject.volume = 1.0f;
-			else tempObject.volume = 0.0f;
+				beatSource.volume = 1.0f;
+			else beatSource.volume = 0.0f;
 		}
 	}
 
@@ -812,7 +812,7 @@ public class Data_Manager : MonoBehaviour, IInit {
 		if (sfxQueueCount > 0) {
 			// Counts per SFX value in this frame. The enum values of queued sounds must stay below
 			// 48.
-			int[] sfxNum = new int[48];
+			int[] playedCount = new int[48];
 			// Drains everything queued since the last frame. A cannotDuplicate sound plays at most
 			// once per frame, while other sounds play once per request.
 			while (sfxQueueCount > 0) {
@@ -820,12 +820,12 @@ public class Data_Manager : MonoBehaviour, IInit {
 
 				if (data.sfx != global::SFX.NONE) {
 					if (data.cannotDuplicate) {
-						if (sfxNum[(int)data.sfx] == 0) {
-							sfxNum[(int)data.sfx]++;
+						if (playedCount[(int)data.sfx] == 0) {
+							playedCount[(int)data.sfx]++;
 							Play_SFX(data.sfx);
 						}
 					} else {
-						sfxNum[(int)data.sfx]++;
+						playedCount[(int)data.sfx]++;
 						Play_SFX(data.sfx);
 					}
 				}
@@ -1023,11 +1023,11 @@ public class Data_Manager : MonoBehaviour, IInit {
 
 		// Each move left turns into one bonus. A random normal panel below 1024 is upgraded and
 		// 100 points are added. For example, 25 limit and 20 used gives 5 bonuses.
-		int moveCount = m_Game_Manager.currentSimulator.moveLimit - m_Game_Manager.currentSimulator.moveCount; 
+		int movesLeft = m_Game_Manager.currentSimulator.moveLimit - m_Game_Manager.currentSimulator.moveCount; 
 		List<Panel_Script> bonusPanel = new List<Panel_Script>();
-		if (moveCount > 0) {
-			for (int j = 0; j < moveCount; j++) {
-				dataManager.m_TopInfo_Stage.stageMissionInfo.UpdateMove(moveCount - (j + 1));
+		if (movesLeft > 0) {
+			for (int j = 0; j < movesLeft; j++) {
+				dataManager.m_TopInfo_Stage.stageMissionInfo.UpdateMove(movesLeft - (j + 1));
 
 				foreach (Panel_Script p in m_Game_Manager.panelList) {
 					// Panels of 1024 and above are left out so a bonus never upgrades them.
@@ -1044,14 +1044,14 @@ public class Data_Manager : MonoBehaviour, IInit {
 					Vector3 movePos = MainSceneScript.Instance.camUI.ScreenToWorldPoint(viewPos);
 					movePos.z = 0;
 					m_Particle_Manager.MoveToLight(panel.gameObject, moveCountPosition, movePos, 0.5f, (GameObject go) => {
-						var component = go.GetComponent<Panel_Script>();
-						if (component.m_BlockNum < 1024) {
-							BeatSoundRemove(component.m_BlockNum);
-							component.UpgradeBlock(false);
-							component.StartAnimation(Instance.m_Current_Sound_Set);
+						var panelScript = go.GetComponent<Panel_Script>();
+						if (panelScript.m_BlockNum < 1024) {
+							BeatSoundRemove(panelScript.m_BlockNum);
+							panelScript.UpgradeBlock(false);
+							panelScript.StartAnimation(Instance.m_Current_Sound_Set);
 						}
 						
-						dataManager.m_Particle_Manager.PlayEffect(PARTICLEEFFECT.BONUSBG, component.thisTransform.position, Quaternion.identity, BlockCreate_Manager.m_EffectRoot, true);
+						dataManager.m_Particle_Manager.PlayEffect(PARTICLEEFFECT.BONUSBG, panelScript.thisTransform.position, Quaternion.identity, BlockCreate_Manager.m_EffectRoot, true);
 						panel.bonusEffect = false;
 
 						dataManager.Play_SFX(global::SFX.COIN_SOUND);
@@ -1097,12 +1097,12 @@ public class Data_Manager : MonoBehaviour, IInit {
 
 		isScoreAnim = true;
 
-		int maxCnt = m_Game_Manager.panelList.Count;
+		int panelCount = m_Game_Manager.panelList.Count;
 
-		List<Panel_Script> tempList = new List<Panel_Script>(maxCnt);
+		List<Panel_Script> remainingPanels = new List<Panel_Script>(panelCount);
 
-		for (int i = 0; i < maxCnt; ++i) {
-			tempList.Add(m_Game_Manager.panelList[i]);
+		for (int i = 0; i < panelCount; ++i) {
+			remainingPanels.Add(m_Game_Manager.panelList[i]);
 		}
 
 		CountGameOverScoreAction = 0;
@@ -1112,12 +1112,12 @@ public class Data_Manager : MonoBehaviour, IInit {
 		// RemoveAt shrinks the list and i-- undoes the ++, so i stays 0 until the list is empty.
 		// Each panel is hit exactly once, in random order. With 16 panels this takes about 16 x
 		// 0.05 = 0.8 s.
-		for ( int i = 0 ; i < tempList.Count ; ++i ) {
-			int randNum = UnityEngine.Random.Range( 0, tempList.Count );
+		for ( int i = 0 ; i < remainingPanels.Count ; ++i ) {
+			int randIndex = UnityEngine.Random.Range( 0, remainingPanels.Count );
 
-			tempList[ randNum ].AddGameOverScore ();
+			remainingPanels[ randIndex ].AddGameOverScore ();
 
-			tempList.RemoveAt( randNum );
+			remainingPanels.RemoveAt( randIndex );
 
 			i--;
 
@@ -1785,9 +1785,9 @@ public class Data_Manager : MonoBehaviour, IInit {
 	void OnApplicationFocus( bool focusStatus ) {
 	}
 
-	void OnApplicationPause( bool focusStatus ) {
+	void OnApplicationPause( bool pauseStatus ) {
 		// A true flag means the app is going to the background.
-		if (focusStatus) // pause
+		if (pauseStatus) // pause
         {
             if (MainSceneScript.mode == GameMode.Classic && MainSceneScript.isGameStarted && !Instance.isGameOver) {
                 Instance.SaveGameData();
@@ -1861,26 +1861,26 @@ public class Data_Manager : MonoBehaviour, IInit {
 		// mode, and empty cells (null) are skipped, so the saved list can hold fewer than 16
 		// entries.
 		for ( int i = 0 ; i < 16 ; ++i ) {
-			Simulator.SimCell tempBlock = Instance.m_Game_Manager.GetCell( i );
-			if ( tempBlock == null )
+			Simulator.SimCell cell = Instance.m_Game_Manager.GetCell( i );
+			if ( cell == null )
 				continue;
 
-			PANEL_DATA temp = new PANEL_DATA();
+			PANEL_DATA panelData = new PANEL_DATA();
 
-			temp.m_BlockNum = tempBlock.uid;
+			panelData.m_BlockNum = cell.uid;
 
-			temp.m_PosX = tempBlock.position.x;
-			temp.m_PosY = tempBlock.position.y;
+			panelData.m_PosX = cell.position.x;
+			panelData.m_PosY = cell.position.y;
 
-			temp.blockType = tempBlock.blockType;
+			panelData.blockType = cell.blockType;
 
-			temp.attrType1 = tempBlock.attrType1;
-			temp.attrType2 = tempBlock.attrType2;
-			temp.attrType3 = tempBlock.attrType3;
+			panelData.attrType1 = cell.attrType1;
+			panelData.attrType2 = cell.attrType2;
+			panelData.attrType3 = cell.attrType3;
 
-			temp.attrValue1 = tempBlock.attrValue1;
+			panelData.attrValue1 = cell.attrValue1;
 
-			saveData.m_PanelList.Add( temp );
+			saveData.m_PanelList.Add( panelData );
 		}
 
 		string savePath;
@@ -1918,7 +1918,7 @@ public class Data_Manager : MonoBehaviour, IInit {
 
 	public bool LoadDataCheck() {
 
-		bool isCheck = false;
+		bool hasSaveData = false;
 		// Load
 		string tempPath = Application.persistentDataPath;
 		string loadPath;
@@ -1928,12 +1928,12 @@ public class Data_Manager : MonoBehaviour, IInit {
 		try {
 			// Any read or parse failure counts as no resumable game.
 			m_GameSceneData = JsonUtility.FromJson<GAMESCENE_DATA>(System.IO.File.ReadAllText(loadPath));
-			isCheck = m_GameSceneData != null;
+			hasSaveData = m_GameSceneData != null;
 		} catch (Exception) {
-			isCheck = false;
+			hasSaveData = false;
 		}
 
-		return isCheck;
+		return hasSaveData;
 	}
 
 	public void LoadGameData() {
@@ -2017,25 +2017,25 @@ public class Data_Manager : MonoBehaviour, IInit {
 			foreach (var cell in m_StageData.stages) {
 
 				if (cell.blockType != BlockType.None) {
-					PANEL_DATA temp = new PANEL_DATA();
-					temp.m_BlockNum = cell.uid;
+					PANEL_DATA panelData = new PANEL_DATA();
+					panelData.m_BlockNum = cell.uid;
 
-					temp.m_PosX = cell.x;
-					temp.m_PosY = cell.y;
+					panelData.m_PosX = cell.x;
+					panelData.m_PosY = cell.y;
 
-					temp.blockType = cell.blockType;
+					panelData.blockType = cell.blockType;
 
-					temp.attrType1 = cell.attrType1;
-					temp.attrType2 = cell.attrType2;
-					temp.attrType3 = cell.attrType3;
+					panelData.attrType1 = cell.attrType1;
+					panelData.attrType2 = cell.attrType2;
+					panelData.attrType3 = cell.attrType3;
 
-					temp.attrValue1 = cell.attrValue1;
+					panelData.attrValue1 = cell.attrValue1;
 
-					m_GameSceneData.m_PanelList.Add(temp);
-					if (temp.m_BlockNum > 256) {
+					m_GameSceneData.m_PanelList.Add(panelData);
+					if (panelData.m_BlockNum > 256) {
 						m_GameSceneData.m_ExistHighNum256 = true;
 					}
-					if (temp.m_BlockNum > 1024) {
+					if (panelData.m_BlockNum > 1024) {
 						m_GameSceneData.m_ExistHighNum1024 = true;
 					}
 				}
@@ -2067,17 +2067,17 @@ public class Data_Manager : MonoBehaviour, IInit {
 	#region LOAD_DATA
 
 	public void LoadStageData() {
-		TextAsset itemsTextAsset = null;
+		TextAsset stageTextAsset = null;
 		if (MainSceneScript.isTypeNormal) {
 			// Stage files are numbered from 1, so stageNum 0 loads "stage/Normal/1".
-			itemsTextAsset = Resources.Load<TextAsset>("stage/Normal/" + (MainSceneScript.stageNum + 1));
+			stageTextAsset = Resources.Load<TextAsset>("stage/Normal/" + (MainSceneScript.stageNum + 1));
 		}
 		else {
-			itemsTextAsset = Resources.Load<TextAsset>("stage/Normal_B/" + (MainSceneScript.stageNum + 1));
+			stageTextAsset = Resources.Load<TextAsset>("stage/Normal_B/" + (MainSceneScript.stageNum + 1));
 		}
 
 		// A map played from the map editor is read from its file.
-		string jsonString = MainSceneScript.stageFilename != null ? System.IO.File.ReadAllText(MainSceneScript.stageFilename) : itemsTextAsset.text;
+		string jsonString = MainSceneScript.stageFilename != null ? System.IO.File.ReadAllText(MainSceneScript.stageFilename) : stageTextAsset.text;
 		m_StageData = JsonUtility.FromJson< StageData >( jsonString );
 
 		// The default is 4x4. Only the listed sizes change it.
@@ -2128,7 +2128,7 @@ public class Data_Manager : MonoBehaviour, IInit {
 		// not a tutorial fired.
 		int classic_count = PlayerPrefs.GetInt("ClassicPlayTime", 0);
 		classic_count += 1;
-		bool flag = false;
+		bool tutorialShown = false;
 		foreach (var t in gamedata.tutorialData) {
 			// Only entries with a negative stagenum are considered, so stage tutorials are never
 			// picked here.
@@ -2136,14 +2136,14 @@ public class Data_Manager : MonoBehaviour, IInit {
 				GameObject prefab = Resources.Load<GameObject>(t.prefabName);
 				GameObject tutorial = Instantiate(prefab, TutorialRoot);
 				tutorial.SetActive(true);
-				flag = true;
+				tutorialShown = true;
 				break;
 			}
 
 		}
 
 		PlayerPrefs.SetInt("ClassicPlayTime", classic_count);
-		return flag;
+		return tutorialShown;
 	}
 
 	#region OTHER_BUTTON
@@ -2295,9 +2295,9 @@ public class Data_Manager : MonoBehaviour, IInit {
 	}
 
 	public void GetRewardCoinSpot(Vector3 position, int reward) {
-		var s = ObjectPooler.Get(OBJECTPOOL.SCORE2).Spawn(position, Quaternion.identity, BlockCreate_Manager.m_EffectRoot.transform);
+		var scoreObject = ObjectPooler.Get(OBJECTPOOL.SCORE2).Spawn(position, Quaternion.identity, BlockCreate_Manager.m_EffectRoot.transform);
 		// SetText is sent by message, so the spawned object must have a handler by that name.
-		s.SendMessage("SetText", "+" + reward);
+		scoreObject.SendMessage("SetText", "+" + reward);
 		m_Particle_Manager.PlayEffect(PARTICLEEFFECT.STARGOLDBONUS, position, Quaternion.identity, BlockCreate_Manager.m_EffectRoot, false);
 	}
 
@@ -2307,12 +2307,12 @@ public class Data_Manager : MonoBehaviour, IInit {
 		Transform startParent = m_CoinParent;
 
 		for (int i = 0; i < coinCount; i++) {
-			int pi = i;
+			int coinIndex = i;
 			LeanTween.delayedCall(UnityEngine.Random.Range(0.5f, 1.0f), () => {
 				bool coinUpdate = false;
 				// Only the first coin carries the label update, so the balance is refreshed once
 				// per batch.
-				if (pi == 0) {
+				if (coinIndex == 0) {
 					coinUpdate = true;
 				}
 				CoinFly(reward,
@@ -2353,14 +2353,14 @@ public class Data_Manager : MonoBehaviour, IInit {
 		desPos = parent.InverseTransformPoint(desPos);
 		GameObject coinObject = Instantiate(m_CoinFly, startPos, Quaternion.identity, parent);
 
-		var tage = coinObject.transform;
+		var coinTransform = coinObject.transform;
 
-		tage.localPosition = startPos;
-		tage.localScale = new Vector3(1, 1, 1);
-		tage.GetComponent<Coin_Fly>().SetType(rewardType);
-		tage.GetComponent<Coin_Fly>().SetDes(desPos, rewardValue, coinUpdate);
+		coinTransform.localPosition = startPos;
+		coinTransform.localScale = new Vector3(1, 1, 1);
+		coinTransform.GetComponent<Coin_Fly>().SetType(rewardType);
+		coinTransform.GetComponent<Coin_Fly>().SetDes(desPos, rewardValue, coinUpdate);
 
-		m_Particle_Manager.PlayEffect(PARTICLEEFFECT.MISSIONBG, tage.position, Quaternion.identity, BlockCreate_Manager.m_EffectRoot, false);
+		m_Particle_Manager.PlayEffect(PARTICLEEFFECT.MISSIONBG, coinTransform.position, Quaternion.identity, BlockCreate_Manager.m_EffectRoot, false);
 	}
 
 	public void CoinFly(int reward, Vector3 startPos, Vector3 desPos, Transform parent, bool coinUpdate) {
@@ -2368,15 +2368,15 @@ public class Data_Manager : MonoBehaviour, IInit {
 		desPos = parent.InverseTransformPoint(desPos);
 		GameObject coinObject = Instantiate(m_CoinFly, startPos, Quaternion.identity, parent);
 
-		var tage = coinObject.transform;
+		var coinTransform = coinObject.transform;
 
 		// The local position is set again after Instantiate so startPos is read as local, not
 		// world.
-		tage.localPosition = startPos;
-		tage.localScale = new Vector3(1, 1, 1);
-		tage.GetComponent<Coin_Fly>().SetType(0);
-		tage.GetComponent<Coin_Fly>().SetDes(desPos, reward, coinUpdate);
+		coinTransform.localPosition = startPos;
+		coinTransform.localScale = new Vector3(1, 1, 1);
+		coinTransform.GetComponent<Coin_Fly>().SetType(0);
+		coinTransform.GetComponent<Coin_Fly>().SetDes(desPos, reward, coinUpdate);
 
-		m_Particle_Manager.PlayEffect(PARTICLEEFFECT.MISSIONBG, tage.position, Quaternion.identity, BlockCreate_Manager.m_EffectRoot, false);
+		m_Particle_Manager.PlayEffect(PARTICLEEFFECT.MISSIONBG, coinTransform.position, Quaternion.identity, BlockCreate_Manager.m_EffectRoot, false);
 	}
 }
