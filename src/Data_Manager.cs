@@ -202,8 +202,8 @@ public class Data_Manager : MonoBehaviour, IInit {
 
 	private List<SFXStruct> sfxList = new List<SFXStruct>();
 
-	SFX leaderNum = global::SFX.NONE;
-	SFX secondNum = global::SFX.NONE;
+	SFX leaderSfx = global::SFX.NONE;
+	SFX secondSfx = global::SFX.NONE;
     public int[] SuperCellLimit;
 
 	public GameObject DummyPositon_Left = null;
@@ -773,10 +773,10 @@ public class Data_Manager : MonoBehaviour, IInit {
 		} else {
 			Audio.volume = 1.0f;
 			if (state[0]) {
-				leaderNum = sfx;
+				leaderSfx = sfx;
 			}
 			if (state[2]) {
-				secondNum = sfx;
+				secondSfx = sfx;
 			}
 
 			// Requests that arrive within 0.05 s are merged. Only one sound plays, the leader if
@@ -787,16 +787,16 @@ public class Data_Manager : MonoBehaviour, IInit {
 
 	private void PlayCombineSFX() {
 
-		if (leaderNum != global::SFX.NONE) {
-			Audio.PlayOneShot(SFX[(int)leaderNum]);
+		if (leaderSfx != global::SFX.NONE) {
+			Audio.PlayOneShot(SFX[(int)leaderSfx]);
 		}
-		else if (secondNum != global::SFX.NONE) {
-			Audio.PlayOneShot(SFX[(int)secondNum]);
+		else if (secondSfx != global::SFX.NONE) {
+			Audio.PlayOneShot(SFX[(int)secondSfx]);
 		}
 
 		// Both slots are cleared after playing, so the next merge window starts empty.
-		leaderNum = global::SFX.NONE;
-		secondNum = global::SFX.NONE;
+		leaderSfx = global::SFX.NONE;
+		secondSfx = global::SFX.NONE;
 
 		isLeaderSFX = false;
 		isMultipleSFX = false;
@@ -1425,10 +1425,10 @@ public class Data_Manager : MonoBehaviour, IInit {
 	/// Index 0 to 11 gives 2^(i+1), for example 3 gives 16. Index 12 and 13 give 10000 and 10002.
 	/// Anything else gives 0.
 	/// </summary>
-	int returnBlockNum( int num ) {
+	int returnBlockNum( int index ) {
 		int returnNum = 0;
 
-		switch ( num ) {
+		switch ( index ) {
 		case 0:
 			returnNum = 2;
 			break;
@@ -2148,8 +2148,8 @@ public class Data_Manager : MonoBehaviour, IInit {
 
 	#region OTHER_BUTTON
 
-	public void SetNotification( bool flag ) {
-		if ( flag )
+	public void SetNotification( bool isOn ) {
+		if ( isOn )
 			PlayerPrefs.SetInt( "isNotification", 1 );
 		else PlayerPrefs.SetInt( "isNotification", 0 );
 	}
