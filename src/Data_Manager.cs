@@ -654,7 +654,7 @@ public class Data_Manager : MonoBehaviour, IInit {
 		LeanTween.value(lastScore, m_Score, 0.7f).setEase(LeanTweenType.easeInOutQuad).setOnUpdate((float v) => {
 			if (MainSceneScript.mode == GameMode.Stage) {
 				m_TopInfo_Stage.stageMissionInfo.UpdateScore((int)v);
-				m_TopInfo_Stage.SetScoreGuage((float)v);
+				m_TopInfo_Stage.SetScoreGuage(v);
 			}
 			else {
 				m_TopInfo_Classic.m_ScoreAddZoomLabel.text = ((int)v) + string.Empty;
@@ -849,7 +849,7 @@ public class Data_Manager : MonoBehaviour, IInit {
 		float timeSum = Instance.timer.ElapsedMilliseconds * 0.001f + Instance.m_CurrentSecond;
 		hours = ((int)(timeSum / 3600));
 		min = ((int)(timeSum % 3600 / 60));
-		sec = (int)timeSum - ((int)(hours * 3600) + (int)(min * 60));
+		sec = (int)timeSum - ((hours * 3600) + (min * 60));
 		// From 25 hours on, the display is clamped to 24:59:59:99.
 		if (hours >= 25) {
 			hours = 24; min = 59; sec = 59; msec = 99;
