@@ -1288,8 +1288,7 @@ public class Data_Manager : MonoBehaviour, IInit {
 		CheckSuperCell();
 
 		if (isFirstGet == true && firstNumber != 9999) {
-			string stringValue = "FirstGetCell_" + cellNum;
-			PlayerPrefs.SetInt(stringValue, 1);
+			PlayerPrefs.SetInt("FirstGetCell_" + cellNum, 1);
 		}
 	}
 
