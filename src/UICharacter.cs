@@ -53,9 +53,9 @@ public class UICharacter : MonoBehaviour, IPointerClickHandler
     public bool randomStart ;
 
     public System.Action OnClick;
-    public void SetActive(bool flag)
+    public void SetActive(bool active)
     {
-        gameObject.SetActive(flag);
+        gameObject.SetActive(active);
     }
 
     void Start()
@@ -137,29 +137,29 @@ public class UICharacter : MonoBehaviour, IPointerClickHandler
             m_CharacterNum.enabled = isShowNumber;
             // 2 through 4096 map to 0 through 11, 10000 to 12 and 10002 to 13. Any other value
             // falls back to 0.
-            int BlockNum = returnBlockNum(num); // 숫자를 0,1,2,3,4,.. 순서로 변경
-            int BlockBalance = num;
+            int BlockIndex = returnBlockIndex(num); // 숫자를 0,1,2,3,4,.. 순서로 변경
+            int BlockValue = num;
 
             // 텍스트 표시, 10000이면 숨겨놈
-            if (BlockNum > 11)
+            if (BlockIndex > 11)
             {
                 m_CharacterNum.enabled = false;
             }
             else
             {
-                m_CharacterNum.text = string.Format(BlockBalance + "");
+                m_CharacterNum.text = string.Format(BlockValue + "");
             }
 
             // Emotion 표시
             if (isSmile)
             {
-                m_EyeSprite.sprite = Sprite_Manager.Instance.Get_Eye_Smile(BlockBalance);
-                m_MouthSprite.sprite = Sprite_Manager.Instance.Get_Mouth_Smile(BlockBalance);
+                m_EyeSprite.sprite = Sprite_Manager.Instance.Get_Eye_Smile(BlockValue);
+                m_MouthSprite.sprite = Sprite_Manager.Instance.Get_Mouth_Smile(BlockValue);
             }
             else
             {
-                m_EyeSprite.sprite = Sprite_Manager.Instance.Get_Eye_Normal(BlockBalance);
-                m_MouthSprite.sprite = Sprite_Manager.Instance.Get_Mouth_Normal(BlockBalance);
+                m_EyeSprite.sprite = Sprite_Manager.Instance.Get_Eye_Normal(BlockValue);
+                m_MouthSprite.sprite = Sprite_Manager.Instance.Get_Mouth_Normal(BlockValue);
             }
 
             // An image shows only while the sprite manager has a sprite for this value.
@@ -171,24 +171,24 @@ public class UICharacter : MonoBehaviour, IPointerClickHandler
             m_MouthSprite.SetNativeSize();
 
             // 특수셀 처리, 현재는 12 부터 특수셀 리스트
-            if (BlockNum < 12 &&  Data_Manager.Instance.isSuperCell[BlockNum] == true)
+            if (BlockIndex < 12 &&  Data_Manager.Instance.isSuperCell[BlockIndex] == true)
             {
                 // Reached only for index 0 to 11 whose isSuperCell flag is set. The index check
                 // keeps 12 and 13 out of isSuperCell.
-                m_Face.sprite = Sprite_Manager.Instance.Get_Face_Hidden(BlockBalance);
-                m_Body.sprite = Sprite_Manager.Instance.Get_Body_Hidden(BlockBalance);
+                m_Face.sprite = Sprite_Manager.Instance.Get_Face_Hidden(BlockValue);
+                m_Body.sprite = Sprite_Manager.Instance.Get_Body_Hidden(BlockValue);
             }
             else
             {
-                m_Face.sprite = Sprite_Manager.Instance.Get_Face(BlockBalance);
-                m_Body.sprite = Sprite_Manager.Instance.Get_Body(BlockBalance);
+                m_Face.sprite = Sprite_Manager.Instance.Get_Face(BlockValue);
+                m_Body.sprite = Sprite_Manager.Instance.Get_Body(BlockValue);
             }
 
             m_Face.SetNativeSize();
             m_Body.SetNativeSize();
 
             // Correction 을 이용해 위치 보정
-            Pos_Corrention BlockCorrection = Data_Manager.Instance.m_NGUI_Emotion_Corrention_List[BlockNum];
+            Pos_Corrention BlockCorrection = Data_Manager.Instance.m_NGUI_Emotion_Corrention_List[BlockIndex];
             // The correction list is indexed by block index, so it needs an entry up to 13 for a
             // 10002 block.
             m_Face.transform.localPosition = BlockCorrection.FacePos;
@@ -217,7 +217,7 @@ public class UICharacter : MonoBehaviour, IPointerClickHandler
     
    
     // 블럭 색상 및 모양 index 계산
-    private int returnBlockNum(int num)
+    private int returnBlockIndex(int num)
     {
         int returnNum = 0;
 
