@@ -94,9 +94,9 @@ public class UIStageInfo : MonoBehaviour
             // Covers a score that passed t1 without ever equalling it.
             GetStar(0);
 
-            float v1 = (score - targetScore[0]);
-            float v2 = targetScore[1] - targetScore[0];
-            x = (v1 / v2) * 75f - 160f;
+            float scoreInSegment = (score - targetScore[0]);
+            float segmentLength = targetScore[1] - targetScore[0];
+            x = (scoreInSegment / segmentLength) * 75f - 160f;
 
             if (targetScore[1] == score)
             {
@@ -115,10 +115,10 @@ public class UIStageInfo : MonoBehaviour
             // The third star is never awarded here; GetLastStar does that.
             GetStar(1);
 
-            float v1 = score - targetScore[1];
-            float v2 = targetScore[2] - targetScore[1];
+            float scoreInSegment = score - targetScore[1];
+            float segmentLength = targetScore[2] - targetScore[1];
             // With t2=200, t3=300 and a score of 250: 0.5*85-85 = -42.5.
-            x = (v1 / v2) * 85f - 85f;
+            x = (scoreInSegment / segmentLength) * 85f - 85f;
 
             stars[2].sprite = sprireStar[1];
             stars[0].sprite = sprireStar[0];
@@ -142,15 +142,15 @@ public class UIStageInfo : MonoBehaviour
 
     public void ItemSetup()
     {
-        var stageData = PlayerData.instance.GetScore(MainSceneScript.stageNum);
+        var scoreData = PlayerData.instance.GetScore(MainSceneScript.stageNum);
         // stageLevel 0, 1 and 2 are labelled HARD, NORMAL and EASY. OnStagePlay sets the level
         // from the fail count.
         if(Data_Manager.Instance.stageLevel == 0)
-            m_debugLevel.text = "난이도 : HARD , 실패 : " + stageData.failCount;
+            m_debugLevel.text = "난이도 : HARD , 실패 : " + scoreData.failCount;
         else if (Data_Manager.Instance.stageLevel == 1)
-            m_debugLevel.text = "난이도 : NORMAL , 실패 : " + stageData.failCount;
+            m_debugLevel.text = "난이도 : NORMAL , 실패 : " + scoreData.failCount;
         else if (Data_Manager.Instance.stageLevel == 2)
-            m_debugLevel.text = "난이도 : EASY , 실패 : " + stageData.failCount;
+            m_debugLevel.text = "난이도 : EASY , 실패 : " + scoreData.failCount;
 
 
         m_Item_shuffle.SetActive(true);
