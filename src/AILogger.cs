@@ -81,14 +81,14 @@ public class AILogger {
 		// scrollPos is a 0..1 fraction; e.g. 500 lines at 0.5 shows entries 250 to 349, at most
 		// 100 entries.
 		int pointer = (int)(lineCount * scrollPos);
-		int l = Mathf.Max (0, pointer);
-		int h = Mathf.Min (pointer + 100, lineCount);
+		int start = Mathf.Max (0, pointer);
+		int end = Mathf.Min (pointer + 100, lineCount);
 
 		var queueArray = logQueue.ToArray ();
 		if (queueArray != null) {
 			int queueLength = queueArray.Length;
 			lastString = string.Empty;
-			for (int i=l;i<h;i++) {
+			for (int i=start;i<end;i++) {
 				lastString += queueArray[i];
 			}
 		}
