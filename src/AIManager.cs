@@ -15,7 +15,7 @@ public class AIManager : MonoBehaviour {
 
 	bool isWorking = false;	// 전체 프로세스 진행
 	Simulator sim;
-	EventSystem es;
+	EventSystem eventSystem;
 
 	Action<TestResultData[]> onTestComplete; 
 	bool isTestWorking = false;
@@ -29,7 +29,7 @@ public class AIManager : MonoBehaviour {
 		instance = this;
 		// The scene EventSystem is disabled during tests so normal UI input is blocked under the
 		// overlay.
-		es = UnityEngine.Object.FindObjectOfType<EventSystem> ();
+		eventSystem = UnityEngine.Object.FindObjectOfType<EventSystem> ();
 	}
 
 	void OnDestroy()
@@ -312,13 +312,13 @@ public class AIManager : MonoBehaviour {
 		isTestWorking = true;
 		isWorking = true;
 
-		es.enabled = false;
+		eventSystem.enabled = false;
 	}
 	public void StopWork()
 	{
 		isWorking = false;
 
-		es.enabled = true;
+		eventSystem.enabled = true;
 	}
 
 	public void ScrollUpdate()
