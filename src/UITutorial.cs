@@ -131,8 +131,7 @@ public class UITutorial : MonoBehaviour, IPointerDownHandler {
     }
 
     public void Tutorial1_2() {
-        Simulator.SimCell c = Data_Manager.Instance.m_Game_Manager.GetCell(1, 3);
-        Data_Manager.Instance.m_Button_Manager.do_item_hammer(c);
+        Data_Manager.Instance.m_Button_Manager.do_item_hammer(Data_Manager.Instance.m_Game_Manager.GetCell(1, 3));
     }
 
     public void TutorialBGM_1() {
