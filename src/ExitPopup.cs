@@ -48,8 +48,7 @@ public class ExitPopup : MonoBehaviour
     {
         get
         {
-            bool b = true;
-            return !(animator.GetCurrentAnimatorStateInfo(0).IsName("End") == b);
+            return !(animator.GetCurrentAnimatorStateInfo(0).IsName("End") == true);
         }
     }
 
