@@ -16,19 +16,19 @@ public class CheckModeToggle : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        foreach (CheckSet i in checkList)
+        foreach (CheckSet checkSet in checkList)
         {
-            foreach (GameObject j in i.enableObj)
+            foreach (GameObject target in checkSet.enableObj)
             {
                 // An object listed under several sets ends in the state set by the last matching
                 // entry.
-                if (MainSceneScript.mode == i.checkMode)
+                if (MainSceneScript.mode == checkSet.checkMode)
                 {
-                    j.SetActive(true);
+                    target.SetActive(true);
                 }
                 else
                 {
-                    j.SetActive(false);
+                    target.SetActive(false);
                 }
             }
         }
