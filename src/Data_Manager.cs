@@ -992,7 +992,7 @@ public class Data_Manager : MonoBehaviour, IInit {
 		// bonus started.
 		yield return new WaitWhile(() => m_BlockCreate_Manager.workingEffectCount > 0 || m_Game_Manager.missionClearEffect > 0);
 
-        while (moveBounsShow)
+        while (moveBonusShow)
         {
 			yield return new WaitForSeconds(0.1f);
         }
@@ -1008,11 +1008,11 @@ public class Data_Manager : MonoBehaviour, IInit {
 		StartCoroutine("GameOverMoveScoreSequence");
 	}
 
-	bool moveBounsShow = false;
+	bool moveBonusShow = false;
 
 	IEnumerator GameOverMoveScoreSequence() {
 
-		moveBounsShow = true;
+		moveBonusShow = true;
 		var dataManager = Instance;
         var bonustime = Instantiate(m_BlockCreate_Manager.m_Prasing_BonusTime, m_BlockCreate_Manager.m_Prasing_Parent.transform);
         Instance.Play_SFX(global::SFX.BONUSTIME);
@@ -1075,7 +1075,7 @@ public class Data_Manager : MonoBehaviour, IInit {
 		yield return StartCoroutine("GameOverSequence");
 		yield return new WaitForSeconds(0.3f);
 
-		moveBounsShow = false;
+		moveBonusShow = false;
 	}
 	public void GameOverScoreAnim() {
 		StartCoroutine("GameOverSequence");
