@@ -728,7 +728,7 @@ public class MapEditor : MonoBehaviour
         });
     }
 
-    internal void SetNewMap(string text, int value)
+    internal void SetNewMap(string newMapName, int newMapSize)
     {
         // A new map takes the slot of the currently selected stage number, which decides the file
         // it saves to.
@@ -773,8 +773,8 @@ public class MapEditor : MonoBehaviour
         memo.text = null;
         tutorialName.text = null;
 
-        mapName = text;
-        mapSize = (MAPSIZE)value;
+        mapName = newMapName;
+        mapSize = (MAPSIZE)newMapSize;
         OnNewMap();
     }
 
@@ -860,9 +860,9 @@ public class MapEditor : MonoBehaviour
         }
         workingFolder.ClearOptions();
         workingFolder.AddOptions(workingFolderList);
-        string wfIdx = PlayerPrefs.GetString("WORKINGFOLODER", "Normal");
+        string wfName = PlayerPrefs.GetString("WORKINGFOLODER", "Normal");
 
-        int findIdx = workingFolder.options.FindIndex((Dropdown.OptionData f) => { return f.text == wfIdx; });
+        int findIdx = workingFolder.options.FindIndex((Dropdown.OptionData f) => { return f.text == wfName; });
         if(findIdx == -1)
         {
             findIdx = 0;
@@ -944,10 +944,10 @@ public class MapEditor : MonoBehaviour
 
     public static int TryGetInt(string s)
     {
-        int num = 0;
-        if (int.TryParse(s, out num))
+        int value = 0;
+        if (int.TryParse(s, out value))
         {
-            return num;
+            return value;
         }
 
         return 0;
@@ -984,9 +984,9 @@ public class MapEditor : MonoBehaviour
         List<string> filelist2 = new List<string>(filelist);
 
         filelist2.RemoveAll((p) => {
-            string num = Path.GetFileNameWithoutExtension(p);
+            string fileName = Path.GetFileNameWithoutExtension(p);
             int value;
-            return (int.TryParse(num, out value) == false);
+            return (int.TryParse(fileName, out value) == false);
                 });
         return filelist2.ToArray();
     }
