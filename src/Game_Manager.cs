@@ -100,19 +100,19 @@ public class Game_Manager : MonoBehaviour
         if (usedCount < 0)
         {
             usedCount = 0;
-            GameObject gameObject = ObjectPooler.Get(OBJECTPOOL.CHARACTER).Spawn(Vector2.one * 100, Quaternion.identity, BlockCreate_Manager.m_Root);
-            Panel_Script component = gameObject.GetComponent<Panel_Script>();
-            panelList.Add(component);
-            component.SetActive(true);
-            return component;
+            GameObject spawn = ObjectPooler.Get(OBJECTPOOL.CHARACTER).Spawn(Vector2.one * 100, Quaternion.identity, BlockCreate_Manager.m_Root);
+            Panel_Script panel = spawn.GetComponent<Panel_Script>();
+            panelList.Add(panel);
+            panel.SetActive(true);
+            return panel;
         }
         else
         {
-            Panel_Script panel_Script = unusePanelList[usedCount];
-            panelList.Add(panel_Script);
+            Panel_Script panel = unusePanelList[usedCount];
+            panelList.Add(panel);
             unusePanelList.RemoveAt(usedCount);
-            panel_Script.SetActive(true);
-            return panel_Script;
+            panel.SetActive(true);
+            return panel;
         }
     }
 
@@ -145,23 +145,23 @@ public class Game_Manager : MonoBehaviour
             currentSimulator.MovePanelTest(direction, false);
             if (MainSceneScript.mode == GameMode.Stage)
             {
-                Data_Manager instance = Data_Manager.Instance;
+                Data_Manager dataManager = Data_Manager.Instance;
                 // The move counter starts its warning state at 5 or fewer moves left. The one-time
                 // alert fires only on the exact move that reaches 5.
                 if (GetLeftMove() <= 5)
                 {
-                    if (!instance.m_TopInfo_Stage.stageMissionInfo.moveBoxAnimator.GetCurrentAnimatorStateInfo(0).IsName("warn"))
+                    if (!dataManager.m_TopInfo_Stage.stageMissionInfo.moveBoxAnimator.GetCurrentAnimatorStateInfo(0).IsName("warn"))
                     {
-                        instance.m_TopInfo_Stage.stageMissionInfo.moveBoxAnimator.SetTrigger("warn");
+                        dataManager.m_TopInfo_Stage.stageMissionInfo.moveBoxAnimator.SetTrigger("warn");
                         if (GetLeftMove() == 5)
                         {
-                            instance.m_WarningMove5.SetTrigger("action");
+                            dataManager.m_WarningMove5.SetTrigger("action");
                         }
                     }
                 }
-                else if (!instance.m_TopInfo_Stage.stageMissionInfo.moveBoxAnimator.GetCurrentAnimatorStateInfo(0).IsName("normal"))
+                else if (!dataManager.m_TopInfo_Stage.stageMissionInfo.moveBoxAnimator.GetCurrentAnimatorStateInfo(0).IsName("normal"))
                 {
-                    instance.m_TopInfo_Stage.stageMissionInfo.moveBoxAnimator.SetTrigger("normal");
+                    dataManager.m_TopInfo_Stage.stageMissionInfo.moveBoxAnimator.SetTrigger("normal");
                 }
             }
             // The redraw is deferred one frame through a coroutine, and the move and over flags
@@ -194,12 +194,12 @@ public class Game_Manager : MonoBehaviour
 
     private void DrawCannotMove()
     {
-        int hashCode = Animator.StringToHash("Base Layer.End");
+        int endStateHash = Animator.StringToHash("Base Layer.End");
         foreach (var item in panelList)
         {
             // Only panels resting in their end state shake, so tiles still mid-animation are left
             // alone.
-            if (item.rootAnimator.GetCurrentAnimatorStateInfo(0).fullPathHash == hashCode)
+            if (item.rootAnimator.GetCurrentAnimatorStateInfo(0).fullPathHash == endStateHash)
             {
                 item.rootAnimator.SetTrigger("shake");
             }
@@ -301,33 +301,33 @@ public class Game_Manager : MonoBehaviour
     {
         int x = cell.position.x;
         int y = cell.position.y;
-        Vector3 a = Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[x, y].transform.position;
+        Vector3 spawnPos = Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[x, y].transform.position;
         // A tile that moved this turn is spawned at its old cell so it can slide. A
         // previousPosition.x of -1 means it has no previous cell.
         if (cell.previousPosition.x > -1)
         {
-            a = Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[cell.previousPosition.x, cell.previousPosition.y].transform.position;
+            spawnPos = Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[cell.previousPosition.x, cell.previousPosition.y].transform.position;
         }
         // Lifts tiles slightly on the cell, shrinking on tall boards. With mapSizeY 4 the offset
         // is 0.15, with 5 it is 0.12, and any board 4 or shorter is clamped to 0.15.
-        a = new Vector3(a.x, a.y + 0.15f * Mathf.Clamp01(4f / currentSimulator.mapSizeY), a.z);
-        Panel_Script panel_Script = GetObject();
-        panel_Script.thisTransform.localPosition = BlockCreate_Manager.m_Root.InverseTransformPoint(a);
-        panel_Script.thisTransform.localScale = Vector3.one * panel_Script.defaultScale;
-        panel_Script.SetPos((int)x, (int)y, DRAG_DIRECTION.NONE);
+        spawnPos = new Vector3(spawnPos.x, spawnPos.y + 0.15f * Mathf.Clamp01(4f / currentSimulator.mapSizeY), spawnPos.z);
+        Panel_Script panel = GetObject();
+        panel.thisTransform.localPosition = BlockCreate_Manager.m_Root.InverseTransformPoint(spawnPos);
+        panel.thisTransform.localScale = Vector3.one * panel.defaultScale;
+        panel.SetPos(x, y, DRAG_DIRECTION.NONE);
         // The cell uid is twice the block number shown on the panel. For example, uid 8 gives
         // m_BlockNum 4.
-        panel_Script.m_BlockNum = (int)(cell.uid * 0.5f);
-        panel_Script.cellType = cell.blockType;
-        panel_Script.attrType1 = cell.attrType1;
-        panel_Script.attrType2 = cell.attrType2;
-        panel_Script.attrType3 = cell.attrType3;
-        panel_Script.attrValue1 = cell.attrValue1;
-        panel_Script.UpgradeBlock(false);
-        panel_Script.yOffset = 0.15f * Mathf.Clamp01(4f / currentSimulator.mapSizeY);
-        panel_Script.OnSpawn();
-        panel_Script.StartAnimation(Data_Manager.Instance.m_Current_Sound_Set);
-        AddTileProcess(cell, panel_Script);
+        panel.m_BlockNum = (int)(cell.uid * 0.5f);
+        panel.cellType = cell.blockType;
+        panel.attrType1 = cell.attrType1;
+        panel.attrType2 = cell.attrType2;
+        panel.attrType3 = cell.attrType3;
+        panel.attrValue1 = cell.attrValue1;
+        panel.UpgradeBlock(false);
+        panel.yOffset = 0.15f * Mathf.Clamp01(4f / currentSimulator.mapSizeY);
+        panel.OnSpawn();
+        panel.StartAnimation(Data_Manager.Instance.m_Current_Sound_Set);
+        AddTileProcess(cell, panel);
     }
    
 
@@ -351,8 +351,8 @@ public class Game_Manager : MonoBehaviour
         // its removal callback still runs when the slide completes.
         if (cell.previousPosition.x > -1)
         {
-            Vector3 vector = (Vector3)Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[cell.position.x, cell.position.y].transform.position;
-            vector = new Vector3(vector.x, vector.y + 0.15f * Mathf.Clamp01(4f / (float)currentSimulator.mapSizeY), vector.z);
+            Vector3 targetPos = Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[cell.position.x, cell.position.y].transform.position;
+            targetPos = new Vector3(targetPos.x, targetPos.y + 0.15f * Mathf.Clamp01(4f / (float)currentSimulator.mapSizeY), targetPos.z);
             if (cell.willbedestroy)
             {
                 script.OnMergeComplete = delegate
@@ -372,12 +372,12 @@ public class Game_Manager : MonoBehaviour
                     script.SetSpriteOrderFront();
                 }
             }
-            if (vector != (Vector3)script.thisTransform.position || cell.willbedestroy)
+            if (targetPos != script.thisTransform.position || cell.willbedestroy)
             {
                 panelMove.Add(new PanelMove
                 {
                     from = (Vector2)script.thisTransform.position,
-                    to = (Vector2)vector,
+                    to = (Vector2)targetPos,
                     isComplete = false,
                     panel = script
                 });
@@ -652,10 +652,10 @@ public class Game_Manager : MonoBehaviour
     {
         // Panel positions are stored as floats, so they are cast before comparing with grid
         // coordinates. The known index is passed on to avoid a second search.
-        int num = panelList.FindIndex(p => (int)p.Pos.x == x && (int)p.Pos.y == y);
-        if (num > -1)
+        int idx = panelList.FindIndex(p => (int)p.Pos.x == x && (int)p.Pos.y == y);
+        if (idx > -1)
         {
-            UnUseObject(panelList[num], num);
+            UnUseObject(panelList[idx], idx);
         }
     }
 
