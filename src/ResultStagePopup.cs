@@ -88,7 +88,7 @@ public class ResultStagePopup : MonoBehaviour
         Data_Manager.GA_Event_ClearTime(playTime, score.clearCount);
 
         int leftMove = Data_Manager.Instance.m_Game_Manager.GetLeftMove();
-        int playCount = Data_Manager.Instance.m_Continue_Count;
+        int continueCount = Data_Manager.Instance.m_Continue_Count;
         m_debugMoveLeft.text = "남은이동수 : " + leftMove.ToString() + " : " + stageLevelText;
 
         //별 선별 로직
@@ -116,8 +116,8 @@ public class ResultStagePopup : MonoBehaviour
             nextBtn.interactable = false;
 
         PlayerPrefs.SetInt("BeatChangeGuideCount", PlayerPrefs.GetInt("BeatChangeGuideCount", 0) + 1);
-        int clear = PlayerPrefs.GetInt("StageClear", 0);
-        PlayerPrefs.SetInt("StageClear", ++clear);
+        int stageClearCount = PlayerPrefs.GetInt("StageClear", 0);
+        PlayerPrefs.SetInt("StageClear", ++stageClearCount);
         Data_Manager.Instance.Play_SFX(SFX.RESULT_SOUND);
         Data_Manager.Instance.state = MENU_STATE.RESULT;
 
@@ -143,11 +143,11 @@ public class ResultStagePopup : MonoBehaviour
 
         // Same review-prompt rule as endless mode: every tenth clear, unless rated or ignored
         // three times.
-        if (clear % 10 == 0)
+        if (stageClearCount % 10 == 0)
             if (PlayerPrefs.GetInt("RateComplete", 0) == 0)
                 if (PlayerPrefs.GetInt("RateIgnore", 0) < 3)
                 {
-                    if (clear > 0)
+                    if (stageClearCount > 0)
                     {
                         isShowRatingWindow = true;
                     }
@@ -163,12 +163,12 @@ public class ResultStagePopup : MonoBehaviour
     /// </summary>
     public void UpdateRandomBox(int star)
     {
-        int star2 = star - PlayerData.instance.usedStar;
-        int boxCount = star2 / Data_Manager.STAR_INTERVAL;
-        randomBoxStarCount.text = star2 + "/" + Data_Manager.STAR_INTERVAL;
-        randomBoxGauge.fillAmount = Mathf.Clamp01((float)(star2) / (float)Data_Manager.STAR_INTERVAL);
+        int unspentStar = star - PlayerData.instance.usedStar;
+        int boxCount = unspentStar / Data_Manager.STAR_INTERVAL;
+        randomBoxStarCount.text = unspentStar + "/" + Data_Manager.STAR_INTERVAL;
+        randomBoxGauge.fillAmount = Mathf.Clamp01((float)(unspentStar) / (float)Data_Manager.STAR_INTERVAL);
         randomBoxCount.text = boxCount.ToString();
-        if (star2 >= Data_Manager.STAR_INTERVAL)
+        if (unspentStar >= Data_Manager.STAR_INTERVAL)
         {
             btnRandomBoxOpen.interactable = true;
             randomBoxAnim.SetTrigger("get");
@@ -367,8 +367,8 @@ public class ResultStagePopup : MonoBehaviour
     /// </summary>
     public void OpenRandomBox()
     {
-        int star2 = PlayerData.instance.totalStar - PlayerData.instance.usedStar;
-        int boxCount = star2 / Data_Manager.STAR_INTERVAL;
+        int unspentStar = PlayerData.instance.totalStar - PlayerData.instance.usedStar;
+        int boxCount = unspentStar / Data_Manager.STAR_INTERVAL;
         if (boxCount > 0)
         {       
             Data_Manager.Instance.Play_SFX(SFX.BUTTON_SOUND);
@@ -500,8 +500,8 @@ public class ResultStagePopup : MonoBehaviour
         // opened it here already.
         if (!randomboxOpend && oldTotalStar / Data_Manager.STAR_INTERVAL < PlayerData.instance.totalStar / Data_Manager.STAR_INTERVAL)
         {
-            RandomBoxPopup r = Data_Manager.Instance.m_Button_Manager.m_RandomGiftPopup.GetComponent<RandomBoxPopup>();
-            r.onClose = oncomplete;
+            RandomBoxPopup randomBoxPopup = Data_Manager.Instance.m_Button_Manager.m_RandomGiftPopup.GetComponent<RandomBoxPopup>();
+            randomBoxPopup.onClose = oncomplete;
             Data_Manager.Instance.m_Button_Manager.m_RandomGiftPopup.SetActive(true);
             return true;
         }
