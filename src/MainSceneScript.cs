@@ -335,7 +335,7 @@ public class MainSceneScript : MonoBehaviour {
                 Data_Manager.Instance.Init();
 
                 Data_Manager.Instance.m_Sound_Manager.ChangeSet((SOUND_SET)Data_Manager.Instance.m_StageData.musicNumber);
-                Data_Manager.Instance.m_Sound_Manager.ChangeAlbumTitle((int)Data_Manager.Instance.m_StageData.musicNumber);
+                Data_Manager.Instance.m_Sound_Manager.ChangeAlbumTitle(Data_Manager.Instance.m_StageData.musicNumber);
 
                 Data_Manager.Instance.m_Button_Manager.Init();
                 Data_Manager.Instance.m_Game_Manager.Init();
