@@ -156,8 +156,8 @@ public class MenuPopup : MonoBehaviour
     public bool IsPlaying
 	{
 		get {
-			bool isPlaying = animator.GetCurrentAnimatorStateInfo(0).IsName("End");
-			return !isPlaying;
+			bool isAtEnd = animator.GetCurrentAnimatorStateInfo(0).IsName("End");
+			return !isAtEnd;
 		}
 	}
 

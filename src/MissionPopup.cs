@@ -311,8 +311,8 @@ public class MissionPopup : MonoBehaviour
     public bool IsPlaying
 	{
 		get {
-			bool isPlaying = animator.GetCurrentAnimatorStateInfo(0).IsName("End");
-			return !isPlaying;
+			bool isAtEnd = animator.GetCurrentAnimatorStateInfo(0).IsName("End");
+			return !isAtEnd;
 		}
 	}
 }
