@@ -114,9 +114,9 @@ public class MenuPopup : MonoBehaviour
         }
     }
 
-    public void CloseHelp(GameObject obj)
+    public void CloseHelp(GameObject helpWindow)
     {
-        obj.SetActive(false);
+        helpWindow.SetActive(false);
         Data_Manager.Instance.Play_SFX(SFX.BUTTON_SOUND);
     }
 
