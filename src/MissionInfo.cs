@@ -99,41 +99,41 @@ public class MissionInfo : MonoBehaviour
                 missionAnimal.SetActive(true);
                 // The single items for Fruit, Tile and Bush sit at index 0, which is the slot the
                 // UpdateMissionSingle overloads update.
-                int cnt = 0;
+                int fruitCount = 0;
                 foreach (CellData item in Data_Manager.Instance.m_StageData.stages)
                 {
-                    if (item.attrType1 == CellType1.Fruit) cnt++;
+                    if (item.attrType1 == CellType1.Fruit) fruitCount++;
                 }
 
                 MissionItem mItemF = GameObject.Instantiate<MissionItem>(missionItemPrefab, missionItemRoot);
-                mItemF.SetItem(fruit, cnt);
+                mItemF.SetItem(fruit, fruitCount);
                 missionItemList.Add(mItemF);
                 
                 break;
             case MapMissionType.Tile:
                 missionAnimal.SetActive(true);
-                int cnt2 = 0;
+                int tileCount = 0;
                 foreach (TileData item in Data_Manager.Instance.m_StageData.tiles)
                 {
-                    if (item.floor > 0) cnt2++;
+                    if (item.floor > 0) tileCount++;
                 }
 
                 MissionItem mItemT = GameObject.Instantiate<MissionItem>(missionItemPrefab, missionItemRoot);
-                mItemT.SetItem(tile, cnt2);
+                mItemT.SetItem(tile, tileCount);
                 missionItemList.Add(mItemT);
                 break;
             case MapMissionType.Bush:
                 missionAnimal.SetActive(true);
-                int cntB = 0;
+                int bushCount = 0;
                 foreach (CellData item in Data_Manager.Instance.m_StageData.stages)
                 {
                     // Relies on Bush1 through Bush4 being consecutive enum values; both ends are
                     // counted.
-                    if ((int)item.blockType >= (int)BlockType.Bush1 && (int)item.blockType <= (int)BlockType.Bush4) cntB++;
+                    if ((int)item.blockType >= (int)BlockType.Bush1 && (int)item.blockType <= (int)BlockType.Bush4) bushCount++;
                 }
 
                 MissionItem mItemB = GameObject.Instantiate<MissionItem>(missionItemPrefab, missionItemRoot);
-                mItemB.SetItem(bush, cntB);
+                mItemB.SetItem(bush, bushCount);
                 missionItemList.Add(mItemB);
 
                 break;
