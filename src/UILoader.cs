@@ -16,10 +16,10 @@ public class UILoader : MonoBehaviour {
 	public static UILoader instance {
 		get {
 			if(_instance == null) {
-				GameObject ui = Resources.Load<GameObject>("Prefab/UI Loading");
-				GameObject ins = Instantiate(ui);
+				GameObject prefab = Resources.Load<GameObject>("Prefab/UI Loading");
+				GameObject loaderObject = Instantiate(prefab);
 				
-				_instance = ins.GetComponent<UILoader>();
+				_instance = loaderObject.GetComponent<UILoader>();
 			}
 			
 			return _instance;
