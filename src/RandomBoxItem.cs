@@ -51,21 +51,21 @@ public class RandomBoxItem : MonoBehaviour
     /// </summary>
     public void Reward()
     {
-        Weighted_Randomizer.IWeightedRandomizer<int> probRan = new Weighted_Randomizer.DynamicWeightedRandomizer<int>();
-        RandomBoxTable[] ds = Data_Manager.Instance.gamedata.randomBoxData;
-        int listSize = ds.Length;
+        Weighted_Randomizer.IWeightedRandomizer<int> prizeRandomizer = new Weighted_Randomizer.DynamicWeightedRandomizer<int>();
+        RandomBoxTable[] boxTable = Data_Manager.Instance.gamedata.randomBoxData;
+        int listSize = boxTable.Length;
         for (int p = 0; p < listSize; p++)
         {
             // Song pieces the player has already completed are left out of the draw, so a full
             // song is never rolled again.
-            if (ds[p].value == "music_02")
+            if (boxTable[p].value == "music_02")
             {
                 if (PlayerData.instance.GetExtraItem("MUSIC_02_PIECE") >= Data_Manager.Instance.gameSettingDict["MUSIC_02_PIECE"])
                 {
                     continue;
                 }
             }
-            else if (ds[p].value == "music_03")
+            else if (boxTable[p].value == "music_03")
             {
                 if (PlayerData.instance.GetExtraItem("MUSIC_03_PIECE") >= Data_Manager.Instance.gameSettingDict["MUSIC_03_PIECE"])
                 {
@@ -75,23 +75,23 @@ public class RandomBoxItem : MonoBehaviour
             switch (boxType)
             {
                 case RandomBoxType.Normal:
-                    probRan.Add(p, ds[p].normal);
+                    prizeRandomizer.Add(p, boxTable[p].normal);
                     break;
                 case RandomBoxType.AdView:
-                    probRan.Add(p, ds[p].ads);
+                    prizeRandomizer.Add(p, boxTable[p].ads);
                     break;
                 case RandomBoxType.VIP:
-                    probRan.Add(p, ds[p].vip);
+                    prizeRandomizer.Add(p, boxTable[p].vip);
                     break;
             }
         }
-        // The index is into ds, not into the filtered set, because entries are added by their
+        // The index is into boxTable, not into the filtered set, because entries are added by their
         // table index p.
-        int rewardIndex = probRan.NextWithReplacement();
-        reward = ds[rewardIndex];
+        int rewardIndex = prizeRandomizer.NextWithReplacement();
+        reward = boxTable[rewardIndex];
         for (int i = 0; i < itemType1.Length; i++)
         {
-            if (itemType1[i].gameObject.name == ds[rewardIndex].icon_name)
+            if (itemType1[i].gameObject.name == boxTable[rewardIndex].icon_name)
             {
                 itemType1[i].enabled = true;
             }
@@ -101,12 +101,12 @@ public class RandomBoxItem : MonoBehaviour
             }
         }
         // An entry with no item_name is a coin prize whose value holds the coin count as text.
-        if (string.IsNullOrEmpty(ds[rewardIndex].item_name))
+        if (string.IsNullOrEmpty(boxTable[rewardIndex].item_name))
         {
             goldCount.enabled = true;
-            goldCount.text = ds[rewardIndex].value;
+            goldCount.text = boxTable[rewardIndex].value;
             // Added to rather than assigned, because Create is the only place that resets it.
-            lastRewardGold += int.Parse(ds[rewardIndex].value);
+            lastRewardGold += int.Parse(boxTable[rewardIndex].value);
         }
         else
         {
