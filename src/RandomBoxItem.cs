@@ -146,19 +146,16 @@ public class RandomBoxItem : MonoBehaviour
         }
         else if (reward.value == "music_02")
         {
-            int musicCount = Mathf.Max(PlayerData.instance.GetExtraItem("MUSIC_02_PIECE"), 0) + 1;
-            PlayerData.instance.SetExtraItem("MUSIC_02_PIECE", musicCount);
+            PlayerData.instance.SetExtraItem("MUSIC_02_PIECE", Mathf.Max(PlayerData.instance.GetExtraItem("MUSIC_02_PIECE"), 0) + 1);
         }
         else if (reward.value == "music_03")
         {
-            int musicCount = Mathf.Max(PlayerData.instance.GetExtraItem("MUSIC_03_PIECE"), 0) + 1;
-            PlayerData.instance.SetExtraItem("MUSIC_03_PIECE", musicCount);
+            PlayerData.instance.SetExtraItem("MUSIC_03_PIECE", Mathf.Max(PlayerData.instance.GetExtraItem("MUSIC_03_PIECE"), 0) + 1);
         }
         else
         {
             // Any other value must parse as an integer coin amount, otherwise int.Parse throws.
-            int coin = int.Parse(reward.value);
-            Data_Manager.Instance.AddCoinData(coin);
+            Data_Manager.Instance.AddCoinData(int.Parse(reward.value));
         }
         reward = null;
     }
