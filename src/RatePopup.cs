@@ -46,8 +46,8 @@ public class RatePopup : MonoBehaviour
     public void Close()
     {
         // Counts how many times the prompt has been dismissed, starting from 0.
-        int value = PlayerPrefs.GetInt("RateIgnore", 0);
-        PlayerPrefs.SetInt("RateIgnore", value + 1);
+        int ignoreCount = PlayerPrefs.GetInt("RateIgnore", 0);
+        PlayerPrefs.SetInt("RateIgnore", ignoreCount + 1);
         onComplete.Invoke(false);
     }
 
