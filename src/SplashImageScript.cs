@@ -17,14 +17,14 @@ public class SplashImageScript : MonoBehaviour {
 	}
 
 	private IEnumerator StartFadeIn(){
-		float count = 0.0f;
+		float alpha = 0.0f;
 		while(true){
 			// Alpha rises by 0.03 each frame, so it reaches 1 after about 34 frames (34 × 0.03 =
 			// 1.02).
-			count += 0.03f;
+			alpha += 0.03f;
 			Color cColor = thisRenderer.color;
-			thisRenderer.color = new Color(cColor.r, cColor.g, cColor.b, count);
-			if(count >= 1.0f){
+			thisRenderer.color = new Color(cColor.r, cColor.g, cColor.b, alpha);
+			if(alpha >= 1.0f){
 				if(Application.platform == RuntimePlatform.WindowsEditor) {
 					StopAllCoroutines();
 					Application.LoadLevel ("New_UI");
