@@ -15,11 +15,11 @@ public class AnimalPopup : MonoBehaviour
     /// Localization keys are offset by idx; e.g. idx 2 reads MYPAGE_05 for the title and MYPAGE_17
     /// for the description.
     /// </summary>
-    public void SetCharacter(int num, int idx)
+    public void SetCharacter(int blockNum, int idx)
     {
-        character.defaultNum = num;
+        character.defaultNum = blockNum;
         character.cellType = BlockType.Normal;
-        character.SetCharacter(num);
+        character.SetCharacter(blockNum);
 
         title.text = LeanLocalization.GetTranslation(string.Format("MYPAGE_{0:D2}", 3 + idx)).Text;
         description.text = LeanLocalization.GetTranslation(string.Format("MYPAGE_{0:D2}", 15 + idx)).Text;
