@@ -64,7 +64,7 @@ public class EndingPopup : MonoBehaviour
     IEnumerator GameClear(Simulator.IntVector position)
     {
         // The flying block always shows 4096.
-        int blockNum = 4096;
+        int blockNum = (int)BLOCK.MALE4096;
 
         RectTransform goRect = cellEli;
         UICharacter character = cellEli.GetComponent<UICharacter>();        
