@@ -60,11 +60,11 @@ public class Game_Manager : MonoBehaviour
     private void Update()
     {
         // Drives every queued slide by hand rather than with tweens. Progress is panelMoveTime /
-        // speed, and once it passes 1 each unfinished move is snapped to its end and the queue is
-        // emptied.
+        // moveDuration, and once it passes 1 each unfinished move is snapped to its end and the queue
+        // is emptied.
         if (panelMoveCount > 0)
         {
-            if (panelMoveTime / speed > 1f)
+            if (panelMoveTime / moveDuration > 1f)
             {
                 for (int i = 0; i < panelMoveCount; i++)
                 {
@@ -83,7 +83,7 @@ public class Game_Manager : MonoBehaviour
                 {
                     if (!panelMove[j].isComplete)
                     {
-                        panelMove[j].Run(panelMoveTime / speed);
+                        panelMove[j].Run(panelMoveTime / moveDuration);
                     }
                 }
                 panelMoveTime += Time.deltaTime;
@@ -283,7 +283,7 @@ public class Game_Manager : MonoBehaviour
         ActionSet.RunDirectAction();
         // Delayed actions and the collection check wait one full animation duration, so they run
         // after the tiles have visibly settled.
-        LeanTween.delayedCall(gameObject, speed, delegate
+        LeanTween.delayedCall(gameObject, moveDuration, delegate
         {
             ActionSet.RunAllAction();
             if (MainSceneScript.mode == GameMode.Classic)
@@ -336,7 +336,7 @@ public class Game_Manager : MonoBehaviour
     /// more time to slide across. For example, moveTime 0.4 on a 4-wide board gives 0.4 / 4 * 4 =
     /// 0.4 s, and on a 6-wide board 0.6 s.
     /// </summary>
-    private float speed
+    private float moveDuration
     {
         get
         {
@@ -425,7 +425,7 @@ public class Game_Manager : MonoBehaviour
             {
                 script.OnMergeComplete = actionMergeNoRemove;
             }
-            script.Merge(currentSimulator.highNumber, speed);
+            script.Merge(currentSimulator.highNumber, moveDuration);
         }
         else if (cell.willbedestroy)
         {
@@ -437,7 +437,7 @@ public class Game_Manager : MonoBehaviour
             };
             // A tile that is only being destroyed, without merging or moving, is removed after one
             // animation duration.
-            LeanTween.delayedCall(script.gameObject, speed, delegate
+            LeanTween.delayedCall(script.gameObject, moveDuration, delegate
             {
                 script.ProceeMergeComplete();
             });
@@ -455,7 +455,7 @@ public class Game_Manager : MonoBehaviour
                 script.OnMergeComplete = null;
                 script.rootAnimator.SetTrigger("create");
             };
-            script.Create(speed);
+            script.Create(moveDuration);
         }
     }
 
