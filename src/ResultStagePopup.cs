@@ -276,7 +276,7 @@ public class ResultStagePopup : MonoBehaviour
             if (bonusStar > 1)
             {
                 mainStar.color = Color.white;
-                yield return StartCoroutine(MoveStartToLeft(oldStar));
+                yield return StartCoroutine(MoveStarToLeft(oldStar));
                 MoveReward(0, true);
                 yield return StartCoroutine(MoveStarToTop(oldStar + 2));
                 m_totalstar.text = "x " + (oldTotalStar + 2);
@@ -287,7 +287,7 @@ public class ResultStagePopup : MonoBehaviour
             {
                 mainStar.color = Color.white;
                 MoveReward(1, true);
-                yield return StartCoroutine(MoveStartToLeft(oldStar + 1));
+                yield return StartCoroutine(MoveStarToLeft(oldStar + 1));
                 MoveReward(1, true);
                 yield return StartCoroutine(MoveStarToTop(oldStar + 3));
                 m_totalstar.text = "x " + (oldTotalStar + 3);
@@ -324,7 +324,7 @@ public class ResultStagePopup : MonoBehaviour
         
     }
 
-    IEnumerator MoveStartToLeft(int idx)
+    IEnumerator MoveStarToLeft(int idx)
     {
         bonusStarAnim.SetTrigger("move");
         moveStar[idx].enabled = false;
