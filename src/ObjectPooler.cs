@@ -65,22 +65,22 @@ public class ObjectPooler
     /// Empty slots are skipped.
     /// </summary>
     public static void AllDelayDespawn(){
-        foreach(Lean.Pool.LeanGameObjectPool pp in Instance.pooler){
-            if(pp==null) continue;
+        foreach(Lean.Pool.LeanGameObjectPool pool in Instance.pooler){
+            if(pool==null) continue;
 
-            (pp as Lean.Pool.LeanGameObjectPool).RemoveAllDelay();
+            pool.RemoveAllDelay();
         }    
     }
 
     public static int GetAllSpawnedCount(){
-        int cnt=0;
+        int count=0;
         
-        foreach(Lean.Pool.LeanGameObjectPool pp in Instance.pooler){
-            if(pp==null) continue;
+        foreach(Lean.Pool.LeanGameObjectPool pool in Instance.pooler){
+            if(pool==null) continue;
 
-            cnt += pp.Spawned;
+            count += pool.Spawned;
         }
 
-        return cnt;
+        return count;
     }
 }
