@@ -64,12 +64,12 @@ public class PopupHelper : MonoBehaviour
 
     public static bool Close ()
     {
-        var lastEvent = GetLastPopup ();
-        if (lastEvent) {
+        var lastPopup = GetLastPopup ();
+        if (lastPopup) {
             // A closeEvent with no listeners still counts as handled and returns true.
-            if (lastEvent.closeEvent == null)
+            if (lastPopup.closeEvent == null)
                 return false; //no listener
-            lastEvent.closeEvent.Invoke ();
+            lastPopup.closeEvent.Invoke ();
             return true;
         }
         else 
