@@ -64,7 +64,7 @@ public class RewardGiftPopup : MonoBehaviour
 		// The reward UI refresh runs when the popup closes, after the grant below has already been
 		// saved.
 		GetComponent<PopupHelper>().closeEvent.AddListener(GetReward);
-		IWeightedRandomizer<int> iWeightedRandomizer = new DynamicWeightedRandomizer<int>();
+		IWeightedRandomizer<int> prizeRandomizer = new DynamicWeightedRandomizer<int>();
 		RandomBoxTable[] randomBoxData = Data_Manager.Instance.gamedata.randomBoxData;
 		for (int i = 0; i < randomBoxData.Length; i++)
 		{
@@ -83,14 +83,14 @@ public class RewardGiftPopup : MonoBehaviour
 			}
 			// The key is the table index, weighted by the entry's normal weight, so the draw
 			// result indexes back into the same array.
-			iWeightedRandomizer.Add(i, randomBoxData[i].normal);
+			prizeRandomizer.Add(i, randomBoxData[i].normal);
 		}
-		int num = iWeightedRandomizer.NextWithReplacement();
-		reward = randomBoxData[num];
+		int rewardIndex = prizeRandomizer.NextWithReplacement();
+		reward = randomBoxData[rewardIndex];
 		for (int j = 0; j < itemType1.Length; j++)
 		{
 			// Only the icon whose GameObject name equals the entry's icon_name stays visible.
-			if (itemType1[j].gameObject.name == randomBoxData[num].icon_name)
+			if (itemType1[j].gameObject.name == randomBoxData[rewardIndex].icon_name)
 			{
 				itemType1[j].enabled = true;
 			}
@@ -99,51 +99,51 @@ public class RewardGiftPopup : MonoBehaviour
 				itemType1[j].enabled = false;
 			}
 		}
-		if (!string.IsNullOrEmpty(randomBoxData[num].item_name))
+		if (!string.IsNullOrEmpty(randomBoxData[rewardIndex].item_name))
 		{
-			itemName.text = LeanLocalization.GetTranslationText(randomBoxData[num].item_name);
+			itemName.text = LeanLocalization.GetTranslationText(randomBoxData[rewardIndex].item_name);
 		}
 		else
 		{
 			// Entries without a localized name show a sprite tag followed by the raw value, such
 			// as a coin amount.
-			itemName.text = "<sprite=0>" + randomBoxData[num].value;
+			itemName.text = "<sprite=0>" + randomBoxData[rewardIndex].value;
 		}
-		if (!string.IsNullOrEmpty(randomBoxData[num].script))
+		if (!string.IsNullOrEmpty(randomBoxData[rewardIndex].script))
 		{
-			itemDesc.text = LeanLocalization.GetTranslationText(randomBoxData[num].script);
+			itemDesc.text = LeanLocalization.GetTranslationText(randomBoxData[rewardIndex].script);
 		}
 		else
 		{
 			itemDesc.text = string.Empty;
 		}
-		if (randomBoxData[num].value == "ITEM_SHUFFLE")
+		if (randomBoxData[rewardIndex].value == "ITEM_SHUFFLE")
 		{
 			PlayerData.instance.AddItem(0, 1);
 		}
-		else if (randomBoxData[num].value == "ITEM_DEL_2")
+		else if (randomBoxData[rewardIndex].value == "ITEM_DEL_2")
 		{
 			PlayerData.instance.AddItem(1, 1);
 		}
-		else if (randomBoxData[num].value == "ITEM_DEL_4")
+		else if (randomBoxData[rewardIndex].value == "ITEM_DEL_4")
 		{
 			PlayerData.instance.AddItem(2, 1);
 		}
-		else if (randomBoxData[num].value == "ITEM_MOVE")
+		else if (randomBoxData[rewardIndex].value == "ITEM_MOVE")
 		{
 			PlayerData.instance.AddItem(3, 1);
 		}
-		else if (randomBoxData[num].value == "ITEM_REMOVE")
+		else if (randomBoxData[rewardIndex].value == "ITEM_REMOVE")
 		{
 			PlayerData.instance.AddItem(4, 1);
 		}
-		else if (randomBoxData[num].value == "music_02")
+		else if (randomBoxData[rewardIndex].value == "music_02")
 		{
 			// Negative stored counts are clamped to 0 before adding one piece.
 			int value = Mathf.Max(PlayerData.instance.GetExtraItem("MUSIC_02_PIECE"), 0) + 1;
 			PlayerData.instance.SetExtraItem("MUSIC_02_PIECE", value);
 		}
-		else if (randomBoxData[num].value == "music_03")
+		else if (randomBoxData[rewardIndex].value == "music_03")
 		{
 			int value2 = Mathf.Max(PlayerData.instance.GetExtraItem("MUSIC_03_PIECE"), 0) + 1;
 			PlayerData.instance.SetExtraItem("MUSIC_03_PIECE", value2);
@@ -152,7 +152,7 @@ public class RewardGiftPopup : MonoBehaviour
 		{
 			// Any value not matched above is read as a coin amount, so it must be an integer
 			// string or int.Parse throws before the save.
-			int addCoin = int.Parse(randomBoxData[num].value);
+			int addCoin = int.Parse(randomBoxData[rewardIndex].value);
 			Data_Manager.Instance.AddCoin(addCoin);
 		}
 		PlayerData.instance.Save();
