@@ -30,8 +30,7 @@ public class RewardGiftPopup : MonoBehaviour
 	private void OnEnable()
 	{
 		// Stores the total play time at which this popup last opened.
-		int @int = PlayerPrefs.GetInt("TotalPlayTime", 0);
-		PlayerPrefs.SetInt("LastGiftpopup", @int);
+		PlayerPrefs.SetInt("LastGiftpopup", PlayerPrefs.GetInt("TotalPlayTime", 0));
 		if (MainSceneScript.mode == GameMode.Stage)
 		{
 			gifboxAnimator.SetTrigger("start");
@@ -140,20 +139,17 @@ public class RewardGiftPopup : MonoBehaviour
 		else if (randomBoxData[rewardIndex].value == "music_02")
 		{
 			// Negative stored counts are clamped to 0 before adding one piece.
-			int value = Mathf.Max(PlayerData.instance.GetExtraItem("MUSIC_02_PIECE"), 0) + 1;
-			PlayerData.instance.SetExtraItem("MUSIC_02_PIECE", value);
+			PlayerData.instance.SetExtraItem("MUSIC_02_PIECE", Mathf.Max(PlayerData.instance.GetExtraItem("MUSIC_02_PIECE"), 0) + 1);
 		}
 		else if (randomBoxData[rewardIndex].value == "music_03")
 		{
-			int value2 = Mathf.Max(PlayerData.instance.GetExtraItem("MUSIC_03_PIECE"), 0) + 1;
-			PlayerData.instance.SetExtraItem("MUSIC_03_PIECE", value2);
+			PlayerData.instance.SetExtraItem("MUSIC_03_PIECE", Mathf.Max(PlayerData.instance.GetExtraItem("MUSIC_03_PIECE"), 0) + 1);
 		}
 		else
 		{
 			// Any value not matched above is read as a coin amount, so it must be an integer
 			// string or int.Parse throws before the save.
-			int addCoin = int.Parse(randomBoxData[rewardIndex].value);
-			Data_Manager.Instance.AddCoin(addCoin);
+			Data_Manager.Instance.AddCoin(int.Parse(randomBoxData[rewardIndex].value));
 		}
 		PlayerData.instance.Save();
 		gifboxAnimator.SetTrigger("open");
