@@ -46,43 +46,43 @@ public class BGPanel_Manager : MonoBehaviour, IInit
 
         // Boards wider than 4 columns shrink in proportion, so 5 columns gives 0.8; 4 or fewer
         // stay at 1.
-        float PanelScale1 = Mathf.Clamp01(4f / sizeX);
+        float columnScale = Mathf.Clamp01(4f / sizeX);
         // Maps the board centre from the UI camera into game-camera world space, so tiles land
         // under the UI panel.
-        Vector2 panelSize = MainSceneScript.Instance.camUI.WorldToScreenPoint(m_BoardCenter.position);
-        panelSize = MainSceneScript.Instance.camGame.ScreenToWorldPoint(panelSize);
-        float PanelScale2 = Mathf.Clamp01(m_BoardCenter.rect.height /787.0952f);
+        Vector2 boardCenter = MainSceneScript.Instance.camUI.WorldToScreenPoint(m_BoardCenter.position);
+        boardCenter = MainSceneScript.Instance.camGame.ScreenToWorldPoint(boardCenter);
+        float heightScale = Mathf.Clamp01(m_BoardCenter.rect.height /787.0952f);
 
-        Transform t1 = Data_Manager.Instance.m_Button_Manager.m_BG1.transform;
-        Transform t2 = Data_Manager.Instance.m_Button_Manager.m_BG2.transform;
+        Transform bg1 = Data_Manager.Instance.m_Button_Manager.m_BG1.transform;
+        Transform bg2 = Data_Manager.Instance.m_Button_Manager.m_BG2.transform;
         // Boards narrower than 4 shrink the backgrounds by sizeX/4 instead (3 columns gives 0.75),
-        // and PanelScale2 is dropped.
+        // and heightScale is dropped.
         if (sizeX < 4f)
         {
-             PanelScale2 = 1;
-            t1.localScale *= (sizeX / 4f);
-            t2.localScale *= (sizeX / 4f);
+             heightScale = 1;
+            bg1.localScale *= (sizeX / 4f);
+            bg2.localScale *= (sizeX / 4f);
         }
         else
         {
-            t1.localScale *= PanelScale2;
-            t2.localScale *= PanelScale2;
+            bg1.localScale *= heightScale;
+            bg2.localScale *= heightScale;
         }
-        Data_Manager.Instance.m_Button_Manager.m_BG1.transform.position = panelSize;
-        Data_Manager.Instance.m_Button_Manager.m_BG2.transform.position = new Vector3(panelSize.x, panelSize.y - 0.0376948f, 0);
+        Data_Manager.Instance.m_Button_Manager.m_BG1.transform.position = boardCenter;
+        Data_Manager.Instance.m_Button_Manager.m_BG2.transform.position = new Vector3(boardCenter.x, boardCenter.y - 0.0376948f, 0);
        
         // Offsets by half a board less half a cell so cell 0 is centred; 4 columns gives -2.42 +
         // 0.605 = -1.815 before scaling.
-        startX = panelSize.x + ((-boardWidth * 0.5f + spaceX * 0.5f) * PanelScale1 * PanelScale2);
-        startY = panelSize.y + ((-boardHeight * 0.5f + spaceY * 0.5f) * PanelScale1 * PanelScale2); 
+        startX = boardCenter.x + ((-boardWidth * 0.5f + spaceX * 0.5f) * columnScale * heightScale);
+        startY = boardCenter.y + ((-boardHeight * 0.5f + spaceY * 0.5f) * columnScale * heightScale); 
         
-        m_BGRoot.transform.localScale = Vector3.one * PanelScale1 * PanelScale2;
+        m_BGRoot.transform.localScale = Vector3.one * columnScale * heightScale;
         // The block root copies the board scale so blocks line up with the cells.
         BlockCreate_Manager.m_Root.localScale = m_BGRoot.transform.localScale;
          // Spacing is scaled only after the start points are set, because those already apply the
          // scale themselves.
-         spaceX *= Mathf.Clamp01(4f / sizeX) * PanelScale2;
-         spaceY *= Mathf.Clamp01(4f / sizeX) * PanelScale2;
+         spaceX *= Mathf.Clamp01(4f / sizeX) * heightScale;
+         spaceY *= Mathf.Clamp01(4f / sizeX) * heightScale;
 
         StageData _data = Data_Manager.Instance.m_StageData;
     
@@ -91,12 +91,12 @@ public class BGPanel_Manager : MonoBehaviour, IInit
             for (int y = 0; y < sizeY; y++)
             {
                 Vector3 pos = new Vector3(startX + spaceX * x, startY + spaceY * y, 1) + m_BGRoot.transform.position;
-                GameObject obj = Instantiate(m_BlockPanel_Prefab, pos, Quaternion.identity, m_BGRoot.transform);
-                BGPanel_Script script = obj.GetComponent<BGPanel_Script>();
-                script.x = x;
-                script.y = y;
-                script.m_CurrentPos = new Vector2(x, y);
-                m_BG_List[x, y] = script;
+                GameObject panelObject = Instantiate(m_BlockPanel_Prefab, pos, Quaternion.identity, m_BGRoot.transform);
+                BGPanel_Script bgPanel = panelObject.GetComponent<BGPanel_Script>();
+                bgPanel.x = x;
+                bgPanel.y = y;
+                bgPanel.m_CurrentPos = new Vector2(x, y);
+                m_BG_List[x, y] = bgPanel;
 
                 if(_data.bricks.Length > 0)
                 {
@@ -111,8 +111,8 @@ public class BGPanel_Manager : MonoBehaviour, IInit
                         if(_data.bricks[brickIndex])
                         {
                             int newRow = sizeY - 1 - y;
-                            Vector3 old1 = new Vector3(startX + spaceX * x + spaceX * 0.5f, startY + spaceY * newRow, 1) + m_BGRoot.transform.position;
-                            GameObject brick = Instantiate(m_Brick_Prefab, old1, Quaternion.identity, m_BGRoot.transform);
+                            Vector3 brickPos = new Vector3(startX + spaceX * x + spaceX * 0.5f, startY + spaceY * newRow, 1) + m_BGRoot.transform.position;
+                            GameObject brick = Instantiate(m_Brick_Prefab, brickPos, Quaternion.identity, m_BGRoot.transform);
                             brick.name = newRow + "_" + brickIndex;
                         }
                        
@@ -125,8 +125,8 @@ public class BGPanel_Manager : MonoBehaviour, IInit
                         if (_data.bricks[brickIndex])
                         {
                             int newRow = sizeY - 1 - y;
-                            Vector3 old1 = new Vector3(startX + spaceX * x, startY + spaceY * newRow - spaceY*0.5f, 1) + m_BGRoot.transform.position;
-                            GameObject brick = Instantiate(m_Brick_Width_Prefab, old1, Quaternion.identity, m_BGRoot.transform);
+                            Vector3 brickPos = new Vector3(startX + spaceX * x, startY + spaceY * newRow - spaceY*0.5f, 1) + m_BGRoot.transform.position;
+                            GameObject brick = Instantiate(m_Brick_Width_Prefab, brickPos, Quaternion.identity, m_BGRoot.transform);
                             brick.name = newRow + "_" + brickIndex;
                         }
                         
