@@ -99,10 +99,10 @@ public class CellEditor : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void UpdateTileView()
     {
-        string text = tileData.floor > 0 ? "Floor" + tileData.floor : string.Empty;
+        string label = tileData.floor > 0 ? "Floor" + tileData.floor : string.Empty;
         if (tileData.targetBlock > -1)
-            text += (text.Length > 0 ? " " : string.Empty) + "Flag" + tileData.targetBlock;
-        tileText.text = text;
+            label += (label.Length > 0 ? " " : string.Empty) + "Flag" + tileData.targetBlock;
+        tileText.text = label;
     }
 
     public void UpdateCell(CellData data)
@@ -119,8 +119,8 @@ public class CellEditor : MonoBehaviour, IPointerClickHandler
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        CellData cell0 = Copy(cellData);
-        TileData tile0 = Copy(tileData);
+        CellData cellBefore = Copy(cellData);
+        TileData tileBefore = Copy(tileData);
         ToolItem tool = ToolItem.lastToolItem;
         if (tool != null)
             Apply(tool.itemType, tool.itemSubType, tool.layer);
@@ -133,11 +133,11 @@ public class CellEditor : MonoBehaviour, IPointerClickHandler
             MapEditor.CellDataUpgrade(cellData);
         }
 
-        CellData cell1 = Copy(cellData);
-        TileData tile1 = Copy(tileData);
-        if (JsonUtility.ToJson(cell0) + JsonUtility.ToJson(tile0) == JsonUtility.ToJson(cell1) + JsonUtility.ToJson(tile1))
+        CellData cellAfter = Copy(cellData);
+        TileData tileAfter = Copy(tileData);
+        if (JsonUtility.ToJson(cellBefore) + JsonUtility.ToJson(tileBefore) == JsonUtility.ToJson(cellAfter) + JsonUtility.ToJson(tileAfter))
             return;
-        historyManager.Add(() => Restore(cell0, tile0), () => Restore(cell1, tile1));
+        historyManager.Add(() => Restore(cellBefore, tileBefore), () => Restore(cellAfter, tileAfter));
         UpdateCellType();
         UpdateTileView();
     }
