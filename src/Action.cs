@@ -175,8 +175,8 @@ public class ActionSet
         switch (actionType)
         {
 		    case ActionType.ENDING:
-			    var script = Data_Manager.Instance.m_EndingPopUp.GetComponent<EndingPopup>();
-			    script.targetPosition = position;
+			    var endingPopup = Data_Manager.Instance.m_EndingPopUp.GetComponent<EndingPopup>();
+			    endingPopup.targetPosition = position;
 			    Data_Manager.Instance.m_EndingPopUp.SetActive(true);
 			    break;
             case ActionType.BLOCKCREATE:
@@ -249,11 +249,11 @@ public class ActionSet
             case ActionType.CLEAR_FLAG:
                 if(intValue > -1)
                 {
-                    BGPanel_Script bgp = Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[position.x, position.y];
+                    BGPanel_Script flagPanel = Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[position.x, position.y];
                     // The flag position is read before RemoveTarget runs, so the particle appears
                     // where the flag stood.
-                    tempPos = bgp.targetNum.transform.position;
-                    bgp.RemoveTarget();
+                    tempPos = flagPanel.targetNum.transform.position;
+                    flagPanel.RemoveTarget();
                     Data_Manager.Instance.m_Particle_Manager.PlayEffect(PARTICLEEFFECT.FLAG, tempPos, Quaternion.identity, BlockCreate_Manager.m_EffectRoot, true);
                     Data_Manager.Instance.m_Game_Manager.MissionClearEffect(position.x, position.y, blockNum);
                 }
@@ -262,9 +262,9 @@ public class ActionSet
             case ActionType.CLEAR_LEAF: //삭제됨
                 break;
             case ActionType.BREAK_TILE:
-                BGPanel_Script bg_script = Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[position.x, position.y];
-                bg_script.SetFloor(intValue);
-                tempPos = bg_script.transform.position;
+                BGPanel_Script tilePanel = Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[position.x, position.y];
+                tilePanel.SetFloor(intValue);
+                tempPos = tilePanel.transform.position;
                 Data_Manager.Instance.m_Particle_Manager.PlayEffect(PARTICLEEFFECT.BREAKTILE, tempPos, Quaternion.identity, BlockCreate_Manager.m_EffectRoot, true);
                 break;
             case ActionType.BREAK_BUSH:
