@@ -153,11 +153,11 @@ public class PlayerData
 	/// <summary>
 	/// Zero or negative amounts are ignored, so this cannot remove items.
 	/// </summary>
-	public void AddItem(int type, int addItem = 1)
+	public void AddItem(int type, int amount = 1)
     {
-        if (addItem > 0)
+        if (amount > 0)
         {
-            itemCount[type] += addItem;
+            itemCount[type] += amount;
         }
     }
 
@@ -228,8 +228,8 @@ public class PlayerData
 
 	public bool CheckCollectionStatus(int setIdx, string collectionKey)
     {
-		var item = GetCollectionStatus(setIdx);
-		if(item != null && item.clearIndex.Contains(collectionKey))
+		var status = GetCollectionStatus(setIdx);
+		if(status != null && status.clearIndex.Contains(collectionKey))
         {
 			return true;
         }
@@ -242,13 +242,13 @@ public class PlayerData
 	/// </summary>
 	public int CheckCollectionStatusCount(MusicCollectionDataSet data)
 	{
-		var item = GetCollectionStatus(data.set);
-		if (item == null) return 0;
+		var status = GetCollectionStatus(data.set);
+		if (status == null) return 0;
 
 		int count = 0;
-		foreach(var m in data.missionData)
+		foreach(var mission in data.missionData)
         {
-			if(item.clearIndex.Contains(m.key))
+			if(status.clearIndex.Contains(mission.key))
             {
 				count++;
             }
@@ -263,10 +263,10 @@ public class PlayerData
 	/// </summary>
 	public MusicCollectionData CollectionDataUpdate(int musicIdx, int[] panelCount)
     {
-		MusicCollectionData mcd = null;
+		MusicCollectionData lastCleared = null;
 
-		var mcDataSets = Data_Manager.Instance.gamedata.musicCollectionDataSet;
-		foreach(var dataSet in mcDataSets)
+		var collectionDataSets = Data_Manager.Instance.gamedata.musicCollectionDataSet;
+		foreach(var dataSet in collectionDataSets)
         {
 			foreach(var data in dataSet.missionData)
             {
@@ -301,7 +301,7 @@ public class PlayerData
 
 					if(isClear)
                     {
-						mcd = data;
+						lastCleared = data;
 
 						status.SetClear(data.key);
 						if (status.CheckAllClear(dataSet)) UnityEngine.Debug.Log("Success!!!! " + dataSet.set);
@@ -313,7 +313,7 @@ public class PlayerData
             }
         }
 
-		return mcd;
+		return lastCleared;
     }
 
     /// <summary>
