@@ -79,9 +79,9 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
             DontDestroyOnLoad(_scorePooler.gameObject);
             ObjectPooler.Add(OBJECTPOOL.SCORE, _scorePooler);
 
-            LeanGameObjectPool _scorePooler2 = Instantiate(m_CoinReward_Pooler);
-            DontDestroyOnLoad(_scorePooler2.gameObject);
-            ObjectPooler.Add(OBJECTPOOL.SCORE2, _scorePooler2);
+            LeanGameObjectPool _coinRewardPooler = Instantiate(m_CoinReward_Pooler);
+            DontDestroyOnLoad(_coinRewardPooler.gameObject);
+            ObjectPooler.Add(OBJECTPOOL.SCORE2, _coinRewardPooler);
 
             LeanGameObjectPool _smokeBlackPooler = Instantiate(m_SmokeBlack_Pooler);
             DontDestroyOnLoad(_smokeBlackPooler.gameObject);
@@ -91,44 +91,44 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
             DontDestroyOnLoad(_blockPooler.gameObject);
             ObjectPooler.Add(OBJECTPOOL.CHARACTER, _blockPooler);
 
-            GameObject _effectCharacterPooler = new GameObject("Pool_" + OBJECTPOOL.CLEAR_MISSION);
-            LeanGameObjectPool _pooler = _effectCharacterPooler.AddComponent<LeanGameObjectPool>();
+            GameObject _poolObject = new GameObject("Pool_" + OBJECTPOOL.CLEAR_MISSION);
+            LeanGameObjectPool _pooler = _poolObject.AddComponent<LeanGameObjectPool>();
             _pooler.Preload = 4;
             _pooler.Prefab = effect_Prefab;
             _pooler.PreloadAll();
-            DontDestroyOnLoad(_effectCharacterPooler);
+            DontDestroyOnLoad(_poolObject);
             ObjectPooler.Add(OBJECTPOOL.CLEAR_MISSION, _pooler);
 
-            _effectCharacterPooler = new GameObject("Pool_" + OBJECTPOOL.FRUIT_MISSION);
-            _pooler = _effectCharacterPooler.AddComponent<LeanGameObjectPool>();
+            _poolObject = new GameObject("Pool_" + OBJECTPOOL.FRUIT_MISSION);
+            _pooler = _poolObject.AddComponent<LeanGameObjectPool>();
             _pooler.Preload = 4;
             _pooler.Prefab = fruit_Prefab;
             _pooler.PreloadAll();
-            DontDestroyOnLoad(_effectCharacterPooler);
+            DontDestroyOnLoad(_poolObject);
             ObjectPooler.Add(OBJECTPOOL.FRUIT_MISSION, _pooler);
 
-            _effectCharacterPooler = new GameObject("Pool_" + OBJECTPOOL.TILE_MISSION);
-            _pooler = _effectCharacterPooler.AddComponent<LeanGameObjectPool>();
+            _poolObject = new GameObject("Pool_" + OBJECTPOOL.TILE_MISSION);
+            _pooler = _poolObject.AddComponent<LeanGameObjectPool>();
             _pooler.Preload = 8;
             _pooler.Prefab = tile_Prefab;
             _pooler.PreloadAll();
-            DontDestroyOnLoad(_effectCharacterPooler);
+            DontDestroyOnLoad(_poolObject);
             ObjectPooler.Add(OBJECTPOOL.TILE_MISSION, _pooler);
 
-            _effectCharacterPooler = new GameObject("Pool_" + OBJECTPOOL.BUSH_MISSION);
-            _pooler = _effectCharacterPooler.AddComponent<LeanGameObjectPool>();
+            _poolObject = new GameObject("Pool_" + OBJECTPOOL.BUSH_MISSION);
+            _pooler = _poolObject.AddComponent<LeanGameObjectPool>();
             _pooler.Preload = 8;
             _pooler.Prefab = bush_Prefab;
             _pooler.PreloadAll();
-            DontDestroyOnLoad(_effectCharacterPooler);
+            DontDestroyOnLoad(_poolObject);
             ObjectPooler.Add(OBJECTPOOL.BUSH_MISSION, _pooler);
 
-            _effectCharacterPooler = new GameObject("Pool_" + OBJECTPOOL.LEAF_MISSION);
-            _pooler = _effectCharacterPooler.AddComponent<LeanGameObjectPool>();
+            _poolObject = new GameObject("Pool_" + OBJECTPOOL.LEAF_MISSION);
+            _pooler = _poolObject.AddComponent<LeanGameObjectPool>();
             _pooler.Preload = 8;
             _pooler.Prefab = leaf_Prefab;
             _pooler.PreloadAll();
-            DontDestroyOnLoad(_effectCharacterPooler);
+            DontDestroyOnLoad(_poolObject);
             ObjectPooler.Add(OBJECTPOOL.LEAF_MISSION, _pooler);
 
             //Effect_root
