@@ -260,11 +260,11 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
                     blockNum = ps.m_BlockNum;
                 }
 
-                int bNum = returnArrayNum(ps.m_BlockNum);
+                int countIndex = returnArrayNum(ps.m_BlockNum);
 
                 // Values that are not a power of two from 2 to 4096 map to -1 and are not counted.
-                if (bNum > -1) {
-                   lastBlockCount[bNum]++;
+                if (countIndex > -1) {
+                   lastBlockCount[countIndex]++;
                 }
 
 
@@ -328,9 +328,9 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
                         {
                             blockNum = ps1.m_BlockNum;
                         }
-                        int bNum = returnArrayNum(ps1.m_BlockNum);
-                        if (bNum > -1) {
-                            lastBlockCount[bNum]++;
+                        int countIndex = returnArrayNum(ps1.m_BlockNum);
+                        if (countIndex > -1) {
+                            lastBlockCount[countIndex]++;
                         }
                     }
 
@@ -1633,10 +1633,10 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
             // claimed twice.
             if (MainSceneScript.mode == GameMode.Classic || Data_Manager.Instance.m_StageData.mapType == MapMissionType.Basic) {
 
-                int bNum = returnArrayNum(m_Panel_List[i].m_BlockNum);
+                int countIndex = returnArrayNum(m_Panel_List[i].m_BlockNum);
 
-                if (bNum > -1) {
-                    blockCount[bNum]++;
+                if (countIndex > -1) {
+                    blockCount[countIndex]++;
                 }
 
                 // IDLE 애니메이션
@@ -1646,15 +1646,15 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
 
 
                 // 미션 트리거
-                if (bNum > -1 &&  blockCount[bNum] - lastBlockCount[bNum] > 0) {
+                if (countIndex > -1 &&  blockCount[countIndex] - lastBlockCount[countIndex] > 0) {
                     foreach (ConditionClearData cCData in Data_Manager.Instance.m_StageData.conditionClears) {
                         if (cCData.count - cCData.clearCount > 0) {
-                            if (returnArrayNum(cCData.blockID) == bNum) {
+                            if (returnArrayNum(cCData.blockID) == countIndex) {
                                 clearPanel.Add(m_Panel_List[i]);
                                 cCData.clearCount++;
                                 // The claimed tile is also removed from this swipe's count, so the
                                 // stored count does not re-trigger it next time.
-                                blockCount[bNum]--;
+                                blockCount[countIndex]--;
                                 StartCoroutine(MissionClearEffect(m_Panel_List[i]));
                                 break;
                             }
@@ -2273,47 +2273,47 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
     /// Maps 2..4096 to indexes 0..11. Any other value returns -1, and callers must skip it.
     /// </summary>
     public static int returnArrayNum(int blockNum) {
-        int bNum = -1;
+        int countIndex = -1;
         switch (blockNum)
             {
                 case 2:
-                    bNum = 0;
+                    countIndex = 0;
                     break;
                 case 4:
-                    bNum = 1;
+                    countIndex = 1;
                     break;
                 case 8:
-                    bNum = 2;
+                    countIndex = 2;
                     break;
                 case 16:
-                    bNum = 3;
+                    countIndex = 3;
                     break;
                 case 32:
-                    bNum = 4;
+                    countIndex = 4;
                     break;
                 case 64:
-                    bNum = 5;
+                    countIndex = 5;
                     break;
                 case 128:
-                    bNum = 6;
+                    countIndex = 6;
                     break;
                 case 256:
-                    bNum = 7;
+                    countIndex = 7;
                     break;
                 case 512:
-                    bNum = 8;
+                    countIndex = 8;
                     break;
                 case 1024:
-                    bNum = 9;
+                    countIndex = 9;
                     break;
                 case 2048:
-                    bNum = 10;
+                    countIndex = 10;
                     break;
                 case 4096:
-                    bNum = 11;
+                    countIndex = 11;
                     break;
             }
-        return bNum;
+        return countIndex;
     }
     #endregion
 }
