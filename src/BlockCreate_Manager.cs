@@ -1332,29 +1332,29 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
             if (comboCount > 1) {
                 Data_Manager.Instance.AddScore(comboCount * 10);
                 Data_Manager.Instance.m_Particle_Manager.PlayEffect(PARTICLEEFFECT.COMBOBG,comboPosition.position, Quaternion.identity, m_EffectRoot, true);
-                GameObject each = ObjectPooler.Get(OBJECTPOOL.COMBO).Spawn(comboPosition.position, Quaternion.identity, m_EffectRoot);
+                GameObject combo = ObjectPooler.Get(OBJECTPOOL.COMBO).Spawn(comboPosition.position, Quaternion.identity, m_EffectRoot);
                 this.transform.position = comboPosition.position;
-                each.SendMessage("SetText", comboCount + Lean.Localization.LeanLocalization.GetTranslationText("PLAY_05"));
+                combo.SendMessage("SetText", comboCount + Lean.Localization.LeanLocalization.GetTranslationText("PLAY_05"));
             }
         }else {
             comboCount = 0;
         }
 
         if (comboCount >= 5 ) {
-            GameObject parsing = null;
+            GameObject praisePrefab = null;
 
             if (comboCount == 5) {
-                parsing = this.m_Prasing_Fantastic;
+                praisePrefab = this.m_Prasing_Fantastic;
                 Data_Manager.Instance.AddScore(100);
-                GameObject.Instantiate(parsing, m_Prasing_Parent.transform);
+                GameObject.Instantiate(praisePrefab, m_Prasing_Parent.transform);
             }else if (comboCount == 10) {
-                parsing = this.m_Prasing_Perfect;
+                praisePrefab = this.m_Prasing_Perfect;
                 Data_Manager.Instance.AddScore(200);
-                GameObject.Instantiate(parsing, m_Prasing_Parent.transform);
+                GameObject.Instantiate(praisePrefab, m_Prasing_Parent.transform);
             }else if (comboCount == 15) {
-                parsing = this.m_Prasing_Amazing;
+                praisePrefab = this.m_Prasing_Amazing;
                 Data_Manager.Instance.AddScore(300);
-                GameObject.Instantiate(parsing, m_Prasing_Parent.transform);
+                GameObject.Instantiate(praisePrefab, m_Prasing_Parent.transform);
             }
             
 	    }
@@ -1440,12 +1440,12 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
         // Bricks sit on a doubled grid where even coordinates are cells and odd coordinates are
         // the edges between them. A row therefore has 2*mapSizeX-1 slots. On a 4-wide board that
         // is 7, and the edge to the right of cell (1,2) is at x=3, y=4, giving index 3 + 4*7 = 31.
-        int _panelArraySize = mapSizeX - 1 + mapSizeX;
+        int _brickRowWidth = mapSizeX - 1 + mapSizeX;
         bool[] _bricks = Data_Manager.Instance.m_StageData.bricks;
 
         // The row width comes from mapSizeX alone, so the layout assumes the bricks array was
         // built with that width. Indexes outside the array count as no brick rather than throwing.
-        int _arrayPos = x + y * _panelArraySize;
+        int _arrayPos = x + y * _brickRowWidth;
         if (_arrayPos < _bricks.Length && _arrayPos > -1) {
             return _bricks[_arrayPos]; // 벽돌이 있는지 확인
         }else {
@@ -1465,12 +1465,12 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
         if (MainSceneScript.mode == GameMode.Classic)
         {
             yield return StartCoroutine(WaitForMove());
-            MusicCollectionData retData = PlayerData.instance.CollectionDataUpdate((int)Data_Manager.Instance.m_Current_Sound_Set + 1, 
+            MusicCollectionData newCollection = PlayerData.instance.CollectionDataUpdate((int)Data_Manager.Instance.m_Current_Sound_Set + 1, 
                                                                                    Data_Manager.Instance.Cell_Count);
 
             // 새로운 컬렉션이 등록되었다면
-            if (retData != null) {
-                Data_Manager.Instance.m_CollectionGetPopup.SetItem(retData);
+            if (newCollection != null) {
+                Data_Manager.Instance.m_CollectionGetPopup.SetItem(newCollection);
             }
         }
     }
@@ -1557,9 +1557,9 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
         return highest;
     }
 
-    void PlayLeaderSFX(int m_BlockNum)
+    void PlayLeaderSFX(int blockNum)
     {
-        switch (m_BlockNum)
+        switch (blockNum)
         {
             case 2:
                 Data_Manager.Instance.Play_SFX(SFX.LEADER_2);
@@ -1664,21 +1664,21 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
 
             } else if (Data_Manager.Instance.m_StageData.mapType == MapMissionType.Flag) {
                 
-                BGPanel_Script item = m_BGPanel_Manager.m_BG_List[(int)m_Panel_List[i].Pos.x, (int)m_Panel_List[i].Pos.y];
+                BGPanel_Script flagPanel = m_BGPanel_Manager.m_BG_List[(int)m_Panel_List[i].Pos.x, (int)m_Panel_List[i].Pos.y];
                 // Flag 미션
-                if (item.targetFlag > -1 && item.targetFlag == m_Panel_List[i].m_BlockNum)
+                if (flagPanel.targetFlag > -1 && flagPanel.targetFlag == m_Panel_List[i].m_BlockNum)
                 {
                     StartCoroutine(MissionClearEffect(m_Panel_List[i]));
 
-                    Data_Manager.Instance.flagGroupComplete[item.targetFlag] += 1;
+                    Data_Manager.Instance.flagGroupComplete[flagPanel.targetFlag] += 1;
 
                     Data_Manager.Instance.m_Particle_Manager.PlayEffect(PARTICLEEFFECT.FLAG,
-                        item.targetNum.transform.position,
+                        flagPanel.targetNum.transform.position,
                         Quaternion.identity,
                         m_EffectRoot,
                         false);
 
-                    item.RemoveTarget();
+                    flagPanel.RemoveTarget();
                 }
             }
         }
@@ -1907,7 +1907,7 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
 
 
             // 3. Mission 타입 체크
-            bool isAllSileClear = false;
+            bool isAllFlagClear = false;
             bool isGetAllFruit = false;
             bool isAllTileClear = false;
             bool isAllBush = false;
@@ -1929,7 +1929,7 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
                 }
             } else if (data.m_StageData.mapType == MapMissionType.Flag) {
                 int missionIndex = 0;
-                isAllSileClear = true;
+                isAllFlagClear = true;
                 foreach(KeyValuePair<int,int> flagMission in data.flagGroup) {
                     if (missionIndex < 3) {
                         if (workingEffectCount == 0) {
@@ -1937,7 +1937,7 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
                         }
                         // Only the first three flag groups are checked. Later groups never block
                         // the win.
-                        isAllSileClear = isAllSileClear && (flagMission.Value == data.flagGroupComplete[flagMission.Key]);
+                        isAllFlagClear = isAllFlagClear && (flagMission.Value == data.flagGroupComplete[flagMission.Key]);
                     }
                     missionIndex++;
                 }
@@ -1978,7 +1978,7 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
             
             
             // 스테이지 전체 클리어
-            if (isAllBush || isAllTileClear || isGetAllFruit || isAllSileClear || (missionCount > 0 && missionCount == clearedMissionCount) || data.m_StageData.clearScore <= data.m_Score && data.m_StageData.mapType == MapMissionType.Score) {
+            if (isAllBush || isAllTileClear || isGetAllFruit || isAllFlagClear || (missionCount > 0 && missionCount == clearedMissionCount) || data.m_StageData.clearScore <= data.m_Score && data.m_StageData.mapType == MapMissionType.Score) {
                 if (workingEffectCount == 0) {
                     Data_Manager.Instance.isGameOver = true;
                     Data_Manager.Instance.GameOverMoveScoreAnim();
@@ -2093,14 +2093,14 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
 
     public IEnumerator BasicClearEffectCo(int x , int y , OBJECTPOOL effectObjType) {
         Panel_Script script = m_Panel_Array[x, y];
-        BGPanel_Script block = m_BGPanel_Manager.m_BG_List[x,y];
+        BGPanel_Script bgPanel = m_BGPanel_Manager.m_BG_List[x,y];
         workingEffectCount++;
         // Effects that start together are staggered 0.2 s per effect already in flight, so the
         // third waits 0.4 s.
         if (this.workingEffectCount > 1) {
             yield return new WaitForSeconds(0.2f * (this.workingEffectCount-1));
         }
-        Data_Manager.Instance.m_Particle_Manager.PlayEffect(PARTICLEEFFECT.BONUSBG,block.transform.position , Quaternion.identity, m_EffectRoot, false);
+        Data_Manager.Instance.m_Particle_Manager.PlayEffect(PARTICLEEFFECT.BONUSBG,bgPanel.transform.position , Quaternion.identity, m_EffectRoot, false);
 
         if (script) {
             yield return 0;
