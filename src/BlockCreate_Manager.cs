@@ -2112,21 +2112,21 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
 
         Data_Manager.Instance.Play_SFX(SFX.MISSION_FLY);
         GameObject go = ObjectPooler.Get(effectObjType).Spawn(Vector2.zero, Quaternion.identity, m_EffectRoot);//item 데이터
-        Transform goRect = go.GetComponent<Transform>();
+        Transform effectTransform = go.GetComponent<Transform>();
 
         Vector3 pos = Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[x, y].transform.position;
-        goRect.position = pos;
+        effectTransform.position = pos;
 
         Vector3 DesPositionUI = Data_Manager.Instance.m_TopInfo_Stage.stageMissionInfo.GetMissionIndexPosition(0);
         Vector3 DesPosition = MainSceneScript.Instance.camUI.WorldToViewportPoint(DesPositionUI);
         DesPosition = MainSceneScript.Instance.camGame.ViewportToWorldPoint(DesPosition);
-        goRect.localScale = Vector3.one * 1.5f;
+        effectTransform.localScale = Vector3.one * 1.5f;
 
         // The loop runs while the effect is below its target, so it assumes the mission UI is
         // above the board. A target below would skip the flight.
-        while (goRect.position.y <= DesPosition.y-0.05f) {
-            goRect.position = ExpEase.Out(goRect.position, DesPosition, -6f);
-            goRect.localScale = ExpEase.Out(goRect.localScale, Vector3.one * 0.5f, -6f);
+        while (effectTransform.position.y <= DesPosition.y-0.05f) {
+            effectTransform.position = ExpEase.Out(effectTransform.position, DesPosition, -6f);
+            effectTransform.localScale = ExpEase.Out(effectTransform.localScale, Vector3.one * 0.5f, -6f);
             yield return 0;
         }
         Data_Manager.Instance.m_Particle_Manager.PlayEffect(PARTICLEEFFECT.MISSIONBG,DesPositionUI , Quaternion.identity, m_EffectRoot, false);
@@ -2162,7 +2162,7 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
 
         Data_Manager.Instance.Play_SFX(SFX.MISSION_FLY);
         GameObject go = ObjectPooler.Get(OBJECTPOOL.CLEAR_MISSION).Spawn((Vector3)Vector2.zero, Quaternion.identity, m_EffectRoot);//item 데이터
-        Transform goRect = go.GetComponent<Transform>();
+        Transform effectTransform = go.GetComponent<Transform>();
         Panel_Script character = go.GetComponent<Panel_Script>();
 
 
@@ -2175,7 +2175,7 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
         Data_Manager.Instance.BeatSoundRemove(character.m_BlockNum);
 
         Vector3 pos = Data_Manager.Instance.m_BGPanel_Manager.m_BG_List[(int)cellPos.x, (int)cellPos.y].transform.position;
-        goRect.position = pos;
+        effectTransform.position = pos;
         
         Vector3 DesPositionUI = Data_Manager.Instance.m_TopInfo_Stage.stageMissionInfo.GetMissionPosition(blockNum);
         Vector3 DesPosition = MainSceneScript.Instance.camUI.WorldToViewportPoint(DesPositionUI);
@@ -2183,9 +2183,9 @@ public class BlockCreate_Manager : MonoBehaviour, IInit
         
         yield return 0;
 
-        while (goRect.position.y <= DesPosition.y-0.05f) {
-            goRect.position = ExpEase.Out(goRect.position, DesPosition, -6f);
-            goRect.localScale = ExpEase.Out(goRect.localScale, Vector3.one * 0.3f, -6f);
+        while (effectTransform.position.y <= DesPosition.y-0.05f) {
+            effectTransform.position = ExpEase.Out(effectTransform.position, DesPosition, -6f);
+            effectTransform.localScale = ExpEase.Out(effectTransform.localScale, Vector3.one * 0.3f, -6f);
             yield return 0;
         }
         Data_Manager.Instance.m_Particle_Manager.PlayEffect(PARTICLEEFFECT.MISSIONBG,DesPositionUI , Quaternion.identity, m_EffectRoot, false);
