@@ -49,16 +49,16 @@ public class SoundTimer : MonoBehaviour
 				m_Timer.fillAmount = 0f;
 			}
 			// If no source in the list is playing, audio is restarted and the fill resets.
-			int num = 0;
+			int playingCount = 0;
 			for (int i = 0; i < m_Sound_Manager.m_AudioList.Count; i++)
 			{
 				if (m_Sound_Manager.m_AudioList[i].isPlaying)
 				{
-					num++;
+					playingCount++;
 					break;
 				}
 			}
-			if (num == 0)
+			if (playingCount == 0)
 			{
 				m_Timer.fillAmount = 0f;
 				m_Sound_Manager.StartAudioAnyway();
