@@ -23,9 +23,9 @@ public class PositionToObject : MonoBehaviour {
 	[ContextMenu("PositionTAG")]
 	public void Position(){
 		if(!OBJ){
-			GameObject o = GameObject.FindWithTag(TAG);
-			if(o){
-				transform.position = o.transform.position + (Vector3)offset;
+			GameObject target = GameObject.FindWithTag(TAG);
+			if(target){
+				transform.position = target.transform.position + (Vector3)offset;
 			}
 		}
 	}
