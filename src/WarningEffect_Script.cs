@@ -49,8 +49,8 @@ public class WarningEffect_Script : MonoBehaviour
 		thisTransform = base.transform;
 		OriginBackwardColor = new Color32(65, 61, 73, byte.MaxValue);
 		// NIGHT_STATE defaults to 1, so night mode is on unless the pref is changed.
-		int @int = PlayerPrefs.GetInt("NIGHT_STATE", 1);
-		if (@int == 1)
+		int nightState = PlayerPrefs.GetInt("NIGHT_STATE", 1);
+		if (nightState == 1)
 		{
 			isNightmode = true;
 		}
@@ -72,8 +72,8 @@ public class WarningEffect_Script : MonoBehaviour
 		}
 		isWarning = true;
 		// Night state is read again here because it may have changed since Start.
-		int @int = PlayerPrefs.GetInt("NIGHT_STATE", 1);
-		if (@int == 1)
+		int nightState = PlayerPrefs.GetInt("NIGHT_STATE", 1);
+		if (nightState == 1)
 		{
 			isNightmode = true;
 		}
@@ -141,27 +141,27 @@ public class WarningEffect_Script : MonoBehaviour
 	{
 		// Spawns 20 stars at random positions, rotations, sizes 2 to 4, alpha 0.2 to 0.9 and
 		// speeds.
-		int num = 20;
-		for (int i = 0; i < num; i++)
+		int starCount = 20;
+		for (int i = 0; i < starCount; i++)
 		{
 			float x = Random.Range(-3.2f, 3.2f);
 			float y = Random.Range(-5.5f, 6.7f);
-			float z = Random.Range(0f, 360f);
+			float angle = Random.Range(0f, 360f);
 			Vector3 position = new Vector3(x, y, 0f);
-			GameObject obj = Object.Instantiate(m_StarEffect, position, Quaternion.Euler(0f, 0f, z), thisTransform);
+			GameObject star = Object.Instantiate(m_StarEffect, position, Quaternion.Euler(0f, 0f, angle), thisTransform);
 			float moveSpeed = Random.Range(0.03f, 0.08f);
 			float angleSpeed = Random.Range(0.1f, 1.5f);
-			float num2 = Random.Range(2f, 4f);
-			obj.transform.localScale = new Vector3(num2, num2, num2);
-			SpriteRenderer component = obj.GetComponent<SpriteRenderer>();
-			Color color = component.color;
-			float a = Random.Range(0.2f, 0.9f);
-			component.color = new Color(color.r, color.g, color.b, a);
-			StartEffectStruct item = default(StartEffectStruct);
-			item.trm = obj.transform;
-			item.moveSpeed = moveSpeed;
-			item.angleSpeed = angleSpeed;
-			m_StarList.Add(item);
+			float scale = Random.Range(2f, 4f);
+			star.transform.localScale = new Vector3(scale, scale, scale);
+			SpriteRenderer starRenderer = star.GetComponent<SpriteRenderer>();
+			Color color = starRenderer.color;
+			float alpha = Random.Range(0.2f, 0.9f);
+			starRenderer.color = new Color(color.r, color.g, color.b, alpha);
+			StartEffectStruct starEffect = default(StartEffectStruct);
+			starEffect.trm = star.transform;
+			starEffect.moveSpeed = moveSpeed;
+			starEffect.angleSpeed = angleSpeed;
+			m_StarList.Add(starEffect);
 		}
 		StartCoroutine("StarRotationMove");
 	}
@@ -173,12 +173,12 @@ public class WarningEffect_Script : MonoBehaviour
 		{
 			for (int i = 0; i < m_StarList.Count; i++)
 			{
-				Transform transform = m_StarList[i].trm;
-				transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y + m_StarList[i].moveSpeed, transform.localPosition.z);
-				transform.rotation *= Quaternion.Euler(0f, 0f, m_StarList[i].angleSpeed);
-				if (transform.localPosition.y >= 6.7f)
+				Transform starTransform = m_StarList[i].trm;
+				starTransform.localPosition = new Vector3(starTransform.localPosition.x, starTransform.localPosition.y + m_StarList[i].moveSpeed, starTransform.localPosition.z);
+				starTransform.rotation *= Quaternion.Euler(0f, 0f, m_StarList[i].angleSpeed);
+				if (starTransform.localPosition.y >= 6.7f)
 				{
-					transform.localPosition = new Vector3(transform.localPosition.x, -5.9f, transform.localPosition.z);
+					starTransform.localPosition = new Vector3(starTransform.localPosition.x, -5.9f, starTransform.localPosition.z);
 				}
 			}
 			yield return new WaitForEndOfFrame();
