@@ -44,8 +44,8 @@ public class ResultPopup : MonoBehaviour
         Data_Manager.Instance.Play_SFX(SFX.RESULT_SOUND);
         Data_Manager.Instance.state = MENU_STATE.RESULT;
         var highscore = PlayerPrefs.GetInt("HighScore", 0);
-        int clear = PlayerPrefs.GetInt("StageClear", 0);
-        PlayerPrefs.SetInt("StageClear", ++clear);
+        int clearCount = PlayerPrefs.GetInt("StageClear", 0);
+        PlayerPrefs.SetInt("StageClear", ++clearCount);
         // The stored high score is overwritten here, so the later ranking check compares against
         // the local copy taken before this write.
         if (Data_Manager.Instance.m_Score > highscore)
@@ -78,10 +78,10 @@ public class ResultPopup : MonoBehaviour
             Data_Manager.Instance.AddCoin(coin);
         }
 
-        int num = Data_Manager.Instance.m_currentHighestNum;
+        int highestNum = Data_Manager.Instance.m_currentHighestNum;
 
         m_Character.cellType = BlockType.Normal;
-        m_Character.SetCharacter(num, true);
+        m_Character.SetCharacter(highestNum, true);
         Debug.Log("Data_Manager.Instance.m_Score : " + Data_Manager.Instance.m_Score);
         Debug.Log("HighScore : " + highscore);
         // 랭킹 보고
@@ -116,13 +116,13 @@ public class ResultPopup : MonoBehaviour
         }
         // 리뷰
         // 클리어 수가 10의 배수일 때마다
-        if (clear % 10 == 0)
+        if (clearCount % 10 == 0)
             if (PlayerPrefs.GetInt("RateComplete", 0) == 0)
                 if (PlayerPrefs.GetInt("RateIgnore", 0) < 3)
                 {
                     // The counter was incremented above, so this only excludes a wrapped or
                     // negative stored count.
-                    if (clear > 0)
+                    if (clearCount > 0)
                     {
                         isShowRatingWindow = true;
                     }
@@ -146,11 +146,11 @@ public class ResultPopup : MonoBehaviour
 
         // Packs local time into a single number where the day counts 24 and the month 10; the
         // result is compared with a 24-unit gap.
-        int ss = ((year * 1000) + (month * 10) + (day * 24) + hour);
-        int ss2 = ((ryear * 1000) + (rmonth * 10) + (rday * 24) + rhour);
+        int lastRateTime = ((year * 1000) + (month * 10) + (day * 24) + hour);
+        int nowTime = ((ryear * 1000) + (rmonth * 10) + (rday * 24) + rhour);
 
-        int var = ss2 - ss;
-        if (var >= 24)
+        int elapsed = nowTime - lastRateTime;
+        if (elapsed >= 24)
             return true;
         return false;
     }
@@ -166,51 +166,51 @@ public class ResultPopup : MonoBehaviour
     /// <summary>
     /// Maps a power-of-two block value (2..4096) to its index 0..11; any other value gives 0.
     /// </summary>
-    int returnBlockNum(int num)
+    int returnBlockNum(int blockNum)
     {
-        int var = 0;
+        int index = 0;
 
-        switch (num)
+        switch (blockNum)
         {
-            case 2: var = 0; break;
-            case 4: var = 1; break;
-            case 8: var = 2; break;
-            case 16: var = 3; break;
-            case 32: var = 4; break;
-            case 64: var = 5; break;
-            case 128: var = 6; break;
-            case 256: var = 7; break;
-            case 512: var = 8; break;
-            case 1024: var = 9; break;
-            case 2048: var = 10; break;
-            case 4096: var = 11; break;
+            case 2: index = 0; break;
+            case 4: index = 1; break;
+            case 8: index = 2; break;
+            case 16: index = 3; break;
+            case 32: index = 4; break;
+            case 64: index = 5; break;
+            case 128: index = 6; break;
+            case 256: index = 7; break;
+            case 512: index = 8; break;
+            case 1024: index = 9; break;
+            case 2048: index = 10; break;
+            case 4096: index = 11; break;
         }
 
-        return var;
+        return index;
     }
 
     /// <summary>
     /// Inverse of returnBlockNum: index 0..11 to 2..4096; any other index gives 0.
     /// </summary>
-    int returnArrayNum(int num)
+    int returnArrayNum(int index)
     {
-        int var = 0;
-        switch (num)
+        int blockNum = 0;
+        switch (index)
         {
-            case 0: var = 2; break;
-            case 1: var = 4; break;
-            case 2: var = 8; break;
-            case 3: var = 16; break;
-            case 4: var = 32; break;
-            case 5: var = 64; break;
-            case 6: var = 128; break;
-            case 7: var = 256; break;
-            case 8: var = 512; break;
-            case 9: var = 1024; break;
-            case 10: var = 2048; break;
-            case 11: var = 4096; break;
+            case 0: blockNum = 2; break;
+            case 1: blockNum = 4; break;
+            case 2: blockNum = 8; break;
+            case 3: blockNum = 16; break;
+            case 4: blockNum = 32; break;
+            case 5: blockNum = 64; break;
+            case 6: blockNum = 128; break;
+            case 7: blockNum = 256; break;
+            case 8: blockNum = 512; break;
+            case 9: blockNum = 1024; break;
+            case 10: blockNum = 2048; break;
+            case 11: blockNum = 4096; break;
         }
-        return var;
+        return blockNum;
     }
 
     public void ShowInstAds()
