@@ -89,8 +89,8 @@ public class MapEditor_ToolPanel : MonoBehaviour
     /// </summary>
     public void CreateToolItem(RectTransform parentGroup, string itemName, int layer, ToolItemType itemType, int itemSubType = 0, Sprite iconSprite = null)
     {
-        GameObject obj = Instantiate(toolItemPrefab, parentGroup);
-        ToolItem item = obj.GetComponent<ToolItem>();
+        GameObject itemObject = Instantiate(toolItemPrefab, parentGroup);
+        ToolItem item = itemObject.GetComponent<ToolItem>();
         item.layer = layer;
         item.itemType = itemType;
         item.itemSubType = itemSubType;
