@@ -338,8 +338,8 @@ public class Button_Manager : MonoBehaviour, IInit
 
     public void Button_SFX()
     {
-        int bgmState = PlayerPrefs.GetInt("SFX_STATE", 1);
-        if (bgmState == 0)
+        int sfxState = PlayerPrefs.GetInt("SFX_STATE", 1);
+        if (sfxState == 0)
         {
             PlayerPrefs.SetInt("SFX_STATE", 1);
             Data_Manager.Instance.Audio.volume = 1;
@@ -360,8 +360,8 @@ public class Button_Manager : MonoBehaviour, IInit
     /// </summary>
     public void Button_Notification()
     {
-        int bgmState = PlayerPrefs.GetInt("NOTIFICATION_STATE", 1);
-        if (bgmState == 0)
+        int notificationState = PlayerPrefs.GetInt("NOTIFICATION_STATE", 1);
+        if (notificationState == 0)
         {
             PlayerPrefs.SetInt("NOTIFICATION_STATE", 1);
         }
@@ -385,10 +385,10 @@ public class Button_Manager : MonoBehaviour, IInit
         NotificationOff();
 
         string[] pushArray = { "PUSH_01", "PUSH_02", "PUSH_03" };
-        int r = UnityEngine.Random.Range(0, 3);
+        int pushIndex = UnityEngine.Random.Range(0, 3);
 
         string title = LeanLocalization.GetTranslationText("RELEASE_01");
-        string text = LeanLocalization.GetTranslationText(pushArray[r]);
+        string message = LeanLocalization.GetTranslationText(pushArray[pushIndex]);
 
         string lastTime = PlayerPrefs.GetString("NOTIFICATION_TIME", "0");
         DateTime desTime = System.DateTime.FromBinary(long.Parse(lastTime)).AddDays(1);
@@ -401,7 +401,7 @@ public class Button_Manager : MonoBehaviour, IInit
             TimeSpan time;
             time = diffTime;
 
-            LocalNotification.SendNotification(0, time, title, text, new Color32(0xff, 0x44, 0x44, 255), true, true, true, string.Empty, null, "default", new LocalNotification.Action[] { });
+            LocalNotification.SendNotification(0, time, title, message, new Color32(0xff, 0x44, 0x44, 255), true, true, true, string.Empty, null, "default", new LocalNotification.Action[] { });
         }
     }
 
@@ -835,14 +835,14 @@ public class Button_Manager : MonoBehaviour, IInit
     /// <summary>
     /// Spawns 3 to 6 puffs, since Random.Range with ints excludes the upper bound. Each axis goes
     /// to the negative side only until half the count (rounded down) has been used. For example, 5
-    /// puffs allow at most 2 negative on each axis. yCount tracks x and xCount tracks y.
+    /// puffs allow at most 2 negative on each axis.
     /// </summary>
     void CreateSmokeEffect(Transform trm)
     {
         int effCount = UnityEngine.Random.Range(3, 7);
 
-        int yCount = 0;
-        int xCount = 0;
+        int negativeXCount = 0;
+        int negativeYCount = 0;
 
         for (int i = 0; i < effCount; i++)
         {
@@ -852,20 +852,20 @@ public class Button_Manager : MonoBehaviour, IInit
             int rX = UnityEngine.Random.Range(0, 2);
             int rY = UnityEngine.Random.Range(0, 2);
 
-            if (rX == 0 && yCount < (int)((float)effCount * 0.5f))
+            if (rX == 0 && negativeXCount < (int)((float)effCount * 0.5f))
             {
                 xRange = UnityEngine.Random.Range(-1.0f, -0.3f);
-                yCount++;
+                negativeXCount++;
             }
             else
             {
                 xRange = UnityEngine.Random.Range(0.3f, 1.0f);
             }
 
-            if (rY == 0 && xCount < (int)((float)effCount * 0.5f))
+            if (rY == 0 && negativeYCount < (int)((float)effCount * 0.5f))
             {
                 yRange = UnityEngine.Random.Range(-1.0f, -0.3f);
-                xCount++;
+                negativeYCount++;
             }
             else
             {
@@ -1028,7 +1028,7 @@ public class Button_Manager : MonoBehaviour, IInit
             delNum = 5;
         }
 
-        bool b1 = true;
+        bool removeBlocks = true;
         if (MainSceneScript.mode == GameMode.Stage)
         {
             // A stage lost by running out of moves gets moves back by subtracting 5 from the drag
@@ -1036,7 +1036,7 @@ public class Button_Manager : MonoBehaviour, IInit
             // minus the new drag count.
             if (Data_Manager.Instance.m_isMoveOver)
             {
-                b1 = false;
+                removeBlocks = false;
                 Data_Manager.Instance.m_isMoveOver = false;
                 Data_Manager.Instance.m_dragCount -= 5;
                 Data_Manager.Instance.m_TopInfo_Stage.stageMissionInfo.UpdateMove(
@@ -1044,7 +1044,7 @@ public class Button_Manager : MonoBehaviour, IInit
             }
         }
 
-        if (b1)
+        if (removeBlocks)
         {
             int x = 4, y = 4;
             if (MainSceneScript.mode == GameMode.Stage)
@@ -1588,8 +1588,8 @@ public class Button_Manager : MonoBehaviour, IInit
     {
         for (int i = 0; i < Data_Manager.MAX_STAGE; i++)
         {
-            ScoreData sd = PlayerData.instance.GetScore(i);
-            sd.star = 3;
+            ScoreData scoreData = PlayerData.instance.GetScore(i);
+            scoreData.star = 3;
         }
 
         PlayerData.instance.Save();
