@@ -499,9 +499,9 @@ public class Button_Manager : MonoBehaviour, IInit
         PlayerPrefs.SetInt("BeatChangeGuideCount", 5);
     }
 
-    public void SetNightMode(bool flag)
+    public void SetNightMode(bool isNightMode)
     {
-        if (flag)
+        if (isNightMode)
         {
             m_BG1.color = new Color32(0x46, 0x4d, 0x5e, 255);
             m_BG2.color = new Color32(0x36, 0x33, 0x3d, 255);
@@ -537,7 +537,7 @@ public class Button_Manager : MonoBehaviour, IInit
         {
             for (int j = 0; j < y; j++)
             {
-                m_BGPanel_Manager.m_BG_List[i, j].SetNightModeColor(flag);
+                m_BGPanel_Manager.m_BG_List[i, j].SetNightModeColor(isNightMode);
             }
         }
     }
@@ -883,12 +883,12 @@ public class Button_Manager : MonoBehaviour, IInit
     /// In stage mode this records play time and item use, saves, and shows the stage-failed popup
     /// instead of the results screen.
     /// </summary>
-    public void GameOver_GiveUp2(GameObject obj)
+    public void GameOver_GiveUp2(GameObject window)
     {
         if (Data_Manager.Instance.state != MENU_STATE.CONTINUE)
             return;
 
-        obj.SetActive(false);
+        window.SetActive(false);
 
         if (MainSceneScript.mode == GameMode.Stage)
         {
@@ -943,10 +943,10 @@ public class Button_Manager : MonoBehaviour, IInit
     }
 
     [Obsolete("Use GameOver_Continue2()")]
-    public void GameOver_Continue(GameObject obj, GameObject obj2)
+    public void GameOver_Continue(GameObject window, GameObject bg)
     {
-        gameoverWindow = obj;
-        gameoverBG = obj2;
+        gameoverWindow = window;
+        gameoverBG = bg;
         if (Data_Manager.Instance.state != MENU_STATE.CONTINUE)
             return;
 
@@ -1091,11 +1091,11 @@ public class Button_Manager : MonoBehaviour, IInit
     /// GOLD_CONTINUE, and if the player cannot pay it opens the store and leaves the state at
     /// CONTINUE.
     /// </summary>
-    public void GameOver_Continue2(GameObject obj, bool isVideo)
+    public void GameOver_Continue2(GameObject window, bool isVideo)
     {
         // Stored before the state check because ContinueSuccess, which may run later from the ad
         // callback, hides this window.
-        gameoverWindow = obj;
+        gameoverWindow = window;
         if (Data_Manager.Instance.state != MENU_STATE.CONTINUE)
             return;
 
