@@ -398,10 +398,7 @@ public class Button_Manager : MonoBehaviour, IInit
         {
             TimeSpan diffTime = desTime - currentTime;
 
-            TimeSpan time;
-            time = diffTime;
-
-            LocalNotification.SendNotification(0, time, title, message, new Color32(0xff, 0x44, 0x44, 255), true, true, true, string.Empty, null, "default", new LocalNotification.Action[] { });
+            LocalNotification.SendNotification(0, diffTime, title, message, new Color32(0xff, 0x44, 0x44, 255), true, true, true, string.Empty, null, "default", new LocalNotification.Action[] { });
         }
     }
 
@@ -1335,9 +1332,7 @@ public class Button_Manager : MonoBehaviour, IInit
 
     public void Button_MoreGame()
     {
-        string Url = LeanLocalization.GetTranslation("SHARE_04").Text;
-
-        Application.OpenURL(Url);
+        Application.OpenURL(LeanLocalization.GetTranslation("SHARE_04").Text);
     }
 
     public void Button_Rating()
