@@ -225,9 +225,7 @@ public class Ads_Manager_Google
 	
 	AdRequest CreateAdBannerRequest()
 	{
-		AdRequest request = new AdRequest.Builder().Build();	
-
-		return request;
+		return new AdRequest.Builder().Build();
 	}
 
 	AdRequest CreateAdRewardRequest()
@@ -235,9 +233,7 @@ public class Ads_Manager_Google
 		GoogleMobileAds.Api.Mediation.Vungle.VungleRewardedVideoMediationExtras extras = new GoogleMobileAds.Api.Mediation.Vungle.VungleRewardedVideoMediationExtras();
 		extras.SetAllPlacements(new string[]{"YOUR_REWARD_PLACEMENT_ID"});
 		
-		AdRequest request = new AdRequest.Builder().AddMediationExtras(extras).Build();	
-
-		return request;
+		return new AdRequest.Builder().AddMediationExtras(extras).Build();
 	}
 	
 	AdRequest CreateAdInterstitialRequest()
@@ -245,9 +241,7 @@ public class Ads_Manager_Google
 		GoogleMobileAds.Api.Mediation.Vungle.VungleInterstitialMediationExtras extras = new GoogleMobileAds.Api.Mediation.Vungle.VungleInterstitialMediationExtras();
 		extras.SetAllPlacements(new string[]{"YOUR_DEFAULT_PLACEMENT_ID"});
 		
-		AdRequest request = new AdRequest.Builder().AddMediationExtras(extras).Build();	
-
-		return request;
+		return new AdRequest.Builder().AddMediationExtras(extras).Build();
 	}
 	
 
